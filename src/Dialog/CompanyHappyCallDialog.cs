@@ -1,0 +1,100 @@
+using AccompanyPC.DataSource;
+using AccompanyPC.Models;
+using AccompanyPC.Models.HappyCall;
+using Microsoft.Web.WebView2.Core;
+using System;
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Input;
+
+namespace AccompanyPC.Dialog
+{
+    public partial class CompanyHappyCallDialog : Window
+    {
+        public Action<bool?> ResultCallback { get; set; }
+
+        private ACCoCompany companySeeker = null;
+
+        private ObservableCollection<InboundTelItem> runningTelList = null;
+
+        /// <summary>
+        /// Company must be stored before putCompanyInfo, which runs after InitializeComponent
+        /// because it writes to tbOrganization. No Owner is set here, so CloseDialog re-enables one
+        /// only if the caller assigned it.
+        /// </summary>
+        public CompanyHappyCallDialog(ACCoCompany companyInfo)
+        {
+            this.companySeeker = companyInfo;
+            this.Topmost = false;
+            
+            InitializeComponent();
+
+            this.putCompanyInfo();
+        }
+
+        private void Window_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                try
+                {
+                    DragMove();
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        private void CloseDialog(bool? ownerFlag)
+        {
+            if (Owner != null)
+            {
+                Owner.IsEnabled = true;
+            }
+            ResultCallback?.Invoke(ownerFlag);
+            Close();
+        }
+
+        private void BtClose_OnClick(object sender, RoutedEventArgs e)
+        {
+            // The title bar X reports null, while the bottom close and save buttons report true.
+            CloseDialog(null);
+        }
+
+        private void putCompanyInfo()
+        {
+
+            // coGroup always appears; center, jisa and member appear only when their co_id > 0.
+            // Example: group "A", center "B" with id 3 and the rest 0 gives "A. B. ".
+            string tempStr = companySeeker.coGroup.co_name + ". ";
+
+            if (companySeeker.coCenter.co_id > 0)
+            {
+                tempStr = tempStr + companySeeker.coCenter.co_name + ". ";
+            }
+
+            if (companySeeker.coJisa.co_id > 0)
+            {
+                tempStr = tempStr + companySeeker.coJisa.co_name + ". ";
+            }
+
+            if (companySeeker.coMember.co_id > 0)
+            {
+                tempStr = tempStr + companySeeker.coMember.co_name + ". ";
+            }
+
+            tbOrganization.Text = tempStr;
+        }
+
+        private void BtClose_Click(object sender, RoutedEventArgs e)
+        {
+            CloseDialog(true);
+        }
+
+        private void BtHappyCallSave_Click(object sender, RoutedEventArgs e)
+        {
+            CloseDialog(true);
+        }
+    }
+}

@@ -1,0 +1,342 @@
+using AccompanyPC.Class;
+using AccompanyPC.Models;
+using Order.Common;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace AccompanyPC.Dialog
+{
+    /// <summary>
+    /// MyInfoDialog.xaml에 대한 상호 작용 논리
+    /// </summary>
+    public partial class MyInfoDialog : Window
+    {
+        /// <summary>
+        /// Called with true only after a successful save that the user confirms, and with null when
+        /// the close button is pressed.
+        /// </summary>
+        public Action<bool?> ResultCallback { get; set; }
+
+        ACCoUser mDtAcCoUser;
+
+        System.Collections.Generic.List<object> mCmbCoGroupSrc = null;
+        System.Collections.Generic.List<object> mCmbCoCenterSrc = null;
+        System.Collections.Generic.List<object> mCmbCoJisaSrc = null;
+
+        
+
+        /// <summary>
+        /// The combo lists and their cascade handlers must be set up before the user's values are
+        /// written into the fields.
+        /// </summary>
+        public MyInfoDialog(Window owner)
+        {
+            mDtAcCoUser = SessionManager.GetSession("ACCoUser");
+            InitializeComponent();
+            //set the owner as the main window if the ownwer is not null:
+            if (owner != null)
+            {
+                this.Owner = owner;
+            }
+            this.Topmost = true;
+
+            //데이터 바인딩및 선택 박스 콤보박스 넣어주기.
+            CbRegistration2Bind();
+            CbRegistrationBind(mDtAcCoUser);
+        }
+
+        /// <summary>
+        /// The owner is re-enabled before the callback runs and the window closes, so input returns
+        /// to it however this dialog ends.
+        /// </summary>
+        private void DialogResult(bool? result)
+        {
+            if(Owner != null)
+                Owner.IsEnabled = true;
+            ResultCallback?.Invoke(result);
+            Close();
+        }
+
+        private void Window_MouseDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            // DragMove throws when the left button is not actually down at the time of the call,
+            // and the empty catch absorbs that.
+            if(e.ChangedButton == MouseButton.Left)
+                try
+                {
+                    this.DragMove();
+                }
+                catch (Exception)
+                {
+                    
+                }
+        }
+
+        private void BtClose_OnClick(object sender, RoutedEventArgs e)
+        {
+            DialogResult(null);
+        }
+
+        /// <summary>
+        /// 회원가입텝에 선택박스 정보 SQL로 바인딩
+        /// </summary>
+        void CbRegistration2Bind()
+        {
+            mCmbCoGroupSrc = MainWindow.dbManager.SQL.selectCompanyList("");
+            CbRegistration2Group.ItemsSource = mCmbCoGroupSrc;
+            CbRegistration2Group.DisplayMemberPath = "co_name";
+
+            // The handlers are attached after the group list is set, so the selection made below
+            // fires the cascade. Each level then fills the next one and selects its first entry.
+            CbRegistration2Group.SelectionChanged += (s, e) => RegistrationBindCoGroup(s, e);
+            CbRegistration2Center.SelectionChanged += (s, e) => RegistrationBindCoCenter(s, e);
+            CbRegistration2Jisa.SelectionChanged += (s, e) => RegistrationBindCoJisa(s, e);
+            CbRegistration2Member.SelectionChanged += (s, e) => RegistrationBindCoMember(s, e);
+
+            if (CbRegistration2Center.Items.Count > 0)
+                CbRegistration2Center.SelectedIndex = 0;
+
+            //해당 회원정보 선택박스에 박스에 누구인지 바인딩
+            ACCoUser ss = SessionManager.GetSession("ACCoUser");
+            if (ss != null) 
+            {
+                // A positive co_id means the user already belongs to that unit, so its box is
+                // locked.
+                if (ss.coGroup.co_id > 0)
+                {
+                    CbRegistration2Group.Text = ss.coGroup.co_name;
+                    CbRegistration2Group.IsEnabled = false;
+                }
+                if (ss.coCenter.co_id > 0)
+                {
+                    CbRegistration2Center.Text = ss.coCenter.co_name;
+                    CbRegistration2Center.IsEnabled = false;
+                }
+                if (ss.coJisa.co_id > 0)
+                {
+                    CbRegistration2Jisa.Text = ss.coJisa.co_name;
+                    CbRegistration2Jisa.IsEnabled = false;
+                }
+                if (ss.coMember.co_id > 0)
+                {
+                    CbRegistration2Member.Text = ss.coMember.co_name;
+                    CbRegistration2Member.IsEnabled = false;
+                }
+            }
+            CbRegistration2Group.SelectedIndex = 0;
+        }
+        /// <summary>
+        /// The center, branch and member boxes are always locked here. Only the group box can stay
+        /// editable, and only when the user has no group.
+        /// </summary>
+        void CbRegistrationBind(ACCoUser acCoUser)
+        {
+            TvRegistrationUserID.CText = acCoUser.user_id.ToString();
+            TbRegistrationUserID.CText = acCoUser.login_id;
+            TbRegistrationUserID.IsEnabled = false;
+            TbRegistrationUserName.CText = acCoUser.user_name;
+            TbRegistrationHPInput.CText = acCoUser.tel;
+            TbRegistrationEmail.CText = acCoUser.email;
+            TbAddress.CText = acCoUser.address;
+            TbAddressDetail.CText = acCoUser.address_detail;
+            CbRegistration2Group.Text = acCoUser.coGroup.co_name;
+            CbRegistration2Center.Text = acCoUser.coCenter.co_name;
+            CbRegistration2Jisa.Text = acCoUser.coJisa.co_name;
+            CbRegistration2Member.Text = acCoUser.coMember.co_name;
+
+            CbRegistration2Center.IsEnabled = false;
+            CbRegistration2Jisa.IsEnabled = false;
+            CbRegistration2Member.IsEnabled = false;
+
+            // The role is read from the field before it is replaced by acCoUser. From the
+            // constructor both are the same session user.
+            TbUserName.CText = mDtAcCoUser.role_name;
+            mDtAcCoUser = acCoUser;
+        }
+        void RegistrationBindCoGroup(object s, SelectionChangedEventArgs e)
+        {
+            // Items are plain objects, so coCenters is resolved at run time. An item without that
+            // member throws at run time.
+            dynamic coGroup = CbRegistration2Group.SelectedItem;
+            if (coGroup != null)
+            {
+                CbRegistration2Center.ItemsSource = coGroup.coCenters;
+                CbRegistration2Center.DisplayMemberPath = "co_name";
+
+                // The lower levels are cleared so they never keep entries from the previous group.
+                CbRegistration2Jisa.ItemsSource = null;
+                CbRegistration2Member.ItemsSource = null;
+
+                if (CbRegistration2Center.Items.Count > 0)
+                    CbRegistration2Center.SelectedIndex = 0;
+            }
+        }
+        void RegistrationBindCoCenter(object s, SelectionChangedEventArgs e)
+        {
+            dynamic coCenter = CbRegistration2Center.SelectedItem;
+            if (coCenter != null)
+            {
+                CbRegistration2Jisa.ItemsSource = coCenter.coJisas;
+                CbRegistration2Jisa.DisplayMemberPath = "co_name";
+
+                CbRegistration2Member.ItemsSource = null;
+
+                if (CbRegistration2Jisa.Items.Count > 0)
+                    CbRegistration2Jisa.SelectedIndex = 0;
+            }
+        }
+        void RegistrationBindCoJisa(object s, SelectionChangedEventArgs e)
+        {
+            dynamic coJisa = CbRegistration2Jisa.SelectedItem;
+            if (coJisa != null)
+            {
+                CbRegistration2Member.ItemsSource = coJisa.coMembers;
+                CbRegistration2Member.DisplayMemberPath = "co_name";
+
+                if (CbRegistration2Member.Items.Count > 0)
+                    CbRegistration2Member.SelectedIndex = 0;
+            }
+        }
+
+        void RegistrationBindCoMember(object s, SelectionChangedEventArgs e)
+        {
+            if (CbRegistration2Member.SelectedItem is Models.ACCoMember acCoMember)
+            {
+
+            }
+        }
+        /// <summary>
+        /// Fields are checked in order: login, e-mail format, name, phone. The first failure shows
+        /// a message and returns without saving. Focus goes back to the field only when the message
+        /// returns true.
+        /// </summary>
+        private void Registration_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (mDtAcCoUser == null)
+            {
+                mDtAcCoUser = new Models.ACCoUser();
+                mDtAcCoUser.user_id = 0;
+            }
+            mDtAcCoUser.login_id = TbRegistrationUserID.CText.Trim();
+            if (mDtAcCoUser.login_id.Length == 0)
+            {
+                new ShowInfoDialog(this, Properties.Language.strNotificationTitle, Properties.Language.strIDReg, Properties.Language.strClose) 
+                { ResultCallback = result => 
+                { 
+                    if(true == result)
+                    {
+                        TbRegistrationUserID.Focus();
+                    }
+                }}.Show();
+                return;
+            }
+            if (!Validation.IsEmail(mDtAcCoUser.login_id))
+            {
+                new ShowInfoDialog(this, Properties.Language.strNotificationTitle, Properties.Language.strIDEmailCheck, Properties.Language.strClose) 
+                { ResultCallback = result => 
+                { 
+                    if (true == result)
+                    {
+                        TbRegistrationUserID.Focus();
+                    }
+                }}.Show();
+                return;
+            }
+            mDtAcCoUser.user_name = TbRegistrationUserName.CText.Trim(); 
+            if (mDtAcCoUser.user_name.Length == 0)
+            {
+                new ShowInfoDialog(this, Properties.Language.strNotificationTitle, Properties.Language.strNickName, Properties.Language.strClose) 
+                { ResultCallback = result => 
+                { 
+                    if (true == result)
+                    {
+                        TbRegistrationUserName.Focus();
+                    }
+                }}.Show();
+                return;
+            }
+            mDtAcCoUser.tel = TbRegistrationHPInput.CText.Trim();
+            if (mDtAcCoUser.tel.Length == 0)
+            {
+                new ShowInfoDialog(this, Properties.Language.strNotificationTitle, Properties.Language.strHPDes, Properties.Language.strClose) 
+                { ResultCallback = result => 
+                { 
+                    if (true == result)
+                    {
+                        TbRegistrationHPInput.Focus();
+                    }
+                }}.Show();
+                return;
+            }
+            // E-mail and address are optional and are not checked.
+            mDtAcCoUser.email = TbRegistrationEmail.CText.Trim();
+            mDtAcCoUser.address = TbAddress.CText.Trim();
+            mDtAcCoUser.address_detail = TbAddressDetail.CText.Trim();
+
+            var v1 = CbRegistration2Group.SelectedItem;
+            var v2 = CbRegistration2Center.SelectedItem;
+            var v3 = CbRegistration2Jisa.SelectedItem;
+            var v4 = CbRegistration2Member.SelectedItem;
+
+            // A box with no selection gives 0, which the checks below skip.
+            int v1_id = v1 != null ? ((dynamic)v1).co_id : 0;
+            int v2_id = v2 != null ? ((dynamic)v2).co_id : 0;
+            int v3_id = v3 != null ? ((dynamic)v3).co_id : 0;
+            int v4_id = v4 != null ? ((dynamic)v4).co_id : 0;
+
+            // 값 할당
+            if (v1_id > 0)
+                mDtAcCoUser.co_id = v1_id;
+            // A deeper level overwrites the one above, so the most specific selected unit is
+            // stored. For example, group 3, center 7 and no branch or member gives co_id 7. When
+            // all four are 0, co_id keeps its earlier value.
+            if (v2_id > 0)
+                mDtAcCoUser.co_id = v2_id;
+            if (v3_id > 0)
+                mDtAcCoUser.co_id = v3_id;
+            if (v4_id > 0)
+                mDtAcCoUser.co_id = v4_id;
+
+            // The field is replaced by the returned object, whose sql_result and sql_msg describe
+            // the outcome.
+            mDtAcCoUser = MainWindow.dbManager.Users.RegisterUsers(mDtAcCoUser);
+
+            // On success the dialog closes only after the message is confirmed with true. On
+            // failure it stays open for correction.
+            if (mDtAcCoUser.sql_result)
+            {
+                new ShowInfoDialog(this, Properties.Language.strNotificationTitle, mDtAcCoUser.sql_msg, Properties.Language.strClose) 
+                { ResultCallback = result => 
+                { 
+                    if (true == result)
+                    {
+                        DialogResult(true);
+                    }
+                }}.Show();
+            }
+            else
+                new ShowInfoDialog(this, Properties.Language.strNotificationTitle, mDtAcCoUser.sql_msg, Properties.Language.strClose).Show();
+        }
+        /// <summary>
+        /// 23.08.27
+        /// 회원가입 주소 찾기
+        /// </summary>
+        private void TbAddress_OnMouseLeftButtonDown(object sender, RoutedEventArgs e)
+        {
+            var AddressSearch = new AddressSearch(this);
+            AddressSearch.ResultCallback += a =>
+            {
+                if (true == a)
+                {
+                    // An empty road_address_name falls back to address_name. The detail address is
+                    // left as it was.
+                    var as1 = AddressSearch.SelectedAddress.road_address_name != "" ? AddressSearch.SelectedAddress.road_address_name : AddressSearch.SelectedAddress.address_name;
+                    TbAddress.CText = as1;
+                }
+            };
+            AddressSearch.Show();
+        }
+    }
+}

@@ -1,0 +1,118 @@
+using AccompanyPC.Common;
+using AccompanyPC.Models;
+using System.Data.SqlClient;
+using System.Collections.Generic;
+using System.Data;
+
+namespace AccompanyPC.Sql
+{
+    public class PatientRepo
+    {
+        private DBConnector iDB;
+
+        public PatientRepo()
+        {
+            iDB = new DBConnector();
+        }
+
+        private static string Escape(string value)
+        {
+            return value?.Replace("'", "''");
+        }
+
+        /// <summary>
+        /// 간호사의 관리환자 조회
+        /// </summary>
+        internal List<ACCoPatient> selectPatientListForNurse(int nurseId, string isHomeCare)
+        {
+            List<ACCoPatient> resultData = new List<ACCoPatient>();
+
+            string queryStr = string.Format(@"SELECT * FROM [dbo].[ACCoPatient] WHERE [NurseId]={0} AND [IsHomeCare]='{1}'", nurseId, Escape(isHomeCare));
+
+            using (SqlDataReader rw = iDB.selectQuery(queryStr))
+            {
+                while (rw.Read())
+                {
+                    ACCoPatient item = new ACCoPatient();
+                    item.PatientId = rw.GetInt32("PatientId");
+                    item.GuestId = rw.GetInt32("GuestId");
+                    item.GuestTel = rw.GetString("GuestTel");
+                    item.Relationship = rw.GetString("Relationship");
+                    item.Name = rw.GetString("Name");
+                    item.Tel = rw.GetString("Tel");
+                    item.Gender = rw.GetString("Gender");
+                    item.BirthYear = rw.GetInt32("BirthYear");
+                    item.Age = rw.GetInt32("Age");
+                    item.RegDt = rw.GetDateTime("RegDt").ToString("yyyy-MM-dd");
+
+                    resultData.Add(item);
+                }
+            }
+
+            return resultData;
+        }
+
+        /// <summary>
+        /// 환자 삭제
+        /// </summary>
+        public SqlResult deletePatient(int patientId)
+        {
+            string queryStr = string.Format(@"DELETE [dbo].[ACCoPatient] WHERE [PatientId]={0}", patientId);
+
+            return iDB.deleteQuery(queryStr);
+        }
+
+        /// <summary>
+        /// 보호자 로그인 처리
+        /// </summary>
+        internal ACCoPatient selectLoginInfo(ACCoPatient user, out bool IsSuccess)
+        {
+            ACCoPatient item = new ACCoPatient();
+
+            IsSuccess = false;
+
+            string[] queryarrStr = new string[24];
+            queryarrStr[0] = @"SELECT PatientId, GuestId, GuestTel, Relationship, "+
+                              @"Name, Tel, Gender, "+
+                              @"IIF(BirthYear<1, '10', BirthYear) AS BirthYear, "+
+                              @"IIF(Age<1, '10', Age) AS Age, RegDt, IIF(IsHomeCare = 'Y',1,0) as IsHomeCare FROM [dbo].[ACCoPatient] WHERE ";
+            queryarrStr[1] = string.Format(@"[PatientId] = {0}", (int)user.PatientId);
+            queryarrStr[2] = string.Format(@"AND [GuestId] = {0}", (int)user.GuestId);
+            queryarrStr[3] = @"AND [GuestTel] = ";
+            queryarrStr[4] = string.Format(@"'{0}' ", Escape(user.GuestTel));
+            queryarrStr[5] = @"AND [Relationship] = ";
+            queryarrStr[6] = string.Format(@"'{0}' ", Escape(user.Relationship));
+            queryarrStr[7] = @"AND [Name] = ";
+            queryarrStr[8] = string.Format(@"'{0}' ", Escape(user.Name)); 
+            queryarrStr[9] = @"AND [Tel] = ";
+            queryarrStr[10] = string.Format(@"'{0}' ", Escape(user.Tel));
+            queryarrStr[11] = @"AND [Gender] = ";
+            queryarrStr[12] = string.Format(@"'{0}' ", Escape(user.Gender));
+            queryarrStr[13] = @"AND [BirthYear] = ";
+            queryarrStr[14] = string.Format(@"{0}", user.BirthYear);
+
+            string queryStr = $"{queryarrStr[0]}{queryarrStr[1]}{queryarrStr[2]}{queryarrStr[3]}{queryarrStr[4]}{queryarrStr[5]}{queryarrStr[6]}{queryarrStr[7]}{queryarrStr[8]}{queryarrStr[9]}{queryarrStr[10]}{queryarrStr[11]}{queryarrStr[12]}{queryarrStr[13]}{queryarrStr[14]}";
+            using (SqlDataReader rw = iDB.selectQuery(queryStr))
+            {
+                while (rw.Read())
+                {
+                    IsSuccess = rw.GetBoolean("IsHomeCare");
+                    if (rw.GetBoolean("IsHomeCare"))
+                    {
+                        item.PatientId = rw.GetInt32("PatientId");
+                        item.GuestId = rw.GetInt32("GuestId");
+                        item.GuestTel = rw.GetString("GuestTel");
+                        item.Relationship = rw.GetString("Relationship");
+                        item.Name = rw.GetString("Name");
+                        item.Tel = rw.GetString("Tel");
+                        item.Gender = rw.GetString("Gender");
+                        item.BirthYear = rw.GetInt32("BirthYear");
+                        item.Age = rw.GetInt32("Age");
+                        item.RegDt = rw.GetDateTime("RegDt").ToString("yyyy-MM-dd");
+                    }
+                }
+            }
+            return item;
+        }
+    }
+}
