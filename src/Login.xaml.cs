@@ -26,13 +26,13 @@ namespace AccompanyPC {
                 // 獲取資訊，設定啟動版本
                 string appVersion = GetAppVersion();
                 Console.WriteLine($"應用版本: {appVersion}");
-                string latestVersion = usersRepo.getVersion();
+                string latestVersion = usersRepo.getVersion().ToString();
 
 
                 VersionInfoTextBlock.Text = $"目前版本：{appVersion}  (最新版本：{latestVersion}";
 
                 // 檢查是否需要更新
-                if (latestVersion != appVersion) {
+                if (latestVersion != new Version(appVersion).Revision.ToString()) {
                     string updateUrl = "";
                     if (updateUrl == "") {
                         new ShowInfoDialog(this, "檢測到你目前的版本", $"你目前的版本: {latestVersion}，找到最新版本! 請更新。", "確定", true, "Information") {
@@ -66,7 +66,7 @@ namespace AccompanyPC {
                     
                 }
 
-                SessionManager.RemoveSession("UserInfo");
+                SessionManager.RemoveSession("userSession");
                 // 紀錄備註
                 if (CheckBox1.IsChecked.Value) {
                     TextID.Text = FileSettingUtility.ReadSetting("Setup", "LastID", "");    
@@ -166,7 +166,7 @@ namespace AccompanyPC {
 
             if (usersRepo.GetLogin(TextID.Text, TextPW.Password)) {
                 // Login Success
-                var user = SessionManager.GetSession("UserInfo");
+                var user = SessionManager.GetSession("userSession");
 
                 // 紀錄備註
                 if (user.state_name == "啟用") {
@@ -186,8 +186,8 @@ namespace AccompanyPC {
                 }
             } else {
                 // Login Failed
-                var session = SessionManager.GetSession("UserInfo");
-                new ShowInfoDialog(this, "資訊", session != null ? session.msg : "登入失敗", "確定", true, "Information").Show();
+                var session = SessionManager.GetSession("userSession");
+                new ShowInfoDialog(this, "資訊", session != null ? session.sql_msg : "登入失敗", "確定", true, "Information").Show();
             }
         }
 

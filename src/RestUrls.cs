@@ -1,12 +1,13 @@
 using System.Collections.Generic;
+using System.Configuration;
 
 public class RestUrls
 {
     private static readonly Dictionary<ApiType, string> _urlMap = new Dictionary<ApiType, string>
     {
-        { ApiType.GetListById, "https://127.0.0.1/rest_api/SpECM/GetListById" },
-        { ApiType.InsertECM, "https://127.0.0.1/rest_api/SpECM/InsertECM" },
-        { ApiType.GetECMById, "https://127.0.0.1/rest_api/SpECM/GetECMById" },
+        { ApiType.BillkeyRegister, ConfigurationManager.AppSettings["BillingApiUrl"] + "billkey" },
+        { ApiType.BillPay, ConfigurationManager.AppSettings["BillingApiUrl"] + "pay" },
+        { ApiType.BillPayCancel, ConfigurationManager.AppSettings["BillingApiUrl"] + "cancel" },
     };
 
     /// <summary>

@@ -1,6 +1,7 @@
 using AccompanyPC.Common;
 using AccompanyPC.Sql;
 using System;
+using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Text;
@@ -23,13 +24,31 @@ public sealed class SQLHelper
     {
         try
         {
-            _conn = new SqlConnection("Data Source=203.0.113.10;Initial Catalog=AccompanyPC;uid=<db-user>;pwd=<db-password>");
+            _conn = new SqlConnection(ConnectionString);
             _conn.Open();
         }
         catch (System.Exception ex)
         {
 
         }
+    }
+
+    /// <summary>
+    /// App.config의 AccompanyPC 연결 문자열
+    /// </summary>
+    public static string ConnectionString
+    {
+        get { return ConfigurationManager.ConnectionStrings["AccompanyPC"].ConnectionString; }
+    }
+
+    /// <summary>
+    /// 호출자가 직접 닫는 새 연결을 열어서 반환
+    /// </summary>
+    public SqlConnection GetConnection()
+    {
+        SqlConnection conn = new SqlConnection(ConnectionString);
+        conn.Open();
+        return conn;
     }
 
     public SqlConnection SQLCONN
@@ -74,6 +93,20 @@ public sealed class SQLHelper
         DATASET = new DataSet();
         int INT_RTN = this.SQLADAP.Fill(DATASET);      // 데이터셋에 덧붙임.
         
+        return DATASET;
+    }
+
+    /// <summary>
+    /// SQL문을 실행해 DataSet을 반환. 결과 테이블은 순서대로 tableNames의 이름을 가진다.
+    /// </summary>
+    public DataSet GetQueryToDataSet(string strSQL, params string[] tableNames)
+    {
+        Set_SQLCMD(strSQL);
+        SQLADAP = new SqlDataAdapter(SQLCMD);
+        for (int i = 0; i < tableNames.Length; i++)
+            SQLADAP.TableMappings.Add(i == 0 ? "Table" : "Table" + i, tableNames[i]);
+        DATASET = new DataSet();
+        this.SQLADAP.Fill(DATASET);
         return DATASET;
     }
 

@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Configuration;
+using System.Net;
 using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json.Linq;
 
 namespace AccompanyPC.Dialog
 {
@@ -17,6 +22,18 @@ namespace AccompanyPC.Dialog
         private double _x;
 
         public AddressPlace() { }
+
+        /// <summary>
+        /// 장소 검색 서비스(App.config 의 AddressSearchUrl)에 키워드로 물어 결과 목록(documents)을 돌려준다.
+        /// </summary>
+        public static List<AddressPlace> Search(string keyword)
+        {
+            using (var client = new WebClient { Encoding = Encoding.UTF8 })
+            {
+                string url = ConfigurationManager.AppSettings["AddressSearchUrl"] + "?query=" + WebUtility.UrlEncode(keyword);
+                return JObject.Parse(client.DownloadString(url))["documents"].ToObject<List<AddressPlace>>();
+            }
+        }
 
         public string id
         {

@@ -21,12 +21,12 @@ namespace AccompanyPC.Models
             get
             {
                 if (coMember.co_id > 0)
-                    return CoLevel.member;
+                    return CoLevel.회원사;
                 if (coJisa.co_id > 0)
-                    return CoLevel.jisa;
+                    return CoLevel.지사;
                 if (coCenter.co_id > 0)
-                    return CoLevel.center;
-                return CoLevel.group;
+                    return CoLevel.센타;
+                return CoLevel.본사;
             }
         }
         public CoInfo coGroup { get; set; }

@@ -103,13 +103,13 @@ namespace AccompanyPC.Models
                 // example, member 0, jisa 12, center 3 gives JISA. Zero or negative ids count as
                 // unset, and coGroup is never read, so all unset gives GROUP.
                 if (this.coMember.co_id > 0)
-                    ret = CoLevel.MEMBER;
+                    ret = CoLevel.회원사;
                 else if (this.coJisa.co_id > 0)
-                    ret = CoLevel.JISA;
+                    ret = CoLevel.지사;
                 else if (this.coCenter.co_id > 0)
-                    ret = CoLevel.CENTER;
+                    ret = CoLevel.센타;
                 else
-                    ret = CoLevel.GROUP;
+                    ret = CoLevel.본사;
 
                 return ret;
             }

@@ -10,11 +10,11 @@ namespace AccompanyPC.Models
 {
     public class GuestRepo
     {
-        IDB iDB;
+        SQLHelper iDB;
 
         public GuestRepo()
         {
-            iDB = new IDB();
+            iDB = new SQLHelper();
         }
 
         private static string EscapeSql(string value)
@@ -33,7 +33,7 @@ namespace AccompanyPC.Models
             ACCoGuest item = null;
             string strQuery = string.Format("select co_id,guest_id,name,tel,gender,birth,email,address,address_detail, reg_dt from Guest where co_id = {0} and tel = '{1}';", co_id, EscapeSql(guestTel));
 
-            using (DataSet ds = iDB.SelectDB(strQuery))
+            using (DataSet ds = iDB.GetQueryToDataSet(strQuery))
             {
                 var dt = ds.Tables["Table"];
                 if (dt.Rows.Count > 0)
@@ -96,7 +96,7 @@ namespace AccompanyPC.Models
 
             aCCoGeust = new ACCoGuest();
 
-            using (SqlDataReader sdr = iDB.SelectDB2(strQuery))
+            using (SqlDataReader sdr = iDB.GetQueryToDataReader(strQuery))
             {
                 while (sdr.Read())
                 {
@@ -130,7 +130,7 @@ namespace AccompanyPC.Models
                 "select centerInfo.* , Guest.* from (select ACCo_id, coName from ACCo where ACCo_ID = {0} OR highMarkCorpoartionId = {0}) as centerInfo left join Guest on centerInfo.ACCo_ID = Guest.co_id " +
                 "where name Like '%{2}%' OR tel Like '%{2}%') highmark;", co_id, searchCondition, EscapeSql(searchKeyword));
 
-            using (DataSet ds = iDB.SelectDB(strQuery))
+            using (DataSet ds = iDB.GetQueryToDataSet(strQuery))
             {
                 var dt3 = ds.Tables["Table"];
                 foreach (DataRow dr3 in dt3.Rows)
@@ -178,7 +178,7 @@ namespace AccompanyPC.Models
             List<BillKey> list = new List<BillKey>();
 
             string strQuery = string.Format("select * from BillKey where co_id = {0} and guest_id = {1}", coId, guestId);
-            using (SqlDataReader dr3 = iDB.SelectDB2(strQuery))
+            using (SqlDataReader dr3 = iDB.GetQueryToDataReader(strQuery))
             {
                 while (dr3.Read())
                 {
@@ -212,7 +212,7 @@ namespace AccompanyPC.Models
             List<object> gList = new List<object>();
             string strQuery = string.Format("select co_id,guest_id,name,tel from Guest where co_id = {0} and tel LIKE '%{1}'", co_id, EscapeSql(tel4));
 
-            using (SqlDataReader dr3 = iDB.SelectDB2(strQuery))
+            using (SqlDataReader dr3 = iDB.GetQueryToDataReader(strQuery))
             {
                 while (dr3.Read())
                 {

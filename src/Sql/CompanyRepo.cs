@@ -13,14 +13,14 @@ namespace AccompanyPC.Sql
 {
     /// <summary>
     /// Data access for members, companies and inbound phone numbers. Every call runs SQL Server
-    /// statements or stored procedures through the DBManager this instance creates.
+    /// statements or stored procedures through the SQLHelper this instance creates.
     /// </summary>
     public class CompanyRepo
     {
-        private DBManager iDB = null;
+        private SQLHelper iDB = null;
         public CompanyRepo()
         {
-            this.iDB = new DBManager();
+            this.iDB = new SQLHelper();
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace AccompanyPC.Sql
                     $",N'{Escape(user_email)}'" +
                     $"";
 
-                DataTable dt = this.iDB.GetDataTable(param);
+                DataTable dt = this.iDB.GetQueryToTable(param);
                 if (dt.Rows.Count > 0)
                 {
                     // bool.Parse accepts only "True" or "False" (any case). Any other value
@@ -156,7 +156,7 @@ namespace AccompanyPC.Sql
                 Escape(find));
 
             // The reader is disposed when the loop ends, even if mapping a row throws.
-            using (SqlDataReader dr = this.iDB.GetReader(param))
+            using (SqlDataReader dr = this.iDB.GetQueryToDataReader(param))
             {
                 while (dr.Read())
                 {
@@ -280,7 +280,7 @@ namespace AccompanyPC.Sql
                 companyInfo.isUserUpdated = false;
             }
 
-            using (DataSet ds = this.iDB.GetDataSet(param))
+            using (DataSet ds = this.iDB.GetQueryToDataSet(param))
             {
                 // The first table holds the result flag and message. If this table or its row is
                 // missing, an exception is thrown to the caller.
@@ -363,7 +363,7 @@ namespace AccompanyPC.Sql
 
             string param = string.Format("EXEC web_manager_co_inbound_tel_item_list {0}", co_id);
 
-            using (SqlDataReader dr = this.iDB.GetReader(param))
+            using (SqlDataReader dr = this.iDB.GetQueryToDataReader(param))
             {
                 while (dr.Read())
                 {
@@ -392,7 +392,7 @@ namespace AccompanyPC.Sql
 
             // Returns null if the procedure returns no rows. If it returns several rows, the last
             // one wins.
-            using (SqlDataReader dr = this.iDB.GetReader(param))
+            using (SqlDataReader dr = this.iDB.GetQueryToDataReader(param))
             {
                 while (dr.Read())
                 {
@@ -424,7 +424,7 @@ namespace AccompanyPC.Sql
 
             string param = string.Format("EXEC web_manager_co_inbound_tel_item_delete {0},{1}", nid, co_id);
 
-            using (SqlDataReader dr = this.iDB.GetReader(param))
+            using (SqlDataReader dr = this.iDB.GetQueryToDataReader(param))
             {
                 while (dr.Read())
                 {

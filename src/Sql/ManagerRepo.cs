@@ -12,11 +12,11 @@ namespace AccompanyPC.Sql
 {
     public class ManagerRepo
     {
-        private DBManager iDB;
+        private SQLHelper iDB;
 
         public ManagerRepo()
         {
-            this.iDB = new DBManager();
+            this.iDB = new SQLHelper();
         }
 
         private static string EscapeSql(string value)
@@ -34,7 +34,7 @@ namespace AccompanyPC.Sql
             sql = string.Format(sql, center_id, jisa_id, co_id, member_id, EscapeSql(findType), EscapeSql(find));
             
             int cnt = 1;
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -111,7 +111,7 @@ namespace AccompanyPC.Sql
                                 AND ([STATE] = 1 OR [STATE] = 2 OR [STATE] = 3)";
             sql = string.Format(sql, member_id);
 
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -136,7 +136,7 @@ namespace AccompanyPC.Sql
         {
             ACCoUser userData = SessionManager.GetSession("CO_USER");
 
-            SqlResult myResult = iDB.ExecProcResult(String.Format(@"USP_COMANAGER_STATE_UPDATE @MANAGER_ID={0},@STATE={1},@CO_UID={2},@CO_USERNAME='{3}'",
+            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_STATE_UPDATE @MANAGER_ID={0},@STATE={1},@CO_UID={2},@CO_USERNAME='{3}'",
                                                                     manager_id, state, userData.user_id, EscapeSql(userData.user_name)
                                                              ));
 
@@ -148,7 +148,7 @@ namespace AccompanyPC.Sql
         { 
             ACCoUser userData = SessionManager.GetSession("CO_USER");
 
-            SqlResult myResult = iDB.ExecProcResult(String.Format(@"USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE @MANAGER_ID={0},@CO_UID={1},@CO_USERNAME='{2}'",
+            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE @MANAGER_ID={0},@CO_UID={1},@CO_USERNAME='{2}'",
                                                                     manager_id, userData.user_id, EscapeSql(userData.user_name)
                                                              ));
 
@@ -158,7 +158,7 @@ namespace AccompanyPC.Sql
         {
             ACCoUser userData = SessionManager.GetSession("CO_USER");
 
-            SqlResult myResult = iDB.ExecProcResult(String.Format(@"USP_COMANAGER_WITHDRAWAL_ACCOUNT @MANAGER_ID={0},@WD_ACCOUNT_BANK='{1}',@WD_ACCOUNT_NO='{2}',@WD_ACCOUNT_NAME='{3}',@CO_UID={4},@CO_USERNAME='{5}'",
+            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_WITHDRAWAL_ACCOUNT @MANAGER_ID={0},@WD_ACCOUNT_BANK='{1}',@WD_ACCOUNT_NO='{2}',@WD_ACCOUNT_NAME='{3}',@CO_UID={4},@CO_USERNAME='{5}'",
                                                                     manager_id, EscapeSql(withdrawal_account_bank), EscapeSql(withdrawal_account_no), EscapeSql(withdrawal_account_name), userData.user_id, EscapeSql(userData.user_name)
                                                              ));
 
@@ -174,7 +174,7 @@ namespace AccompanyPC.Sql
             string sql = string.Format(@"USP_COMANAGER_ASSIGN_LIST @MEMBER_ID={0},@ACCOMPANY_DT='{1}'", member_id, EscapeSql(accompany_dt));
 
             int cnt = 1;
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -234,7 +234,7 @@ namespace AccompanyPC.Sql
         public SqlResult ManagerManualAssign( int manager_id, int order_id)
         {
             
-            SqlResult myResult = iDB.ExecProcResult(String.Format(@"USP_COMANAGER_MANUAL_ASSIGN @MANAGER_ID={0}, @ORDER_ID={1}",
+            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_MANUAL_ASSIGN @MANAGER_ID={0}, @ORDER_ID={1}",
                                                                     manager_id, order_id
                                                              ));
 
@@ -244,7 +244,7 @@ namespace AccompanyPC.Sql
         #region ManagerSaveMoney 매니저 적립금 이력
         public SqlResult ManagerSaveMoney(int manager_id, int type, int amount, string remark)
         {
-            SqlResult myResult = iDB.ExecProcResult(String.Format(@"USP_COMANAGER_SAVE_MONEY_HISTORY  @MANAGER_ID={0}, @TYPE={1}, @AMOUNT={2},@REMARK='{3}'",
+            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_SAVE_MONEY_HISTORY  @MANAGER_ID={0}, @TYPE={1}, @AMOUNT={2},@REMARK='{3}'",
                                                                     manager_id, type, amount, EscapeSql(remark)
                                                              ));
             return myResult;
@@ -258,7 +258,7 @@ namespace AccompanyPC.Sql
                                 WITH (NOLOCK) WHERE MANAGER_ID = " + 
                                 string.Format(@"{0}", managerId);
 
-            return iDB.GetDataTable(strsql).Rows[0]["tel"].ToString();
+            return iDB.GetQueryToTable(strsql).Rows[0]["tel"].ToString();
         }
         #endregion
         #region ManagerRegisterest 매니저등록
@@ -297,7 +297,7 @@ namespace AccompanyPC.Sql
                 + "'";
 
 
-            DataTable dt2 = iDB.GetDataTable(sql);
+            DataTable dt2 = iDB.GetQueryToTable(sql);
 
             return new SqlResult(Boolean.Parse(dt2.Rows[0]["RESULT"].ToString()), dt2.Rows[0]["MESSAGE"].ToString());
         }
@@ -311,7 +311,7 @@ namespace AccompanyPC.Sql
             sql = string.Format(sql, center_id, jisa_id, co_id, member_id);
 
             int cnt = 1;
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -378,7 +378,7 @@ namespace AccompanyPC.Sql
 
             string sql = string.Format(@"USP_REPORT_INCOME_MANAGER @MEMBER_ID={0},@START_DT='{1}', @END_DT='{2}'", member_id, EscapeSql(start_dt), EscapeSql(end_dt));
 
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -406,7 +406,7 @@ namespace AccompanyPC.Sql
                                             + ",@OPTION_00={3}, @OPTION_10={4}, @OPTION_20={5}, @OPTION_30={6}, @OPTION_40={7}"
                                             + ",@OPTION_01={8}, @OPTION_11={9}, @OPTION_21={10}, @OPTION_31={11}, @OPTION_41={12}",
                                             EscapeSql(start_dt), EscapeSql(end_dt), coId, option_00, option_10, option_20, option_30, option_40, option_01, option_11, option_21, option_31, option_41);
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -444,7 +444,7 @@ namespace AccompanyPC.Sql
                                             manager_id, EscapeSql(start_dt), EscapeSql(end_dt), 0, option_00, option_10, option_20, option_30)
                        + string.Format(@",@OPTION_01={0}, @OPTION_11={1}, @OPTION_21={2}, @OPTION_31={3}, @OPTION_41=0 ",
                                             option_01, option_11, option_21, option_31);
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -470,7 +470,7 @@ namespace AccompanyPC.Sql
         {
             List<ManagerIndividualAccountBook> list = new List<ManagerIndividualAccountBook>();
             string sql = string.Format(@"USP_REPORT_COMANAGER_COMPLETE_COUNT @MANAGER_ID={0}, @START_DT='{1}', @END_DT='{2}'", manager_id, EscapeSql(start_dt), EscapeSql(end_dt));
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -501,7 +501,7 @@ namespace AccompanyPC.Sql
 
             string sql = string.Format(@"USP_REPORT_INCOME_MANAGER_MONTH_SALES @MANAGER_ID={0}, @START_DT='{1}', @END_DT='{2}'", manager_id, EscapeSql(start_dt), EscapeSql(end_dt));
 
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {
@@ -528,7 +528,7 @@ namespace AccompanyPC.Sql
 
             string sql = @"USP_CO_MANAGER_LOCATION_LIST ";
 
-            using (SqlDataReader rd = iDB.ExecuteReader(sql))
+            using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
                 {

@@ -8,11 +8,11 @@ namespace AccompanyPC.Sql
 {
     public class PatientRepo
     {
-        private DBConnector iDB;
+        private SQLHelper iDB;
 
         public PatientRepo()
         {
-            iDB = new DBConnector();
+            iDB = new SQLHelper();
         }
 
         private static string Escape(string value)
@@ -29,7 +29,7 @@ namespace AccompanyPC.Sql
 
             string queryStr = string.Format(@"SELECT * FROM [dbo].[ACCoPatient] WHERE [NurseId]={0} AND [IsHomeCare]='{1}'", nurseId, Escape(isHomeCare));
 
-            using (SqlDataReader rw = iDB.selectQuery(queryStr))
+            using (SqlDataReader rw = iDB.GetQueryToDataReader(queryStr))
             {
                 while (rw.Read())
                 {
@@ -59,7 +59,7 @@ namespace AccompanyPC.Sql
         {
             string queryStr = string.Format(@"DELETE [dbo].[ACCoPatient] WHERE [PatientId]={0}", patientId);
 
-            return iDB.deleteQuery(queryStr);
+            return new SqlResult(iDB.RunQueryEx(queryStr) == 0, "");
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace AccompanyPC.Sql
             queryarrStr[14] = string.Format(@"{0}", user.BirthYear);
 
             string queryStr = $"{queryarrStr[0]}{queryarrStr[1]}{queryarrStr[2]}{queryarrStr[3]}{queryarrStr[4]}{queryarrStr[5]}{queryarrStr[6]}{queryarrStr[7]}{queryarrStr[8]}{queryarrStr[9]}{queryarrStr[10]}{queryarrStr[11]}{queryarrStr[12]}{queryarrStr[13]}{queryarrStr[14]}";
-            using (SqlDataReader rw = iDB.selectQuery(queryStr))
+            using (SqlDataReader rw = iDB.GetQueryToDataReader(queryStr))
             {
                 while (rw.Read())
                 {

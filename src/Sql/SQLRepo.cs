@@ -9,16 +9,16 @@ using System.Data.SqlClient;
 
 namespace AccompanyPC.Sql {
     /// <summary>
-    /// Wraps the stored-procedure calls made through SQLProvider, and each instance creates its own
+    /// Wraps the stored-procedure calls made through SQLHelper, and each instance creates its own
     /// provider. Most methods read the signed-in user from SessionManager under the key "user" and
     /// send its id and name along. Without that session entry they throw, or report failure where
     /// the body is inside try.
     /// </summary>
     public class SQLRepo {
-        private SQLProvider iDB { get; set; }
+        private SQLHelper iDB { get; set; }
 
         public SQLRepo() {
-            iDB = new SQLProvider();
+            iDB = new SQLHelper();
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace AccompanyPC.Sql {
         public List<Sido> selectSido_Sigungu() {
             List<Sido> ret = new List<Sido>();
             string sql = "ACCo_Sido_Sigungu_Select";
-            using (DataSet ds = iDB.getDatasetSqlSelect(sql)) {
+            using (DataSet ds = iDB.GetQueryToDataSet(sql, "result_data", "result_data_sigungu")) {
                 if (ds != null) {
                     DataTable sidoTable = ds.Tables["result_data"];
                     DataTable sigunguTable = ds.Tables["result_data_sigungu"];
@@ -71,7 +71,7 @@ namespace AccompanyPC.Sql {
         public List<Branch> GetBranchList() {
             List<Branch> ret = new List<Branch>();
             string sql = "ACCo_Branch_Select";
-            using (DataSet ds = iDB.getDatasetSqlSelect(sql)) {
+            using (DataSet ds = iDB.GetQueryToDataSet(sql, "result_data")) {
                 if (ds != null) {
                     // A null DataSet gives an empty list, but a missing "result_data" table
                     // throws.
@@ -87,7 +87,7 @@ namespace AccompanyPC.Sql {
         public List<CommonCode> GetCodeList() {
             List<CommonCode> ret = new List<CommonCode>();
             string sql = "ACCo_CommonCode_Select";
-            using (DataSet ds = iDB.getDatasetSqlSelect(sql)) {
+            using (DataSet ds = iDB.GetQueryToDataSet(sql, "result_data")) {
                 if (ds != null) {
                     foreach (DataRow row in ds.Tables["result_data"].Rows) {
                         CommonCode code = new CommonCode();
@@ -109,7 +109,7 @@ namespace AccompanyPC.Sql {
             // The "000" entry is always first, even when the query returns nothing, so index 0 is
             // the no-selection choice.
             ret.Add(new BankList("000", "선택없음"));
-            using (DataSet ds = iDB.getDatasetSqlSelect(sql)) {
+            using (DataSet ds = iDB.GetQueryToDataSet(sql, "result_data")) {
                 if (ds != null) {
                     foreach (DataRow row in ds.Tables["result_data"].Rows) {
                         BankList bank = new BankList(row["code"].ToString(), row["name"].ToString());
@@ -128,7 +128,7 @@ namespace AccompanyPC.Sql {
             // the current time. So a caller can meet at most one placeholder, and only as the last
             // element.
             string sql = String.Format("ACCo_Order_Select {0},'{1}'", user.co_id, SqlEscape(update_dt));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // Rows are read forward only; the reader is disposed when the using block ends,
                 // even on break.
                 while (reader.Read()) {
@@ -151,7 +151,7 @@ namespace AccompanyPC.Sql {
         public ACCoOrder OrderInfo(int order_id) {
             ACCoOrder order = null;
             string sql = string.Format("ACCo_Order_Select_one {0}", order_id);
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     // A row that fails to map still leaves this blank order in place. So if rows
                     // exist but none maps, the result is an empty ACCoOrder, not null. Null comes
@@ -172,7 +172,7 @@ namespace AccompanyPC.Sql {
             List<ACCoOrder> ret = new List<ACCoOrder>();
             // The two bools are written as the words True or False.
             string sql = string.Format("ACCo_Report_Select2 {0},'{1}','{2}',{3},{4}", manager_id, SqlEscape(start_dt), SqlEscape(end_dt), complete, cancel);
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // Same fallback as OrderSelect: mapping stops at the first bad row and one
                 // placeholder order takes its place at the end.
                 while (reader.Read()) {
@@ -287,7 +287,7 @@ namespace AccompanyPC.Sql {
             List<ACCoOrder> ret = new List<ACCoOrder>();
             // The company id comes from the argument, not the session user.
             string sql = string.Format("ACCo_Order_Previous_Select1 {0},'{1}'", coId, SqlEscape(guest_tel));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // Rows that fail to map are skipped and reading continues, unlike OrderSelect,
                 // which stops at the first bad row.
                 while (reader.Read()) {
@@ -305,7 +305,7 @@ namespace AccompanyPC.Sql {
         public List<ACCoOrder> OrdersByGuestId(int guestId) {
             List<ACCoOrder> ret = new List<ACCoOrder>();
             string sql = string.Format("ACCo_order_select_byGuestId {0}", guestId);
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // Unmappable rows are skipped, so the result may hold fewer orders than the
                 // procedure returned.
                 while (reader.Read()) {
@@ -391,7 +391,7 @@ namespace AccompanyPC.Sql {
                 + "'" + SqlEscape(orderInfo.UserName) + "'"
                 ;
 
-            DataTable data = iDB.getDataTableSqlSelect(sql);
+            DataTable data = iDB.GetQueryToTable(sql);
             // The new or updated id is read from the first row. An empty result throws instead of
             // returning a value, and no exception is caught here.
             return int.Parse(data.Rows[0]["order_id"].ToString());
@@ -407,7 +407,7 @@ namespace AccompanyPC.Sql {
                 string sql = String.Format("ACCo_Order_Complete {0},{1},{2},{3},{4},{5},{6},'{7}'"
                     , co_id, orderId, addPayCash, addPayTransfer, addPayCard, addPayPoint, user.user_id, SqlEscape(user.user_name)
                     );
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
 
                 // bool.Parse accepts "True" or "False" in any case, which is how a bit column
                 // prints. Any other text throws and keeps the default failure.
@@ -422,7 +422,7 @@ namespace AccompanyPC.Sql {
             ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
 
             string sql = String.Format("ACCo_Order_Select_one {0},{1},'{2}'", order_id, user.user_id, SqlEscape(user.user_name));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     // There is no break, so when several rows come back the last one wins. Null is
@@ -495,7 +495,7 @@ namespace AccompanyPC.Sql {
                     + ", " + "'" + SqlEscape(user.user_name) + "'"
 
                     ;
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
 
                 result.result = bool.Parse(data.Rows[0]["result"].ToString());
                 result.msg = data.Rows[0]["msg"].ToString();
@@ -515,7 +515,7 @@ namespace AccompanyPC.Sql {
                     + ", " + "'" + user.user_id + "'"
                     + ", " + "'" + SqlEscape(user.user_name) + "'"
                     ;
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
 
                 result.result = bool.Parse(data.Rows[0]["result"].ToString());
                 result.msg = data.Rows[0]["msg"].ToString();
@@ -534,7 +534,7 @@ namespace AccompanyPC.Sql {
                     + ", " + "'" + user.user_id + "'"
                     + ", " + "'" + SqlEscape(user.user_name) + "'"
                     ;
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
 
                 result.result = bool.Parse(data.Rows[0]["result"].ToString());
                 result.msg = data.Rows[0]["msg"].ToString();
@@ -550,7 +550,7 @@ namespace AccompanyPC.Sql {
             string sql = "ACCo_Order_Manager_Assignment" +
                 " " + string.Format("{0}, ", order_id) + string.Format("{0}, ", manager_id) + "'" + SqlEscape(name) + "', " + string.Format("{0}, ", user.user_id) + "'" + SqlEscape(user.user_name) + "'";
             ResultState result = new ResultState();
-            DataTable data = iDB.getDataTableSqlSelect(sql);
+            DataTable data = iDB.GetQueryToTable(sql);
             result.result = bool.Parse(data.Rows[0]["result"].ToString());
             // This procedure names its text column "message", not "msg" as the others do.
             result.message = data.Rows[0]["message"].ToString();
@@ -565,7 +565,7 @@ namespace AccompanyPC.Sql {
             // T-SQL allows positional arguments before named ones but never after. Any parameter
             // added after @user_id must also be named.
             string sql = string.Format("ACCo_Order_Step_Select {0}, @user_id = '{1}', @user_name = '{2}'", order_id, user.user_id, SqlEscape(user.user_name));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     var step = new OrderStep();
@@ -586,7 +586,7 @@ namespace AccompanyPC.Sql {
             ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
 
             string sql = String.Format("ACCo_Job_Log_Select {0},{1}, @user_id = '{2}', @user_name = '{3}'", order_id, nid, user.user_id, SqlEscape(user.user_name));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     var job = new JobLog();
@@ -608,7 +608,7 @@ namespace AccompanyPC.Sql {
             // Every row carries max_page_no, so any element gives the page count. An empty page
             // gives none.
             string sql = String.Format("ACCo_Notice_Select {0}, @user_id = '{1}', @user_name = '{2}'", page_no, user.user_id, SqlEscape(user.user_name));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     var notice = new Notice();
@@ -645,7 +645,7 @@ namespace AccompanyPC.Sql {
                              + ", @user_id = " + string.Format("'{0}'", user.user_id)
                              + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name))
                              + "";
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
                 // Success is reported whenever the call does not throw; the returned table is not
                 // inspected.
                 result.result = true;
@@ -664,7 +664,7 @@ namespace AccompanyPC.Sql {
                              ", @user_id = " + string.Format("'{0}'", user.user_id)
                              + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name))
                              + "";
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
                 result.result = bool.Parse(data.Rows[0]["result"].ToString());
                 result.msg = data.Rows[0]["msg"].ToString();
             } catch (Exception ex) { }
@@ -676,7 +676,7 @@ namespace AccompanyPC.Sql {
             ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
 
             string sql = "ACCo_Order_Select_State_Count '" + SqlEscape(date) + "'";
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     // date0 is kept as text, while date1 to date6 must all parse as integers. One
@@ -693,7 +693,7 @@ namespace AccompanyPC.Sql {
             ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
 
             string sql = "ACCo_Order_Count_Reg '" + SqlEscape(date) + "'";
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     // guestCnt and managerCnt must be integers; a NULL in either throws.
@@ -718,7 +718,7 @@ namespace AccompanyPC.Sql {
                 ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
                 string sql = "ACCo_Guest_Count_Select " + string.Format("{0}, ", user.user_id)
                     + "'" + SqlEscape(user.user_name) + "'";
-                DataTable data = iDB.getDataTableSqlSelect(sql);
+                DataTable data = iDB.GetQueryToTable(sql);
                 // Both counts stay 0 when no row comes back or when anything throws.
                 if (data.Rows.Count > 0) {
                     ret.guestCount = int.Parse(data.Rows[0]["guestCount"].ToString());
@@ -735,7 +735,7 @@ namespace AccompanyPC.Sql {
                 string sql = "ACCo_Memo_Reg " + string.Format("{0}", data.Id) + ", " + string.Format("{0}", data.CoId) + ", '" + SqlEscape(data.Date) + "', '" + SqlEscape(data.Title) + "', '" + SqlEscape(data.Contents) + "'"
                     + ", @user_id = " + string.Format("'{0}'", user.user_id)
                     + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name));
-                DataTable dataTable = iDB.getDataTableSqlSelect(sql);
+                DataTable dataTable = iDB.GetQueryToTable(sql);
                 // Saving counts as successful only if the procedure returns at least one row.
                 if (dataTable.Rows.Count > 0) {
                     result.result = true;
@@ -752,7 +752,7 @@ namespace AccompanyPC.Sql {
                 string sql = "ACCo_Memo_Delete " + string.Format("{0}", id)
                     + ", @user_id = " + string.Format("'{0}'", user.user_id)
                     + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name));
-                DataTable dataTable = iDB.getDataTableSqlSelect(sql);
+                DataTable dataTable = iDB.GetQueryToTable(sql);
                 // With no returned row the default failure result is kept.
                 if (dataTable.Rows.Count > 0) {
                     result.result = bool.Parse(dataTable.Rows[0]["result"].ToString());
@@ -767,7 +767,7 @@ namespace AccompanyPC.Sql {
             ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
 
             string sql = string.Format("ACCo_Memo_Select '{0}', @user_id = '{1}', @user_name = '{2}'", SqlEscape(date), user.user_id, SqlEscape(user.user_name));
-            using (var reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (var reader = iDB.GetQueryToDataReader(sql)) {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     var data = new MemoData();
@@ -793,7 +793,7 @@ namespace AccompanyPC.Sql {
             string sql = (string.Format("ACCo_BillKey_Select {0}, {1}", co_id, guest_id));
             // data is used without a null check, and each row's fields are mapped by
             // BillKey.setBillKey.
-            using (DataTable data = iDB.getDataTableSqlSelect(sql)) {
+            using (DataTable data = iDB.GetQueryToTable(sql)) {
                 foreach (DataRow row in data.Rows) {
                     BillKey key = new BillKey();
                     key.setBillKey(row);
@@ -807,7 +807,7 @@ namespace AccompanyPC.Sql {
             // nid is a string and follows the same rule: null or "null" becomes SQL NULL, and
             // anything else becomes a quoted literal.
             string sql = string.Format("ACCo_BillKey_Delete {0}, {1}, {2}", co_id, guest_id, SqlStringLiteral(nid));
-            return iDB.getIntSqlExecute(sql);
+            return iDB.RunQueryEx(sql);
         }
 
         internal List<object> BillLogList(int co_id, int guest_id, int order_id) {
@@ -817,7 +817,7 @@ namespace AccompanyPC.Sql {
             // Any error is swallowed. The list then holds only the rows added before the failure,
             // possibly none.
             try {
-                using (DataTable data = iDB.getDataTableSqlSelect(sql)) {
+                using (DataTable data = iDB.GetQueryToTable(sql)) {
                     foreach (DataRow row in data.Rows) {
                         // Rows become anonymous objects, so callers can reach the fields only
                         // through data binding, reflection or dynamic, not by a named type.
@@ -851,7 +851,7 @@ namespace AccompanyPC.Sql {
             // fields are read in setOrderInfo, so keep it matching the procedure, not the model.
             string sql = string.Format("ACCo_Order_Payment_Reg {0},{1},{2},{3},{4},{5},'{6}'",
                 order.order_id, order.pay_cash, order.pay_transfer, order.pay_point, order.pay_card, user.user_id, SqlEscape(user.user_name));
-            return iDB.getIntSqlExecute(sql);
+            return iDB.RunQueryEx(sql);
         }
         public int OrderAddPayChange(ACCoOrder order) {
             ACCoUser user = SessionManager.GetSession("user");
@@ -859,13 +859,13 @@ namespace AccompanyPC.Sql {
             // only other difference is @plus_minus=false.
             string sql = string.Format("ACCo_Order_Payment_Reg {0},{1},{2},{3},{4},{5},'{6}', @plus_minus=false",
                 order.order_id, order.add_pay_cash, order.add_pay_transfer, order.add_pay_point, order.add_pay_card, user.user_id, SqlEscape(user.user_name));
-            return iDB.getIntSqlExecute(sql);
+            return iDB.RunQueryEx(sql);
         }
 
         public ChargeCalcValue set_charge_info(int co_id, string start, string end) {
             string sql = string.Format("ACCo_Order_Charge_Info_Select {0}, '{1}', '{2}'", co_id, SqlEscape(start), SqlEscape(end));
             try {
-                using (DataTable table = iDB.getDataTableSqlSelect(sql)) {
+                using (DataTable table = iDB.GetQueryToTable(sql)) {
                     if (table.Rows.Count > 0) {
                         var row = table.Rows[0];
                         // Column names must match the procedure's result set exactly, spelling
@@ -886,8 +886,8 @@ namespace AccompanyPC.Sql {
                             baseCharge = row["BaseCharge"].ToString().intParse(),
                             overTime = row["OverTime"].ToString().intParse(),
                             overCharge = row["OverCharge"].ToString().intParse(),
-                            commission = row["commission"].ToString().BoolParse(),
-                            with_holding_tex = row["with_holding_tex"].ToString().BoolParse()
+                            commission = row["commission"].ToString().DoubleParse(),
+                            with_holding_tex = row["with_holding_tex"].ToString().DoubleParse()
                         };
                     }
                 }
@@ -912,7 +912,7 @@ namespace AccompanyPC.Sql {
             // @all = 1 is passed by name, which matches the first entry's label that includes
             // deleted centers.
             string sql = "ACCo_Center_Selct_Active @all = 1";
-            using (DataSet ds = iDB.getDatasetSqlSelect(sql)) {
+            using (DataSet ds = iDB.GetQueryToDataSet(sql, "result_data")) {
                 if (ds != null) {
                     foreach (DataRow row in ds.Tables["result_data"].Rows) {
                         resultList.Add(new {
@@ -931,7 +931,7 @@ namespace AccompanyPC.Sql {
             List<object> ret = new List<object>();
 
             string sql = "ACCo_Company_Select_home";
-            using (SqlDataReader reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (SqlDataReader reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     var json = reader["setting"].ToString();
                     // "<CoName>" in the stored JSON is replaced only when a caption is given. With
@@ -953,7 +953,7 @@ namespace AccompanyPC.Sql {
             List<object> ret = new List<object>();
 
             string sql = "ACCo_Select_Users_Role";
-            using (SqlDataReader reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (SqlDataReader reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     // The auth column of each row must be a JSON array. Arrays from all rows are
                     // concatenated in read order.
@@ -966,7 +966,7 @@ namespace AccompanyPC.Sql {
         public List<object> selectUsersState() {
             List<object> ret = new List<object>();
             string sql = "ACCo_Select_Users_State";
-            using (SqlDataReader reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (SqlDataReader reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     // The state column of each row must be a JSON array, and the arrays are
                     // concatenated.
@@ -982,7 +982,7 @@ namespace AccompanyPC.Sql {
             // This is a plain SELECT, not a procedure. If several rows share the number the last
             // one wins, and 0 is returned when none matches.
             string sql = "select co_id from ACCo_DNIS_Number where tel_number = '" + SqlEscape(telNumber) + "'";
-            using (SqlDataReader reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (SqlDataReader reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     co_id = reader.GetInt32("co_id");
                 }
@@ -995,7 +995,7 @@ namespace AccompanyPC.Sql {
             List<object> ret = new List<object>();
 
             string sql = "ACCo_Company_Select_Branch";
-            using (SqlDataReader reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (SqlDataReader reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     var json = reader["setting"].ToString();
                     // Same rule as selectCompanyList: every setting must be a JSON array, but no
@@ -1010,7 +1010,7 @@ namespace AccompanyPC.Sql {
         public List<object> selectCallGroup() {
             List<object> ret = new List<object>();
             string sql = "ACCo_Select_CallGroup";
-            using (SqlDataReader reader = iDB.getDatasetSqlSelectDataReader(sql)) {
+            using (SqlDataReader reader = iDB.GetQueryToDataReader(sql)) {
                 while (reader.Read()) {
                     // The p_id column is read as a JSON array, not as a single id.
                     List<object> temp = JsonConvert.DeserializeObject<List<object>>(reader["p_id"].ToString());

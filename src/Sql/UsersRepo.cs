@@ -11,17 +11,17 @@ using System.Windows;
 namespace AccompanyPC.Sql
 {
     /// <summary>
-    /// Runs login, lookup and account procedures on SQL Server through ConDBManager, and turns
+    /// Runs login, lookup and account procedures on SQL Server through SQLHelper, and turns
     /// their rows into ACCoUser objects or result messages.
     /// </summary>
     public class UsersRepo
     {
-        private ConDBManager iDB;
+        private SQLHelper iDB;
 
         public UsersRepo()
         {
-            // Each repository instance has its own ConDBManager.
-            iDB = new ConDBManager();
+            // Each repository instance has its own SQLHelper.
+            iDB = new SQLHelper();
         }
 
         /// <summary>
@@ -91,11 +91,11 @@ namespace AccompanyPC.Sql
                 SessionManager.RemoveSession("userSession");
 
 
-                DataRow row = iDB.GetDataRow(sql);
+                DataRow row = iDB.GetRowToDataRow(sql);
                 // Every returned row replaces the "userSession" entry and AES.key, so if more than
                 // one row comes back, the last one wins. The old session was already removed
                 // above, so a failed or empty login leaves no signed-in user.
-                using (SqlDataReader dataReader = iDB.GetDataReader(sql))
+                using (SqlDataReader dataReader = iDB.GetQueryToDataReader(sql))
                 {
                     while (dataReader.Read())
                     {
@@ -173,7 +173,7 @@ namespace AccompanyPC.Sql
             {
                 var userSession = SessionManager.GetSession("userSession");
                 string sql = "exec AC_AppCoLoginDup_Check '" + EscapeSql(login_id) + "'";
-                DataTable dts = iDB.GetDataTable(sql);
+                DataTable dts = iDB.GetQueryToTable(sql);
 
                 if (dts.Rows.Count > 0)
                 {
@@ -217,7 +217,7 @@ namespace AccompanyPC.Sql
                                                           + ", '" + EscapeSql(user_name) + "', '" + EscapeSql(user_address) + "', '" + EscapeSql(user_address_detail) + "'"
                                                           + ", '" + EscapeSql(user_tel) + "', '" + EscapeSql(user_email) + "'";
 
-                DataTable dts = iDB.GetDataTable(sql);
+                DataTable dts = iDB.GetQueryToTable(sql);
 
                 if (dts.Rows.Count > 0)
                 {
@@ -250,7 +250,7 @@ namespace AccompanyPC.Sql
             int i = 0;
             // There is no catch in this method, so a connection or read error reaches the caller
             // instead of giving an empty list.
-            using (SqlDataReader dataReader = iDB.GetDataReader(result))
+            using (SqlDataReader dataReader = iDB.GetQueryToDataReader(result))
             {
                 while (dataReader.Read())
                 {
@@ -315,7 +315,7 @@ namespace AccompanyPC.Sql
 
                 // user_id is an int, so it is written as a bare number with no quoting.
                 string sql = string.Format("exec AC_CoUser_Delete {0}", user_id);
-                DataTable dts = iDB.GetDataTable(sql);
+                DataTable dts = iDB.GetQueryToTable(sql);
 
                 if (dts.Rows.Count > 0)
                 {
@@ -341,7 +341,7 @@ namespace AccompanyPC.Sql
             string sql = "EXEC AC_AppVersionList";
             // 실행
 
-            DataRow dataRow = iDB.GetDataRow(sql);
+            DataRow dataRow = iDB.GetRowToDataRow(sql);
             if (dataRow != null)
             {
                 // int.Parse throws if the version column is NULL or not whole-number text.
@@ -382,7 +382,7 @@ namespace AccompanyPC.Sql
             // The first table holds the result and msg row. The second holds the saved user and is
             // read only on success. There is no catch here, so a missing table or row, or a value
             // int.Parse rejects, throws to the caller.
-            using (DataSet ds = iDB.GetDataSet(sql))
+            using (DataSet ds = iDB.GetQueryToDataSet(sql))
             {
                 var msg = ds.Tables[0].Rows[0];
                 userInfo.sql_result = bool.Parse(msg["result"].ToString());
@@ -447,7 +447,7 @@ namespace AccompanyPC.Sql
             // are escaped before being quoted.
             string qry = string.Format(sql, userInfo.user_id, EscapeSql(userInfo.login_id), EscapeSql(pw_now), EscapeSql(pw_change), EscapeSql(pw_confirm));
 
-            DataRow row = iDB.GetDataRow(qry);
+            DataRow row = iDB.GetRowToDataRow(qry);
             // With no row, the SqlResult is returned just as it was constructed.
             if (row != null)
             {

@@ -233,15 +233,4 @@ namespace AccompanyPC.UserControls
         }
     }
 
-    // 입력 필터 타입 열거형
-    public enum InputFilterType
-    {
-        All,           // 모든 문자 허용
-        DigitsOnly,    // 숫자만 허용
-        Decimal,       // 숫자와 소수점 허용
-        Letters,       // 영문자만 허용
-        Alphanumeric,  // 영문자와 숫자만 허용
-        Email,         // 이메일 형식에 맞는 문자 허용
-        NoKorean       // 한글 제외
-    }
 }
