@@ -1,0 +1,75 @@
+using System.Data.SqlClient;
+using AccompanyPC.Class;
+using AccompanyPC.Common;
+using AccompanyPC.Sql;
+using Xunit;
+
+namespace AccompanyPC.Tests
+{
+    /// <summary>
+    /// The start path as Login and MainWindow run it: sign-in, the version check and the code lists,
+    /// against the seeded database behind the SQL Server stand-in.
+    /// </summary>
+    public class StartTests
+    {
+        private readonly DBManager db = new DBManager();
+
+        [Fact]
+        public void SignInWithTheRightPasswordStoresTheUserWithItsCompanyPath()
+        {
+            SessionManager.RemoveSession("userSession");
+
+            Assert.True(db.Users.GetLogin("admin", "admin1234"));
+
+            var user = SessionManager.GetSession("userSession");
+            Assert.Equal("admin", user.login_id);
+            Assert.Equal("啟用", user.state_name);
+            Assert.Equal("admin1234", user.login_pw);
+            Assert.Equal(1, user.coGroup.co_id);
+            Assert.Equal("서울센타", user.coCenter.co_name);
+            Assert.Equal(3, user.coJisa.co_id);
+            Assert.Equal(4, user.coMember.co_id);
+            Assert.Equal(4, user.co_id);
+            Assert.Equal("관리자", user.role_name);
+            Assert.False(string.IsNullOrEmpty(user.user_key));
+            Assert.Equal("AccompanyPC-local-key", AES.key);
+        }
+
+        [Theory]
+        [InlineData("admin", "wrong")]
+        [InlineData("nobody", "admin1234")]
+        public void SignInThatFailsStoresNoUser(string id, string pw)
+        {
+            Assert.True(db.Users.GetLogin("admin", "admin1234"));
+
+            Assert.False(db.Users.GetLogin(id, pw));
+            Assert.Null(SessionManager.GetSession("userSession"));
+        }
+
+        [Fact]
+        public void VersionIsTheStoredOne()
+        {
+            Assert.Equal(1, db.Users.getVersion());
+        }
+
+        [Fact]
+        public void CodeListHoldsTheOrderStepsAndCancelReasons()
+        {
+            var codes = db.SQL.GetCodeList();
+
+            Assert.Equal("배차완료", codes.Find(c => c.type == "OS" && c.seq == 1).name);
+            Assert.Equal(4, codes.FindAll(c => c.type == "CL").Count);
+        }
+
+        [Fact]
+        public void RefusedBatchReachesTheCallerAsSqlHelperReportsIt()
+        {
+            var sql = new SQLHelper();
+
+            var ex = Assert.Throws<SqlException>(() => sql.GetQueryToTable("SELECT * FROM no_such_table"));
+            Assert.Contains("no_such_table", ex.Message);
+            Assert.Equal(1, sql.RunQueryEx("UPDATE no_such_table SET x = 1"));
+            Assert.Null(sql.GetQueryToDataReader("SELEC 1"));
+        }
+    }
+}
