@@ -98,7 +98,7 @@ namespace AccompanyPC.Sql
             ResultMsg result = new ResultMsg(false, "등록 실패");
             try
             {
-                ACCoUser userInfo = SessionManager.GetSession("UserInfo");
+                ACCoUser userInfo = SessionManager.GetSession("userSession");
 
                 string procedure = "web_manager_join";
                 // The arguments are positional, so their order must match the procedure's

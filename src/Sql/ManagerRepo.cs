@@ -134,7 +134,7 @@ namespace AccompanyPC.Sql
         #region Update_State_Cert 매니저 승인완료 ,반려
         public SqlResult Update_State_Cert(int manager_id, int state)
         {
-            ACCoUser userData = SessionManager.GetSession("CO_USER");
+            ACCoUser userData = SessionManager.GetSession("userSession");
 
             SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_STATE_UPDATE @MANAGER_ID={0},@STATE={1},@CO_UID={2},@CO_USERNAME='{3}'",
                                                                     manager_id, state, userData.user_id, EscapeSql(userData.user_name)
@@ -146,7 +146,7 @@ namespace AccompanyPC.Sql
         #region VirtualAccountIssuance 가상계좌 발급
         public SqlResult VirtualAccountIssuance(int manager_id)
         { 
-            ACCoUser userData = SessionManager.GetSession("CO_USER");
+            ACCoUser userData = SessionManager.GetSession("userSession");
 
             SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE @MANAGER_ID={0},@CO_UID={1},@CO_USERNAME='{2}'",
                                                                     manager_id, userData.user_id, EscapeSql(userData.user_name)
@@ -156,7 +156,7 @@ namespace AccompanyPC.Sql
         }
         public SqlResult WithdrawalAccountRegister(int manager_id, string withdrawal_account_bank, string withdrawal_account_no, string withdrawal_account_name)
         {
-            ACCoUser userData = SessionManager.GetSession("CO_USER");
+            ACCoUser userData = SessionManager.GetSession("userSession");
 
             SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_WITHDRAWAL_ACCOUNT @MANAGER_ID={0},@WD_ACCOUNT_BANK='{1}',@WD_ACCOUNT_NO='{2}',@WD_ACCOUNT_NAME='{3}',@CO_UID={4},@CO_USERNAME='{5}'",
                                                                     manager_id, EscapeSql(withdrawal_account_bank), EscapeSql(withdrawal_account_no), EscapeSql(withdrawal_account_name), userData.user_id, EscapeSql(userData.user_name)

@@ -10,7 +10,7 @@ using System.Data.SqlClient;
 namespace AccompanyPC.Sql {
     /// <summary>
     /// Wraps the stored-procedure calls made through SQLHelper, and each instance creates its own
-    /// provider. Most methods read the signed-in user from SessionManager under the key "user" and
+    /// provider. Most methods read the signed-in user from SessionManager under the key "userSession" and
     /// send its id and name along. Without that session entry they throw, or report failure where
     /// the body is inside try.
     /// </summary>
@@ -121,7 +121,7 @@ namespace AccompanyPC.Sql {
         }
 
         public List<ACCoOrder> OrderSelect(string update_dt) {
-            ACCoUser user = SessionManager.GetSession("user");
+            ACCoUser user = SessionManager.GetSession("userSession");
             List<ACCoOrder> ret = new List<ACCoOrder>();
             // Rows are mapped until the first one that fails. That row and every row after it are
             // dropped, and one placeholder order is added instead, marked "정보없음" and stamped with
@@ -283,7 +283,7 @@ namespace AccompanyPC.Sql {
         }
 
         public List<ACCoOrder> PreviousOrders(int coId, string guest_tel) {
-            ACCoUser user = SessionManager.GetSession("user");
+            ACCoUser user = SessionManager.GetSession("userSession");
             List<ACCoOrder> ret = new List<ACCoOrder>();
             // The company id comes from the argument, not the session user.
             string sql = string.Format("ACCo_Order_Previous_Select1 {0},'{1}'", coId, SqlEscape(guest_tel));
@@ -403,7 +403,7 @@ namespace AccompanyPC.Sql {
             // or an unparsable flag.
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = SessionManager.GetSession("user");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 string sql = String.Format("ACCo_Order_Complete {0},{1},{2},{3},{4},{5},{6},'{7}'"
                     , co_id, orderId, addPayCash, addPayTransfer, addPayCard, addPayPoint, user.user_id, SqlEscape(user.user_name)
                     );
@@ -419,7 +419,7 @@ namespace AccompanyPC.Sql {
 
         public ACCompanyInfo SelectOrderInfo(int order_id) {
             ACCompanyInfo orderInfo = null;
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             string sql = String.Format("ACCo_Order_Select_one {0},{1},'{2}'", order_id, user.user_id, SqlEscape(user.user_name));
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -485,7 +485,7 @@ namespace AccompanyPC.Sql {
         public SqlResult OrderStateUpdate(int order_id, int state) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = SessionManager.GetSession("user");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 // Every argument, numbers included, is sent as quoted text; order 15 goes out as
                 // '15'.
                 string sql = "ACCo_Order_State_Update " + "'"
@@ -507,7 +507,7 @@ namespace AccompanyPC.Sql {
         public SqlResult OrderStateStepUpdate(int order_id, int state, string step) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = SessionManager.GetSession("user");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 string sql = "ACCo_Order_State_Step_Update " + "'"
                     + order_id + "'"
                     + ", " + "'" + state + "'"
@@ -527,7 +527,7 @@ namespace AccompanyPC.Sql {
 
             SqlResult result = new SqlResult(false, "취소처리중오류입니다.");
             try {
-                ACCoUser user = SessionManager.GetSession("user");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 string sql = "ACCo_Order_Cancel " + "'" + order_id + "'"
                     + ", " + "'" + state + "'"
                     + ", " + "'" + SqlEscape(reason) + "'"
@@ -543,7 +543,7 @@ namespace AccompanyPC.Sql {
         }
 
         public ResultState OrderManagerAssignment(int order_id, int manager_id, string name) {
-            ACCoUser user = SessionManager.GetSession("user");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             // Unlike the other update methods, this one has no try. A failed call or an empty
             // result throws to the caller.
@@ -560,7 +560,7 @@ namespace AccompanyPC.Sql {
 
         public List<OrderStep> GetOrderStepList(int order_id) {
             List<OrderStep> ret = new List<OrderStep>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             // T-SQL allows positional arguments before named ones but never after. Any parameter
             // added after @user_id must also be named.
@@ -583,7 +583,7 @@ namespace AccompanyPC.Sql {
 
         public List<JobLog> JobLogSelect(int order_id, int nid) {
             List<JobLog> ret = new List<JobLog>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             string sql = String.Format("ACCo_Job_Log_Select {0},{1}, @user_id = '{2}', @user_name = '{3}'", order_id, nid, user.user_id, SqlEscape(user.user_name));
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -603,7 +603,7 @@ namespace AccompanyPC.Sql {
 
         public List<Notice> GetNoticeList(int page_no) {
             List<Notice> ret = new List<Notice>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             // Every row carries max_page_no, so any element gives the page count. An empty page
             // gives none.
@@ -636,7 +636,7 @@ namespace AccompanyPC.Sql {
         public SqlResult NoticeSave(string token, string caption, string content, bool isChecked, string start_dt, string end_dt) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
                 // Token goes through SqlStringLiteral, so a null token or the text "null" is sent
                 // as SQL NULL, not as a string.
@@ -657,7 +657,7 @@ namespace AccompanyPC.Sql {
         public SqlResult NoticeDelete(string token) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
                 // A null token or the text "null" is sent as SQL NULL.
                 string sql = "ACCo_Notice_Delete " + SqlStringLiteral(token) +
@@ -673,7 +673,7 @@ namespace AccompanyPC.Sql {
 
         public List<GraphStateData> GraphStateCount(string date) {
             List<GraphStateData> ret = new List<GraphStateData>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             string sql = "ACCo_Order_Select_State_Count '" + SqlEscape(date) + "'";
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -690,7 +690,7 @@ namespace AccompanyPC.Sql {
 
         public List<GraphRegData> GraphRegCount(string date) {
             List<GraphRegData> ret = new List<GraphRegData>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             string sql = "ACCo_Order_Count_Reg '" + SqlEscape(date) + "'";
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -715,7 +715,7 @@ namespace AccompanyPC.Sql {
         public DataTotalCount DataInfoCount() {
             DataTotalCount ret = new DataTotalCount();
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
                 string sql = "ACCo_Guest_Count_Select " + string.Format("{0}, ", user.user_id)
                     + "'" + SqlEscape(user.user_name) + "'";
                 DataTable data = iDB.GetQueryToTable(sql);
@@ -731,7 +731,7 @@ namespace AccompanyPC.Sql {
         public SqlResult MemoReg(MemoData data) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
                 string sql = "ACCo_Memo_Reg " + string.Format("{0}", data.Id) + ", " + string.Format("{0}", data.CoId) + ", '" + SqlEscape(data.Date) + "', '" + SqlEscape(data.Title) + "', '" + SqlEscape(data.Contents) + "'"
                     + ", @user_id = " + string.Format("'{0}'", user.user_id)
                     + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name));
@@ -748,7 +748,7 @@ namespace AccompanyPC.Sql {
         public SqlResult MemoDelete(int id) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
                 string sql = "ACCo_Memo_Delete " + string.Format("{0}", id)
                     + ", @user_id = " + string.Format("'{0}'", user.user_id)
                     + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name));
@@ -764,7 +764,7 @@ namespace AccompanyPC.Sql {
 
         public List<MemoData> MemoList(string date) {
             List<MemoData> ret = new List<MemoData>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("user");
+            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
 
             string sql = string.Format("ACCo_Memo_Select '{0}', @user_id = '{1}', @user_name = '{2}'", SqlEscape(date), user.user_id, SqlEscape(user.user_name));
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -811,7 +811,7 @@ namespace AccompanyPC.Sql {
         }
 
         internal List<object> BillLogList(int co_id, int guest_id, int order_id) {
-            ACCoUser user = SessionManager.GetSession("user");
+            ACCoUser user = SessionManager.GetSession("userSession");
             string sql = string.Format("ACCo_Order_Payment_Log_Select {0},{1},{2},{3}", co_id, guest_id, order_id, user.login_id);
             List<object> ret = new List<object>();
             // Any error is swallowed. The list then holds only the rows added before the failure,
@@ -846,7 +846,7 @@ namespace AccompanyPC.Sql {
         }
 
         public int OrderPayChange(ACCoOrder order) {
-            ACCoUser user = SessionManager.GetSession("user");
+            ACCoUser user = SessionManager.GetSession("userSession");
             // Positional order here is cash, transfer, point, card. That is not the order these
             // fields are read in setOrderInfo, so keep it matching the procedure, not the model.
             string sql = string.Format("ACCo_Order_Payment_Reg {0},{1},{2},{3},{4},{5},'{6}'",
@@ -854,7 +854,7 @@ namespace AccompanyPC.Sql {
             return iDB.RunQueryEx(sql);
         }
         public int OrderAddPayChange(ACCoOrder order) {
-            ACCoUser user = SessionManager.GetSession("user");
+            ACCoUser user = SessionManager.GetSession("userSession");
             // This calls the same procedure as OrderPayChange and sends the add_pay_* amounts. The
             // only other difference is @plus_minus=false.
             string sql = string.Format("ACCo_Order_Payment_Reg {0},{1},{2},{3},{4},{5},'{6}', @plus_minus=false",
