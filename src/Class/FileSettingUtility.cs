@@ -11,7 +11,7 @@ namespace AccompanyPC.Class
     /// </summary>
     public static class FileSettingUtility
     {
-        public static string FilePath { get; set; } =
+        public static string FilePath { get; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "AccompanyPC", "setting.ini");
 
         private static readonly object _lock = new object();
