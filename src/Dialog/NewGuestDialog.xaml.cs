@@ -77,11 +77,11 @@ namespace AccompanyPC.Dialog
             foreach (var value in centerList)
             {
                 // Each center entry is read by reflection, so every object in the list must expose
-                // csName and coId properties.
-                cbDeGuest_Center.Items.Add(value.GetType().GetProperty("csName").GetValue(value).ToString());
+                // name and id properties (as SQLRepo.selectCenterList gives them).
+                cbDeGuest_Center.Items.Add(value.GetType().GetProperty("name").GetValue(value).ToString());
                 // A coId of zero or less never matches, so the combo box stays enabled for the
                 // user to pick a center.
-                if (Convert.ToInt32(value.GetType().GetProperty("coId").GetValue(value)) == coId && coId > 0)
+                if (Convert.ToInt32(value.GetType().GetProperty("id").GetValue(value)) == coId && coId > 0)
                 {
                     selectedIndex = idx;
                     cbDeGuest_Center.IsEnabled = false;
@@ -222,7 +222,7 @@ namespace AccompanyPC.Dialog
         {
             // Reads the center from the current combo selection, overwriting any co_id given to
             // the constructor; an index of -1 throws.
-            co_id = Convert.ToInt32(centerList[cbDeGuest_Center.SelectedIndex].GetType().GetProperty("coId").GetValue(centerList[cbDeGuest_Center.SelectedIndex]));
+            co_id = Convert.ToInt32(centerList[cbDeGuest_Center.SelectedIndex].GetType().GetProperty("id").GetValue(centerList[cbDeGuest_Center.SelectedIndex]));
             ACCoGuest aCCoGuest = new ACCoGuest
             {
                 CoId = co_id,

@@ -812,7 +812,7 @@ namespace AccompanyPC.Sql {
 
         internal List<object> BillLogList(int co_id, int guest_id, int order_id) {
             ACCoUser user = SessionManager.GetSession("userSession");
-            string sql = string.Format("ACCo_Order_Payment_Log_Select {0},{1},{2},{3}", co_id, guest_id, order_id, user.login_id);
+            string sql = string.Format("ACCo_Order_Payment_Log_Select {0},{1},{2},'{3}'", co_id, guest_id, order_id, SqlEscape(user.login_id));
             List<object> ret = new List<object>();
             // Any error is swallowed. The list then holds only the rows added before the failure,
             // possibly none.
