@@ -71,6 +71,7 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "Guest": return new Pages.GuestPage();
                 default:
                     return null;
             }

@@ -34,6 +34,15 @@ public class RestAPI
         }
     }
 
+    /// <summary>
+    /// The same call with the answer turned into T (e.g. JObject).
+    /// </summary>
+    public async global::System.Threading.Tasks.Task<ApiResponse<T>> PostAsync<T>(ApiType apiType, object data)
+    {
+        var res = await PostAsync(apiType, data);
+        return res.IsSuccess ? ApiResponse<T>.Success(res.Data.ToObject<T>()) : ApiResponse<T>.Fail(res.Message);
+    }
+
     private async global::System.Threading.Tasks.Task<ApiResponse<global::Newtonsoft.Json.Linq.JObject>> HandleResponse(global::System.Net.Http.HttpResponseMessage httpResponse)
     {
         string resStr = await httpResponse.Content.ReadAsStringAsync();

@@ -159,7 +159,7 @@ namespace AccompanyPC.Dialog
                         CoID = _guestInfo.CoId,
                         GuestID = _guestInfo.GuestId,
 
-                        UserID = SessionManager.GetSession("param").login_id,
+                        UserID = SessionManager.GetSession("userSession").login_id,
 
                         MID = CommonValues.CBillInfo.MID,
                         EncodeKey = CommonValues.CBillInfo.EncodeKey,
@@ -173,7 +173,7 @@ namespace AccompanyPC.Dialog
 
                     };
 
-                    var apiResponse = await RestAPI.PostAsync<JObject>(ApiType.BillKeyRegister, param);
+                    var apiResponse = await RestAPI.PostAsync<JObject>(ApiType.BillkeyRegister, param);
 
                     if (apiResponse.IsSuccess)
                     {
@@ -184,7 +184,8 @@ namespace AccompanyPC.Dialog
 
                         if (strSuccess.Equals("Y"))
                         {
-                            ShowInfoDialog resultinfoWnd = new ShowInfoDialog(this, "결제카드", strMessage, "확인", false);
+                            // Owned by this dialog's owner, so the message outlives Close_Dialog below.
+                            ShowInfoDialog resultinfoWnd = new ShowInfoDialog(Owner, "결제카드", strMessage, "확인", false);
                             resultinfoWnd.Show();
 
                             // Reload the stored billing keys before Close_Dialog(true) so the

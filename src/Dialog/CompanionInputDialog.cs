@@ -1,4 +1,3 @@
-using AccompanyPC.DataSource;
 using AccompanyPC.Models;
 using System;
 using System.Windows;
@@ -62,7 +61,7 @@ namespace AccompanyPC.Dialog
 
             bSetCompaniony = true;
             tbTitleName.Text = "보호자 정보 변경";
-            tbPatientId.Text = companion.GuestId.ToString();
+            tbPatientId.Text = companion.PatientId.ToString();
             tbTel.Text = companion.Tel;
             tbName.Text = companion.Name;
             // A Gender other than "남" or "여" leaves both buttons unchecked, which SaveCompanion
@@ -71,6 +70,8 @@ namespace AccompanyPC.Dialog
             tbtFemale.IsChecked = (companion.Gender == "여");
             tbBirthYear.Text = companion.BirthYear.ToString();
             tbWeight.Text = $"{companion.Weight}";
+            sRelationShip = companion.Relationship;
+            CheckRelation(sRelationShip);
             btRegist.Content = "보호자 정보 변경";
         }
 
@@ -182,6 +183,8 @@ namespace AccompanyPC.Dialog
             int weight;
             // An empty or non-numeric weight, e.g. "72kg", leaves weight at 0 without an error.
             int.TryParse(tbWeight.Text.Trim(), out weight);
+            int birthYear;
+            int.TryParse(tbBirthYear.Text.Trim(), out birthYear);
 
             ACCoPatient patient = new ACCoPatient()
             {
@@ -192,7 +195,7 @@ namespace AccompanyPC.Dialog
                 Tel = tbTel.Text.Trim(),
 
                 Gender = (tbtMale.IsChecked.HasValue && tbtMale.IsChecked.Value) ? "남" : "여",
-                BirthYear = 0,
+                BirthYear = birthYear,
                 Weight = weight,
                 Relationship = sRelationShip
             };

@@ -1,3 +1,4 @@
+using AccompanyPC.Class;
 using AccompanyPC.Dialog;
 using AccompanyPC.Models;
 using System;
@@ -67,7 +68,8 @@ namespace AccompanyPC.Pages
         {
             // The refresh button checks this flag and does nothing while it is set.
             isLoading = true;
-            List<ACCoGuest> gl = MainWindow.dbManager.Guest.GetGuestList((int)MSP_ACO.enumGuestKind.幹部, "");
+            // The signed-in user's center and the companies under it.
+            List<ACCoGuest> gl = MainWindow.dbManager.Guest.selectGuest2(SessionManager.GetSession("userSession").coCenter.co_id, "", "");
             SetGuestListViewData(gl);
             isLoading = false;
         }
@@ -162,7 +164,7 @@ namespace AccompanyPC.Pages
             }
             else
             {
-                var row = MSP_ACO_MediaHelper.FindVisualParent<DataGridRow>(visual);
+                var row = DataGridHelper.FindVisualParent<DataGridRow>(visual);
                 if (row == null)
                     return;
 
@@ -228,7 +230,7 @@ namespace AccompanyPC.Pages
             }
             else
             {
-                var row = MSP_ACO_MediaHelper.FindVisualParent<DataGridRow>(visual);
+                var row = DataGridHelper.FindVisualParent<DataGridRow>(visual);
                 if (row == null)
                     return;
 
@@ -299,7 +301,7 @@ namespace AccompanyPC.Pages
             ACCoGuest SelectedGuest = dgGuests.SelectedItem as ACCoGuest;
             if (SelectedGuest == null) return;
 
-            // Tag values 0 to 2 are set on the menu items in the XAML.
+            // Tag values 0 to 3 are set on the menu items in the XAML.
             switch (int.Parse(sendMenu.Tag.ToString()))
             {
                 case 0:
@@ -323,6 +325,9 @@ namespace AccompanyPC.Pages
                     if (string.IsNullOrEmpty(tel) || tel.Length < 8) return;
                     MSP_Tcp msp_tcp = new MSP_Tcp();
                     bool callResult = msp_tcp.Call("CALL", tel);
+                    break;
+                case 3:
+                    new CompanionInputDialog(Window.GetWindow(this), SelectedGuest.GuestId, SelectedGuest.Tel).Show();
                     break;
                 case 2:
                     new BillKeyManager(Window.GetWindow(this), SelectedGuest)

@@ -63,6 +63,30 @@ namespace AccompanyPC.Sql
         }
 
         /// <summary>
+        /// 보호자(동행 환자) 등록: PatientId 가 0 이면 새로 넣고, 아니면 그 행을 고친다.
+        /// </summary>
+        public void RegistCompanion(ACCoPatient patient, out bool isSuccess)
+        {
+            string queryStr = patient.PatientId == 0
+                ? "INSERT INTO ACCoPatient (GuestId, GuestTel, Relationship, Name, Tel, Gender, BirthYear, Weight) VALUES (@GuestId, @GuestTel, @Relationship, @Name, @Tel, @Gender, @BirthYear, @Weight)"
+                : "UPDATE ACCoPatient SET Relationship = @Relationship, Name = @Name, Tel = @Tel, Gender = @Gender, BirthYear = @BirthYear, Weight = @Weight WHERE PatientId = @PatientId";
+            using (SqlConnection conn = iDB.GetConnection())
+            using (SqlCommand cmd = new SqlCommand(queryStr, conn))
+            {
+                cmd.Parameters.AddWithValue("@PatientId", patient.PatientId);
+                cmd.Parameters.AddWithValue("@GuestId", patient.GuestId);
+                cmd.Parameters.AddWithValue("@GuestTel", patient.GuestTel);
+                cmd.Parameters.AddWithValue("@Relationship", patient.Relationship);
+                cmd.Parameters.AddWithValue("@Name", patient.Name);
+                cmd.Parameters.AddWithValue("@Tel", patient.Tel);
+                cmd.Parameters.AddWithValue("@Gender", patient.Gender);
+                cmd.Parameters.AddWithValue("@BirthYear", patient.BirthYear);
+                cmd.Parameters.AddWithValue("@Weight", patient.Weight);
+                isSuccess = cmd.ExecuteNonQuery() == 1;
+            }
+        }
+
+        /// <summary>
         /// 보호자 로그인 처리
         /// </summary>
         internal ACCoPatient selectLoginInfo(ACCoPatient user, out bool IsSuccess)
@@ -76,8 +100,8 @@ namespace AccompanyPC.Sql
                               @"Name, Tel, Gender, "+
                               @"IIF(BirthYear<1, '10', BirthYear) AS BirthYear, "+
                               @"IIF(Age<1, '10', Age) AS Age, RegDt, IIF(IsHomeCare = 'Y',1,0) as IsHomeCare FROM [dbo].[ACCoPatient] WHERE ";
-            queryarrStr[1] = string.Format(@"[PatientId] = {0}", (int)user.PatientId);
-            queryarrStr[2] = string.Format(@"AND [GuestId] = {0}", (int)user.GuestId);
+            queryarrStr[1] = string.Format(@"[PatientId] = {0} ", (int)user.PatientId);
+            queryarrStr[2] = string.Format(@"AND [GuestId] = {0} ", (int)user.GuestId);
             queryarrStr[3] = @"AND [GuestTel] = ";
             queryarrStr[4] = string.Format(@"'{0}' ", Escape(user.GuestTel));
             queryarrStr[5] = @"AND [Relationship] = ";
@@ -96,8 +120,9 @@ namespace AccompanyPC.Sql
             {
                 while (rw.Read())
                 {
-                    IsSuccess = rw.GetBoolean("IsHomeCare");
-                    if (rw.GetBoolean("IsHomeCare"))
+                    // IsHomeCare is selected as IIF(...,1,0), an int.
+                    IsSuccess = rw.GetInt32("IsHomeCare") == 1;
+                    if (IsSuccess)
                     {
                         item.PatientId = rw.GetInt32("PatientId");
                         item.GuestId = rw.GetInt32("GuestId");
