@@ -42,6 +42,6 @@ dotnet build stubs/StandIns -nologo -v q -o /tmp/accompanypc-standins >/dev/null
 STANDIN_MYSQL="Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=root;Database=$DB;CharacterSet=utf8mb4" \
     dotnet /tmp/accompanypc-standins/StandIns.dll > /tmp/accompanypc-standins.log 2>&1 &
 standin_pid=$!
-for _ in $(seq 60); do (exec 3<>/dev/tcp/127.0.0.1/1433) 2>/dev/null && break; sleep 0.5; done
+for _ in $(seq 60); do (exec 3<>/dev/tcp/127.0.0.1/18090) 2>/dev/null && break; sleep 0.5; done
 
 dotnet test tests/AccompanyPC.Tests -nologo "$@"

@@ -22,6 +22,9 @@ var tds = new TdsServer(tdsPort, mysql);
 tds.Start();
 Console.WriteLine($"TDS stand-in listening on 127.0.0.1:{tdsPort}");
 // The other stand-ins start here.
+WebStandIns.Start(args);
+PhoneStandIn.Start(args);
+Console.WriteLine($"Web stand-in (billing, address search, notice pages) listening on {WebStandIns.Prefix}");
 
 var stop = new ManualResetEventSlim();
 Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
