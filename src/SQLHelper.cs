@@ -111,6 +111,19 @@ public sealed class SQLHelper
     }
 
     /// <summary>
+    /// SQL문을 매개변수와 함께 실행해 DataSet을 반환 (결과 테이블 Table, Table1, ...).
+    /// </summary>
+    public DataSet GetQueryToDataSet(string strSQL, SqlParameter[] parameters)
+    {
+        Set_SQLCMD(strSQL);
+        SQLCMD.Parameters.AddRange(parameters);
+        SQLADAP = new SqlDataAdapter(SQLCMD);
+        DATASET = new DataSet();
+        this.SQLADAP.Fill(DATASET);
+        return DATASET;
+    }
+
+    /// <summary>
     /// SQL문을 실행해 DataTable을 반환.
     /// </summary>
     /// <param name="strSQL">실행할 SQL문</param>

@@ -33,7 +33,10 @@ namespace AccompanyPC.Models
             ACCoGuest item = null;
             string strQuery = string.Format("select co_id,guest_id,name,tel,gender,birth,email,address,address_detail, reg_dt from Guest where co_id = {0} and tel = '{1}';", co_id, EscapeSql(guestTel));
 
-            using (DataSet ds = iDB.GetQueryToDataSet(strQuery))
+            // The same batch also runs the procedures that give Table1 (the guest's billing keys) and Table2 (the
+            // center's merchant info).
+            strQuery += " exec ACCo_Guest_BillKey_Select @co_id, @tel; exec ACCo_Co_BillInfo_Select @co_id";
+            using (DataSet ds = iDB.GetQueryToDataSet(strQuery, new[] { new SqlParameter("@co_id", co_id), new SqlParameter("@tel", guestTel) }))
             {
                 var dt = ds.Tables["Table"];
                 if (dt.Rows.Count > 0)
@@ -83,6 +86,9 @@ namespace AccompanyPC.Models
         /// <returns></returns>
         public ACCoGuest RegisterGuest(ACCoGuest aCCoGeust)
         {
+            // A new guest (GuestId 0) gets the next free id; an existing one is updated below and then only re-read.
+            bool isNew = aCCoGeust.GuestId == 0;
+            if (isNew) aCCoGeust.GuestId = iDB.RunCountQuery("select coalesce(max(guest_id), 0) + 1 from Guest");
             string strQuery = "insert into Guest(reg_dt,co_id, guest_id, name, tel, gender, birth, email, address, address_detail) values (GETDATE(),"
                 + "'" + aCCoGeust.CoId + "'" + ","
                 + "'" + aCCoGeust.GuestId + "'" + ", "
@@ -93,6 +99,25 @@ namespace AccompanyPC.Models
                 + "'" + EscapeSql(aCCoGeust.Email) + "'" + ", "
                 + "'" + EscapeSql(aCCoGeust.Address) + "'" + ", "
                 + "'" + EscapeSql(aCCoGeust.AddressDetail) + "'" + "); select co_id,guest_id,name,tel,gender,birth,email,address,address_detail, reg_dt from Guest where co_id = " + aCCoGeust.CoId + " and guest_id = " + aCCoGeust.GuestId;
+
+            if (!isNew)
+            {
+                using (SqlConnection conn = iDB.GetConnection())
+                using (SqlCommand cmd = new SqlCommand("update Guest set name = @name, tel = @tel, gender = @gender, birth = @birth, email = @email, address = @address, address_detail = @address_detail where co_id = @co_id and guest_id = @guest_id", conn))
+                {
+                    cmd.Parameters.AddWithValue("@name", aCCoGeust.Name);
+                    cmd.Parameters.AddWithValue("@tel", aCCoGeust.Tel);
+                    cmd.Parameters.AddWithValue("@gender", aCCoGeust.Gender);
+                    cmd.Parameters.AddWithValue("@birth", aCCoGeust.Birth);
+                    cmd.Parameters.AddWithValue("@email", aCCoGeust.Email);
+                    cmd.Parameters.AddWithValue("@address", aCCoGeust.Address);
+                    cmd.Parameters.AddWithValue("@address_detail", aCCoGeust.AddressDetail);
+                    cmd.Parameters.AddWithValue("@co_id", aCCoGeust.CoId);
+                    cmd.Parameters.AddWithValue("@guest_id", aCCoGeust.GuestId);
+                    cmd.ExecuteNonQuery();
+                }
+                strQuery = strQuery.Substring(strQuery.LastIndexOf("; select ") + 2);
+            }
 
             aCCoGeust = new ACCoGuest();
 
@@ -127,10 +152,12 @@ namespace AccompanyPC.Models
             List<ACCoGuest> list = new List<ACCoGuest>();
 
             string strQuery = string.Format("select highmark.co_id, highmark.co_name,highmark.guest_id,highmark.name,highmark.tel,highmark.gender,highmark.birth,highmark.email,highmark.address,highmark.address_detail, highmark.reg_dt from (" +
-                "select centerInfo.* , Guest.* from (select ACCo_id, coName from ACCo where ACCo_ID = {0} OR highMarkCorpoartionId = {0}) as centerInfo left join Guest on centerInfo.ACCo_ID = Guest.co_id " +
+                "select centerInfo.* , Guest.* from (select ACCo_id, coName co_name from ACCo where ACCo_ID = {0} OR highMarkCorpoartionId = {0}) as centerInfo left join Guest on centerInfo.ACCo_ID = Guest.co_id " +
                 "where name Like '%{2}%' OR tel Like '%{2}%') highmark;", co_id, searchCondition, EscapeSql(searchKeyword));
 
-            using (DataSet ds = iDB.GetQueryToDataSet(strQuery))
+            // Table1 (the center's merchant info) comes from the procedure run in the same batch.
+            strQuery += " exec ACCo_Co_BillInfo_Select @co_id";
+            using (DataSet ds = iDB.GetQueryToDataSet(strQuery, new[] { new SqlParameter("@co_id", co_id) }))
             {
                 var dt3 = ds.Tables["Table"];
                 foreach (DataRow dr3 in dt3.Rows)
@@ -216,7 +243,7 @@ namespace AccompanyPC.Models
             {
                 while (dr3.Read())
                 {
-                    gList.Add(new { co_id = dr3.GetInt32("co_id"), guest_id = dr3.GetString("guest_id"), name = dr3.GetString("name"), tel = dr3.GetString("tel") });
+                    gList.Add(new { co_id = dr3.GetInt32("co_id"), guest_id = dr3["guest_id"].ToString(), name = dr3.GetString("name"), tel = dr3.GetString("tel") });
                 }
             }
 
