@@ -134,6 +134,342 @@ INSERT INTO ACCo_CommonCode (type, seq, name) VALUES
 -- Shared tables: orders, guests, patients, billing keys, managers, order steps, payment log, money history
 -- ==========================================================================================
 
+-- Codes used across these tables (the program's own enums):
+--   ACCo_Order.state      = ACCoOrder.OrderState: 0 대기, 1 접수, 2 배정, 3 시작, 4 정산, 5 종료, 6 취소, 7 문의
+--   ACCo_Order.order_type = OrderType: 1 병원동행, 2 귀가동행, 3 팻케어, 4 기타
+--   CO_MANAGER.state      = ManagerState: 0 신청, 1 인증, 2 반려, 3 대기, 4 퇴사
+--   card result codes: '0000' approved (PLAN 5); '' not yet paid.
+-- Texts the program sends as dates stay text: accompany_dt 'yyyy-MM-dd', times 'HH:mm' (24 h).
+-- Phone numbers are stored as the program sends them (guest/patient: digits without dashes, plain, since
+-- Guest.tel is matched with LIKE); columns the readers decrypt with AES.DecryptText (which gives plain text
+-- back unchanged) are wide enough for the Base64 cipher text: CO_MANAGER.tel/jumin_no, card_app_no.
+
+-- Orders (접수/배차): one row per order; the columns follow ACCo_order_Register's 60 arguments.
+-- dateN = when the order last entered state N (filled by the triggers below unless the statement sets it);
+-- update_dt moves on every change (ACCo_Order_Select polls it).
+CREATE TABLE ACCo_Order (
+    order_id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    order_type INT NOT NULL DEFAULT 1,
+    state INT NOT NULL DEFAULT 0,
+    order_step VARCHAR(100) NOT NULL DEFAULT '',          -- last OS step name (ACCo_CommonCode)
+    cancel_type VARCHAR(100) NOT NULL DEFAULT '',         -- CL cancel reason name
+    guest_id INT NOT NULL DEFAULT 0,
+    guest_name VARCHAR(50) NOT NULL DEFAULT '',
+    guest_tel VARCHAR(200) NOT NULL DEFAULT '',
+    patient_id INT NOT NULL DEFAULT 0,
+    patient_name VARCHAR(50) NOT NULL DEFAULT '',
+    patient_gender VARCHAR(10) NOT NULL DEFAULT '',
+    patient_weight INT NOT NULL DEFAULT 0,
+    patient_birthyear INT NOT NULL DEFAULT 0,
+    patient_relationship VARCHAR(50) NOT NULL DEFAULT '',
+    patient_tel VARCHAR(200) NOT NULL DEFAULT '',
+    patient_fall_3month BOOLEAN NOT NULL DEFAULT FALSE,
+    patient_past_history BOOLEAN NOT NULL DEFAULT FALSE,
+    patient_assistive_device VARCHAR(200) NOT NULL DEFAULT '',
+    accompany_dt VARCHAR(10) NOT NULL DEFAULT '',
+    accompany_time_start VARCHAR(10) NOT NULL DEFAULT '',
+    accompany_time_end VARCHAR(10) NOT NULL DEFAULT '',
+    hospital_address VARCHAR(200) NOT NULL DEFAULT '',
+    hospital_detail VARCHAR(200) NOT NULL DEFAULT '',
+    hospital_lat DOUBLE NOT NULL DEFAULT 0,
+    hospital_lng DOUBLE NOT NULL DEFAULT 0,
+    meeting_address VARCHAR(200) NOT NULL DEFAULT '',
+    meeting_detail VARCHAR(200) NOT NULL DEFAULT '',
+    meeting_lat DOUBLE NOT NULL DEFAULT 0,
+    meeting_lng DOUBLE NOT NULL DEFAULT 0,
+    return_address VARCHAR(200) NOT NULL DEFAULT '',
+    return_detail VARCHAR(200) NOT NULL DEFAULT '',
+    return_lat DOUBLE NOT NULL DEFAULT 0,
+    return_lng DOUBLE NOT NULL DEFAULT 0,
+    treatment_room BOOLEAN NOT NULL DEFAULT FALSE,        -- true 입원, false 외래
+    significant VARCHAR(1000) NOT NULL DEFAULT '',
+    manager_gender VARCHAR(10) NOT NULL DEFAULT '',       -- wished gender of the manager
+    manager_id INT NOT NULL DEFAULT 0,                    -- 0 = not assigned
+    manager_name VARCHAR(50) NOT NULL DEFAULT '',
+    one_way BOOLEAN NOT NULL DEFAULT FALSE,
+    -- base charge and its payment (cash, transfer, point, card)
+    cost INT NOT NULL DEFAULT 0,
+    commission INT NOT NULL DEFAULT 0,
+    withholding_tex INT NOT NULL DEFAULT 0,
+    other_expense_type VARCHAR(50) NOT NULL DEFAULT '',
+    other_expense INT NOT NULL DEFAULT 0,
+    final_deposit INT NOT NULL DEFAULT 0,                 -- 송금액
+    pay_cash INT NOT NULL DEFAULT 0,
+    pay_transfer INT NOT NULL DEFAULT 0,
+    pay_point INT NOT NULL DEFAULT 0,
+    pay_card INT NOT NULL DEFAULT 0,
+    pay_card_tid VARCHAR(100) NOT NULL DEFAULT '',
+    pay_card_app_no VARCHAR(200) NOT NULL DEFAULT '',
+    pay_card_result VARCHAR(20) NOT NULL DEFAULT '',
+    pay_card_result_msg VARCHAR(200) NOT NULL DEFAULT '',
+    -- added charge (추가요금) and its payment
+    add_cost INT NOT NULL DEFAULT 0,
+    add_commission INT NOT NULL DEFAULT 0,
+    add_withholding_tex INT NOT NULL DEFAULT 0,
+    add_other_expense_type VARCHAR(50) NOT NULL DEFAULT '',
+    add_other_expense INT NOT NULL DEFAULT 0,
+    add_final_deposit INT NOT NULL DEFAULT 0,
+    add_pay_cash INT NOT NULL DEFAULT 0,
+    add_pay_transfer INT NOT NULL DEFAULT 0,
+    add_pay_point INT NOT NULL DEFAULT 0,
+    add_pay_card INT NOT NULL DEFAULT 0,
+    add_pay_card_tid VARCHAR(100) NOT NULL DEFAULT '',
+    add_pay_card_app_no VARCHAR(200) NOT NULL DEFAULT '',
+    add_pay_card_result VARCHAR(20) NOT NULL DEFAULT '',
+    add_pay_card_result_msg VARCHAR(200) NOT NULL DEFAULT '',
+    date0 DATETIME NULL, date1 DATETIME NULL, date2 DATETIME NULL, date3 DATETIME NULL,
+    date4 DATETIME NULL, date5 DATETIME NULL, date6 DATETIME NULL, date7 DATETIME NULL,
+    user_id INT NOT NULL DEFAULT 0,                       -- staff user who registered it
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    update_dt DATETIME NOT NULL DEFAULT NOW() ON UPDATE NOW(),
+    KEY ix_order_co (co_id, update_dt),
+    KEY ix_order_guest (guest_id),
+    KEY ix_order_manager (manager_id, accompany_dt)
+);
+
+DELIMITER //
+CREATE TRIGGER ACCo_Order_State_Dt_Insert BEFORE INSERT ON ACCo_Order FOR EACH ROW
+BEGIN
+    SET NEW.date0 = IF(NEW.state = 0 AND NEW.date0 IS NULL, NOW(), NEW.date0),
+        NEW.date1 = IF(NEW.state = 1 AND NEW.date1 IS NULL, NOW(), NEW.date1),
+        NEW.date2 = IF(NEW.state = 2 AND NEW.date2 IS NULL, NOW(), NEW.date2),
+        NEW.date3 = IF(NEW.state = 3 AND NEW.date3 IS NULL, NOW(), NEW.date3),
+        NEW.date4 = IF(NEW.state = 4 AND NEW.date4 IS NULL, NOW(), NEW.date4),
+        NEW.date5 = IF(NEW.state = 5 AND NEW.date5 IS NULL, NOW(), NEW.date5),
+        NEW.date6 = IF(NEW.state = 6 AND NEW.date6 IS NULL, NOW(), NEW.date6),
+        NEW.date7 = IF(NEW.state = 7 AND NEW.date7 IS NULL, NOW(), NEW.date7);
+END //
+CREATE TRIGGER ACCo_Order_State_Dt_Update BEFORE UPDATE ON ACCo_Order FOR EACH ROW
+BEGIN
+    IF NEW.state <> OLD.state THEN
+        SET NEW.date0 = IF(NEW.state = 0 AND NEW.date0 <=> OLD.date0, NOW(), NEW.date0),
+            NEW.date1 = IF(NEW.state = 1 AND NEW.date1 <=> OLD.date1, NOW(), NEW.date1),
+            NEW.date2 = IF(NEW.state = 2 AND NEW.date2 <=> OLD.date2, NOW(), NEW.date2),
+            NEW.date3 = IF(NEW.state = 3 AND NEW.date3 <=> OLD.date3, NOW(), NEW.date3),
+            NEW.date4 = IF(NEW.state = 4 AND NEW.date4 <=> OLD.date4, NOW(), NEW.date4),
+            NEW.date5 = IF(NEW.state = 5 AND NEW.date5 <=> OLD.date5, NOW(), NEW.date5),
+            NEW.date6 = IF(NEW.state = 6 AND NEW.date6 <=> OLD.date6, NOW(), NEW.date6),
+            NEW.date7 = IF(NEW.state = 7 AND NEW.date7 <=> OLD.date7, NOW(), NEW.date7);
+    END IF;
+END //
+DELIMITER ;
+
+-- One order row exactly as SQLRepo.setOrderInfo (and SelectOrderInfo) reads it: for ACCo_Order_Select,
+-- ACCo_Order_Select_one, ACCo_Report_Select2, ACCo_Order_Previous_Select1, ACCo_order_select_byGuestId
+-- (SELECT v.* FROM ACCo_Order_View v WHERE ...). Text where read with GetString (the two patient flags as
+-- 'True'/'False', which GetString and Boolean.Parse both take), dateN 'yyyy-MM-dd HH:mm:ss' or ''.
+CREATE VIEW ACCo_Order_View AS
+SELECT o.co_id, IFNULL(c.co_name, '') AS co_name, o.order_id, o.order_type,
+       CASE o.order_type WHEN 1 THEN '병원동행' WHEN 2 THEN '귀가동행' WHEN 3 THEN '팻케어' WHEN 4 THEN '기타' ELSE '' END AS order_type_name,
+       o.state, o.order_step, o.cancel_type,
+       CASE o.state WHEN 0 THEN '대기' WHEN 1 THEN '접수' WHEN 2 THEN '배정' WHEN 3 THEN '시작' WHEN 4 THEN '정산'
+                    WHEN 5 THEN '종료' WHEN 6 THEN '취소' WHEN 7 THEN '문의' ELSE '' END AS state_name,
+       o.guest_id, o.guest_name, o.guest_tel,
+       o.patient_id, o.patient_name, o.patient_gender, o.patient_relationship, o.patient_weight,
+       IF(o.patient_birthyear > 0, YEAR(CURDATE()) - o.patient_birthyear, 0) AS patient_age,
+       o.patient_birthyear, o.patient_tel,
+       IF(o.patient_fall_3month, 'True', 'False') AS patient_fall_3month,
+       IF(o.patient_past_history, 'True', 'False') AS patient_past_history,
+       o.patient_assistive_device, o.significant, o.accompany_dt, o.accompany_time_start, o.accompany_time_end,
+       o.hospital_address, o.hospital_detail, o.hospital_lat, o.hospital_lng,
+       o.meeting_address, o.meeting_detail, o.meeting_lat, o.meeting_lng,
+       o.return_address, o.return_detail, o.return_lat, o.return_lng,
+       o.treatment_room, o.manager_gender, o.manager_id, o.manager_name, o.one_way,
+       o.cost, o.commission, o.withholding_tex, o.other_expense_type, o.other_expense, o.final_deposit,
+       o.pay_cash, o.pay_transfer, o.pay_card, o.pay_card_tid, o.pay_card_app_no, o.pay_card_result,
+       o.pay_card_result_msg, o.pay_point,
+       o.add_cost, o.add_commission, o.add_withholding_tex, o.add_other_expense_type, o.add_other_expense,
+       o.add_final_deposit, o.add_pay_cash, o.add_pay_transfer, o.add_pay_card, o.add_pay_card_tid,
+       o.add_pay_card_app_no, o.add_pay_card_result, o.add_pay_card_result_msg, o.add_pay_point,
+       IFNULL(DATE_FORMAT(o.date0, '%Y-%m-%d %H:%i:%s'), '') AS date0,
+       IFNULL(DATE_FORMAT(o.date1, '%Y-%m-%d %H:%i:%s'), '') AS date1,
+       IFNULL(DATE_FORMAT(o.date2, '%Y-%m-%d %H:%i:%s'), '') AS date2,
+       IFNULL(DATE_FORMAT(o.date3, '%Y-%m-%d %H:%i:%s'), '') AS date3,
+       IFNULL(DATE_FORMAT(o.date4, '%Y-%m-%d %H:%i:%s'), '') AS date4,
+       IFNULL(DATE_FORMAT(o.date5, '%Y-%m-%d %H:%i:%s'), '') AS date5,
+       IFNULL(DATE_FORMAT(o.date6, '%Y-%m-%d %H:%i:%s'), '') AS date6,
+       IFNULL(DATE_FORMAT(o.date7, '%Y-%m-%d %H:%i:%s'), '') AS date7,
+       o.user_id, o.user_name, o.reg_dt, o.update_dt
+FROM ACCo_Order o
+LEFT JOIN ACCo_Company c ON c.co_id = o.co_id;
+
+-- The order columns ManagerRepo.GetManagerScheduleList selects (STATE as text: it reads it with GetString).
+CREATE VIEW PT_REQ_ORDER_BASIC AS
+SELECT o.order_id AS ORDER_ID, CAST(o.state AS CHAR) AS STATE, o.accompany_dt AS ACCOMPANY_DT,
+       o.accompany_time_start AS ACCOMPANY_TIME_START, o.accompany_time_end AS ACCOMPANY_TIME_END,
+       o.manager_id AS MANAGER_ID, o.co_id AS CO_ID
+FROM ACCo_Order o;
+
+-- Order step history (배차 단계): one row per step/state change of an order.
+CREATE TABLE ACCo_Order_Step (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    order_id INT NOT NULL,
+    state INT NOT NULL DEFAULT 0,
+    step VARCHAR(100) NOT NULL DEFAULT '',
+    manager_id INT NOT NULL DEFAULT 0,
+    manager_name VARCHAR(50) NOT NULL DEFAULT '',
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_step_order (order_id)
+);
+
+-- Payments of an order (SQLRepo.BillLogList): log_type = BillPayType name (결제승인 / 승인취소) for card
+-- actions, '결제등록' for amounts set by ACCo_Order_Payment_Reg; payment_method = PayCardType name
+-- (기본요금 / 추가요금). card_result_cd '0000' = approved; result true when the step succeeded.
+CREATE TABLE ACCo_Order_Payment_Log (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL DEFAULT 0,
+    guest_id INT NOT NULL DEFAULT 0,
+    order_id INT NOT NULL,
+    log_type VARCHAR(20) NOT NULL DEFAULT '',
+    payment_method VARCHAR(20) NOT NULL DEFAULT '',
+    cash INT NOT NULL DEFAULT 0,
+    transfer INT NOT NULL DEFAULT 0,
+    point INT NOT NULL DEFAULT 0,
+    card INT NOT NULL DEFAULT 0,
+    card_tid VARCHAR(100) NOT NULL DEFAULT '',
+    card_app_no VARCHAR(200) NOT NULL DEFAULT '',
+    card_result_cd VARCHAR(20) NOT NULL DEFAULT '',
+    card_result_msg VARCHAR(200) NOT NULL DEFAULT '',
+    result BOOLEAN NOT NULL DEFAULT FALSE,
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_paylog_order (order_id),
+    KEY ix_paylog_guest (co_id, guest_id)
+);
+
+-- Guests (보호자), as GuestRepo's inline SQL names them; co_id = the company the guest was taken in for.
+CREATE TABLE Guest (
+    guest_id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    name VARCHAR(50) NOT NULL DEFAULT '',
+    tel VARCHAR(50) NOT NULL DEFAULT '',
+    gender VARCHAR(10) NOT NULL DEFAULT '',
+    birth VARCHAR(20) NOT NULL DEFAULT '',
+    email VARCHAR(100) NOT NULL DEFAULT '',
+    address VARCHAR(200) NOT NULL DEFAULT '',
+    address_detail VARCHAR(200) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_guest_tel (co_id, tel)
+);
+
+-- Patients (수혜자) of a guest, as PatientRepo's inline SQL names them; IsHomeCare 'Y'/'N'.
+CREATE TABLE ACCoPatient (
+    PatientId INT AUTO_INCREMENT PRIMARY KEY,
+    GuestId INT NOT NULL DEFAULT 0,
+    GuestTel VARCHAR(50) NOT NULL DEFAULT '',
+    Relationship VARCHAR(50) NOT NULL DEFAULT '',
+    Name VARCHAR(50) NOT NULL DEFAULT '',
+    Tel VARCHAR(50) NOT NULL DEFAULT '',
+    Gender VARCHAR(10) NOT NULL DEFAULT '',
+    BirthYear INT NOT NULL DEFAULT 0,
+    Age INT NOT NULL DEFAULT 0,
+    Weight INT NOT NULL DEFAULT 0,
+    RegDt DATETIME NOT NULL DEFAULT NOW(),
+    NurseId INT NOT NULL DEFAULT 0,
+    IsHomeCare CHAR(1) NOT NULL DEFAULT 'N',
+    KEY ix_patient_guest (GuestId)
+);
+
+-- Card billing keys (정기결제 카드) of a guest, as the billing service registers them; cardno as it reports
+-- it (masked).
+CREATE TABLE BillKey (
+    NID INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    guest_id INT NOT NULL,
+    MID VARCHAR(50) NOT NULL DEFAULT '',
+    BID VARCHAR(100) NOT NULL DEFAULT '',
+    encodeKey VARCHAR(200) NOT NULL DEFAULT '',
+    cancelpwd VARCHAR(50) NOT NULL DEFAULT '',
+    CardCI VARCHAR(100) NOT NULL DEFAULT '',
+    cardno VARCHAR(200) NOT NULL DEFAULT '',
+    cardname VARCHAR(50) NOT NULL DEFAULT '',
+    buyername VARCHAR(50) NOT NULL DEFAULT '',
+    buyertel VARCHAR(50) NOT NULL DEFAULT '',
+    buyeremail VARCHAR(100) NOT NULL DEFAULT '',
+    mastercard VARCHAR(20) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_billkey_guest (co_id, guest_id)
+);
+
+-- The companies under the names GuestRepo.selectGuest2 uses: highMarkCorpoartionId [sic] is the parent
+-- (p_id), so "ACCo_ID = x OR highMarkCorpoartionId = x" is company x and its direct children.
+CREATE VIEW ACCo AS
+SELECT c.co_id AS ACCo_ID, c.co_name AS coName, c.p_id AS highMarkCorpoartionId
+FROM ACCo_Company c;
+
+-- Care managers (매니저/동행인). co_id = the member company (회원사) the manager belongs to; center/jisa/
+-- member ids and names come from ACCo_Company_Path. tel and jumin_no hold what USP_COMANAGER_REG is given
+-- (readers decrypt jumin_no, and tel in the calc list, with AES.DecryptText, which passes plain text through).
+-- mileage = the deposit balance (적립금); CO_MANAGER_SAVE_MONEY holds its history.
+-- login_state/lat/lng/location_dt: the manager app's last reported location.
+CREATE TABLE CO_MANAGER (
+    manager_id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    state INT NOT NULL DEFAULT 0,
+    name VARCHAR(50) NOT NULL DEFAULT '',
+    tel VARCHAR(200) NOT NULL DEFAULT '',
+    jumin_no VARCHAR(200) NOT NULL DEFAULT '',
+    gender VARCHAR(10) NOT NULL DEFAULT '',
+    address VARCHAR(200) NOT NULL DEFAULT '',
+    address_detail VARCHAR(200) NOT NULL DEFAULT '',
+    email VARCHAR(100) NOT NULL DEFAULT '',
+    license_self BOOLEAN NOT NULL DEFAULT FALSE,
+    license_nurse BOOLEAN NOT NULL DEFAULT FALSE,
+    license_nurse_assistant BOOLEAN NOT NULL DEFAULT FALSE,
+    license_social_worker BOOLEAN NOT NULL DEFAULT FALSE,
+    license_care_worker BOOLEAN NOT NULL DEFAULT FALSE,
+    license_other VARCHAR(200) NOT NULL DEFAULT '',
+    insurance_type SMALLINT NOT NULL DEFAULT 0,           -- CbInsuranceType index
+    insurance_number VARCHAR(50) NOT NULL DEFAULT '',
+    insurance_start VARCHAR(10) NOT NULL DEFAULT '',
+    insurance_end VARCHAR(10) NOT NULL DEFAULT '',
+    introduce VARCHAR(2000) NOT NULL DEFAULT '',
+    photo_url VARCHAR(500) NOT NULL DEFAULT '',
+    id_card_url VARCHAR(500) NOT NULL DEFAULT '',
+    id_card_face_url VARCHAR(500) NOT NULL DEFAULT '',
+    my_face_icon_url VARCHAR(500) NOT NULL DEFAULT '',
+    virtual_account_id INT NOT NULL DEFAULT 0,            -- 0 = none issued
+    virtual_account_bank VARCHAR(50) NOT NULL DEFAULT '',
+    virtual_account_name VARCHAR(100) NOT NULL DEFAULT '', -- the virtual account number
+    withdrawal_account_bank VARCHAR(50) NOT NULL DEFAULT '',
+    withdrawal_account_no VARCHAR(50) NOT NULL DEFAULT '',
+    withdrawal_account_name VARCHAR(50) NOT NULL DEFAULT '',
+    mileage INT NOT NULL DEFAULT 0,
+    login_state BOOLEAN NOT NULL DEFAULT FALSE,
+    lat DOUBLE NOT NULL DEFAULT 0,
+    lng DOUBLE NOT NULL DEFAULT 0,
+    location_dt DATETIME NULL,
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_manager_co (co_id)
+);
+
+-- A manager's money book (적립금/정산 내역): every change of CO_MANAGER.mileage and every settlement entry.
+-- type = the account-book kind, numbered as the OPTION_xx flags of USP_REPORT_COMANAGER_ACCOUNT_BOOK
+-- (ManagerAccountBookTab's order): 0 Income, 10 Expense, 20 Order revenue, 30 Order refund, 40 Top-up,
+-- 1 Adjustment, 11 Settlement application, 21 Settlement processed, 31 Goal revenue, 41 Goal flow.
+-- USP_COMANAGER_SAVE_MONEY_HISTORY writes type 40 with sub_type '충전' (@TYPE 0) or '증정' (@TYPE 1).
+-- amount is signed (+ in, - out); balance = mileage after the entry (sum_total); order_id links order
+-- entries (meeting/hospital/cost/commission come from ACCo_Order); co_uid = staff user (0 = system).
+CREATE TABLE CO_MANAGER_SAVE_MONEY (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    manager_id INT NOT NULL,
+    type INT NOT NULL DEFAULT 40,
+    sub_type VARCHAR(50) NOT NULL DEFAULT '',
+    amount INT NOT NULL DEFAULT 0,
+    balance INT NOT NULL DEFAULT 0,
+    remark VARCHAR(500) NOT NULL DEFAULT '',
+    order_id INT NOT NULL DEFAULT 0,
+    co_uid INT NOT NULL DEFAULT 0,
+    co_username VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_money_manager (manager_id, reg_dt)
+);
+
 
 -- ==========================================================================================
 -- Staff users (회원): user list, registration, my info, password, memos
