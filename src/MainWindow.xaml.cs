@@ -71,6 +71,10 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "Users": return new Pages.UsersPage();
+                case "MyInfo": new Dialog.MyInfoDialog(this).Show(); return null;
+                case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
+                case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
                 default:
                     return null;
             }

@@ -33,7 +33,7 @@ namespace AccompanyPC.Dialog
         /// </summary>
         public MyInfoDialog(Window owner)
         {
-            mDtAcCoUser = SessionManager.GetSession("ACCoUser");
+            mDtAcCoUser = SessionManager.GetSession("userSession");
             InitializeComponent();
             //set the owner as the main window if the ownwer is not null:
             if (owner != null)
@@ -99,7 +99,7 @@ namespace AccompanyPC.Dialog
                 CbRegistration2Center.SelectedIndex = 0;
 
             //해당 회원정보 선택박스에 박스에 누구인지 바인딩
-            ACCoUser ss = SessionManager.GetSession("ACCoUser");
+            ACCoUser ss = SessionManager.GetSession("userSession");
             if (ss != null) 
             {
                 // A positive co_id means the user already belongs to that unit, so its box is
@@ -157,12 +157,12 @@ namespace AccompanyPC.Dialog
         }
         void RegistrationBindCoGroup(object s, SelectionChangedEventArgs e)
         {
-            // Items are plain objects, so coCenters is resolved at run time. An item without that
-            // member throws at run time.
+            // Items are plain objects, so centerList is resolved at run time. An item without that
+            // member gives null and leaves the lower boxes empty.
             dynamic coGroup = CbRegistration2Group.SelectedItem;
             if (coGroup != null)
             {
-                CbRegistration2Center.ItemsSource = coGroup.coCenters;
+                CbRegistration2Center.ItemsSource = coGroup.centerList;
                 CbRegistration2Center.DisplayMemberPath = "co_name";
 
                 // The lower levels are cleared so they never keep entries from the previous group.
@@ -178,7 +178,7 @@ namespace AccompanyPC.Dialog
             dynamic coCenter = CbRegistration2Center.SelectedItem;
             if (coCenter != null)
             {
-                CbRegistration2Jisa.ItemsSource = coCenter.coJisas;
+                CbRegistration2Jisa.ItemsSource = coCenter.jisaList;
                 CbRegistration2Jisa.DisplayMemberPath = "co_name";
 
                 CbRegistration2Member.ItemsSource = null;
@@ -192,7 +192,7 @@ namespace AccompanyPC.Dialog
             dynamic coJisa = CbRegistration2Jisa.SelectedItem;
             if (coJisa != null)
             {
-                CbRegistration2Member.ItemsSource = coJisa.coMembers;
+                CbRegistration2Member.ItemsSource = coJisa.memberList;
                 CbRegistration2Member.DisplayMemberPath = "co_name";
 
                 if (CbRegistration2Member.Items.Count > 0)
@@ -232,7 +232,7 @@ namespace AccompanyPC.Dialog
                 }}.Show();
                 return;
             }
-            if (!Validation.IsEmail(mDtAcCoUser.login_id))
+            if (!Order.Common.Validation.IsEmail(mDtAcCoUser.login_id))
             {
                 new ShowInfoDialog(this, Properties.Language.strNotificationTitle, Properties.Language.strIDEmailCheck, Properties.Language.strClose) 
                 { ResultCallback = result => 

@@ -139,7 +139,7 @@ namespace AccompanyPC.Dialog
             }
 
             // 로그인 정보
-            var session = SessionManager.GetSession("info");
+            var session = SessionManager.GetSession("userSession");
             // Levels already fixed in the login session are shown and locked, so this user can
             // only be placed inside the session's own affiliation.
             if (session != null)

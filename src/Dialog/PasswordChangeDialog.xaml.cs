@@ -39,7 +39,7 @@ namespace AccompanyPC.Dialog
 
         private void BtPasswordChange_Click(object sender, RoutedEventArgs e)
         {
-            var session = SessionManager.GetSession();
+            var session = SessionManager.GetSession("userSession");
             // Without a session the click does nothing.
             if (session != null)
             {
@@ -54,7 +54,7 @@ namespace AccompanyPC.Dialog
                 else
                 {
                     // Nothing is saved unless the user confirms; null counts as no.
-                    new ShowInfoDialog(this, "안내", "비밀번호를 변경하시겠습니까?", "아니오", true) { ResultCallback = (a) => { if (a == true) {
+                    new ShowInfoDialog(this, "안내", "비밀번호를 변경하시겠습니까?", "예", true) { ResultCallback = (a) => { if (a == true) {
                             var msg = MainWindow.dbManager.Users.ChangePassword(session, pwbCurrent.Password, pwbNew.Password, pwbNewCheck.Password);
                             new ShowInfoDialog(this, "안내", msg.msg, "확인") { ResultCallback = (r) => { if (msg.result) {
                                         // The new boxes were checked equal, so either value works.

@@ -93,7 +93,7 @@ namespace AccompanyPC.Pages
             // picked automatically.
             if (CboxCenter.Items.Count > 1) CboxCenter.SelectedIndex = 1;
             
-            var us = SessionManager.GetSession("SSMS");
+            var us = SessionManager.GetSession("userSession");
             if(us != null)
             {
                 if (us.coGroup.co_id > 0)
