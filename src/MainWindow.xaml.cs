@@ -71,6 +71,7 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "Company": return new Pages.CompanyPage();
                 default:
                     return null;
             }

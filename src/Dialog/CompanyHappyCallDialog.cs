@@ -1,6 +1,4 @@
-using AccompanyPC.DataSource;
 using AccompanyPC.Models;
-using AccompanyPC.Models.HappyCall;
 using Microsoft.Web.WebView2.Core;
 using System;
 using System.Collections.ObjectModel;

@@ -32,7 +32,7 @@ namespace AccompanyPC.Pages
             this.Loaded += Page_Loaded;
 
             // Hidden keeps the button's layout space, where Collapsed would not.
-            if (SessionManager.GetSession("User").role < 2)
+            if (SessionManager.GetSession("userSession").role < 2)
             {
                 BtNewCompany.Visibility = Visibility.Hidden;
             }
@@ -96,7 +96,7 @@ namespace AccompanyPC.Pages
             {
                 CbxCenter.SelectedIndex = 0;
             }
-            var activeUser = SessionManager.GetSession("User");
+            var activeUser = SessionManager.GetSession("userSession");
             if (activeUser != null)
             {
                 // A co_id above 0 means the user is bound to that unit. The box is shown with the
@@ -332,13 +332,12 @@ namespace AccompanyPC.Pages
         {
             _IsReloadingCompany = true;
 
-            // A level with nothing selected is passed as 0. This query is the only place the group
-            // level restricts the list; FilterCompany does not check it.
+            // A level with nothing selected is passed as 0. The query has no group parameter.
             int groupSelectedItem = CbxGroup.SelectedItem == null ? 0 : (CbxGroup.SelectedItem as dynamic).co_id;
             int centerSelectedItem = CbxCenter.SelectedItem == null ? 0 : (CbxCenter.SelectedItem as dynamic).co_id;
             int JisaSelectedItem = CbxJisa.SelectedItem == null ? 0 : (CbxJisa.SelectedItem as dynamic).co_id;
             int MemberSelectedItem = CbxMember.SelectedItem == null ? 0 : (CbxMember.SelectedItem as dynamic).co_id;
-            List<ACCoCompany> companyList = MainWindow.dbManager.Company.GetCompanyList(groupSelectedItem, centerSelectedItem, JisaSelectedItem, MemberSelectedItem, "", "");
+            List<ACCoCompany> companyList = MainWindow.dbManager.Company.GetCompanyList(centerSelectedItem, JisaSelectedItem, MemberSelectedItem, 0, "", "");
             LoadCompany(companyList);
 
             _IsReloadingCompany = false;
@@ -481,6 +480,14 @@ namespace AccompanyPC.Pages
             else
             {
                 new ShowInfoDialog("資訊提示", $"{menu.Header.ToString()}經銷商？", "確定", true).Show();
+            }
+        }
+
+        private void MiHappyCall_OnClick(object sender, RoutedEventArgs e)
+        {
+            if (DgCompany.SelectedItem is ACCoCompany model)
+            {
+                new CompanyHappyCallDialog(model) { Owner = System.Windows.Window.GetWindow(this) }.Show();
             }
         }
         #endregion

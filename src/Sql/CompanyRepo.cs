@@ -176,7 +176,7 @@ namespace AccompanyPC.Sql
                         coJisa = new CoInfo
                         {
                             co_id = DataReaderEx.GetInt32(dr, "co_jisa_cd"),
-                            co_name = DataReaderEx.GetString(dr, "co_jisa_name)"),
+                            co_name = DataReaderEx.GetString(dr, "co_jisa_name"),
                         },
                         coMember = new CoInfo
                         {
@@ -310,7 +310,7 @@ namespace AccompanyPC.Sql
                     companyInfo.coJisa = new CoInfo()
                     {
                         co_id = int.Parse(recode["co_jisa_cd"].ToString()),
-                        co_name = recode["co_jisa_name)"].ToString(),
+                        co_name = recode["co_jisa_name"].ToString(),
                     };
                     companyInfo.coMember = new CoInfo()
                     {
@@ -330,10 +330,10 @@ namespace AccompanyPC.Sql
                     companyInfo.address_detail = recode["address_detail"].ToString();
                     companyInfo.base_charge = int.Parse(recode["base_charge"].ToString());
                     companyInfo.base_time = int.Parse(recode["base_time"].ToString());
-                    companyInfo.over_charge = int.Parse(recode["base_charge"].ToString());
-                    companyInfo.over_time = int.Parse(recode["base_time"].ToString());
-                    companyInfo.add_charge = int.Parse(recode["base_charge"].ToString());
-                    companyInfo.add_time = int.Parse(recode["base_time"].ToString());
+                    companyInfo.over_charge = int.Parse(recode["over_charge"].ToString());
+                    companyInfo.over_time = int.Parse(recode["over_time"].ToString());
+                    companyInfo.add_charge = int.Parse(recode["add_charge"].ToString());
+                    companyInfo.add_time = int.Parse(recode["add_time"].ToString());
                     companyInfo.commission = int.Parse(recode["commission"].ToString());
                     companyInfo.manager_commission_rate = float.Parse(recode["manager_commission_rate"].ToString());
                     companyInfo.with_holding_tex = float.Parse(recode["with_holding_tex"].ToString());

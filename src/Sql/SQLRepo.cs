@@ -76,7 +76,7 @@ namespace AccompanyPC.Sql {
                     // A null DataSet gives an empty list, but a missing "result_data" table
                     // throws.
                     foreach (DataRow row in ds.Tables["result_data"].Rows) {
-                        Branch branch = new Branch(row["name"].ToString(), row["address"].ToString());
+                        Branch branch = new Branch(row["address"].ToString(), row["name"].ToString());
                         ret.Add(branch);
                     }
                 }

@@ -96,7 +96,7 @@ sealed class ProcCatalog
     }
 }
 
-enum ColType { Int, SmallInt, Bit, Float, DateTime, NVarChar, NVarCharMax, VarBinary, VarBinaryMax }
+enum ColType { Int, SmallInt, Bit, Float, Real, DateTime, NVarChar, NVarCharMax, VarBinary, VarBinaryMax }
 
 sealed record RpcParam(string Name, object Value, bool Output);
 
@@ -392,7 +392,8 @@ sealed class TdsSession(TdsServer server, TcpClient client, ushort spid)
                 return ColType.Int;
             case MySqlDbType.Decimal: case MySqlDbType.NewDecimal:
                 return (c.NumericScale ?? 0) == 0 ? ColType.Int : ColType.Float;
-            case MySqlDbType.Float: case MySqlDbType.Double: return ColType.Float;
+            case MySqlDbType.Float: return ColType.Real; // single precision, as SQL Server's real
+            case MySqlDbType.Double: return ColType.Float;
             case MySqlDbType.DateTime: case MySqlDbType.Date: case MySqlDbType.Timestamp: case MySqlDbType.Newdate:
                 return ColType.DateTime;
             case MySqlDbType.Binary: case MySqlDbType.VarBinary: case MySqlDbType.TinyBlob: case MySqlDbType.Blob:
@@ -415,6 +416,7 @@ sealed class TdsSession(TdsServer server, TcpClient client, ushort spid)
             case ColType.SmallInt: return System.Convert.ToInt16(v, inv);
             case ColType.Bit: return System.Convert.ToBoolean(v, inv);
             case ColType.Float: return System.Convert.ToDouble(v, inv);
+            case ColType.Real: return System.Convert.ToSingle(v, inv);
             case ColType.DateTime:
                 return v switch { DateTime d => d, DateTimeOffset o => o.DateTime, MySqlDateTime m => m.GetDateTime(), _ => System.Convert.ToDateTime(v, inv) };
             case ColType.VarBinary: case ColType.VarBinaryMax:
@@ -688,6 +690,7 @@ sealed class TdsWriter(Stream output, int packetSize, ushort spid)
                 case ColType.SmallInt: Byte(0x26); Byte(2); break;
                 case ColType.Bit: Byte(0x68); Byte(1); break;
                 case ColType.Float: Byte(0x6D); Byte(8); break;
+                case ColType.Real: Byte(0x6D); Byte(4); break;
                 case ColType.DateTime: Byte(0x6F); Byte(8); break;
                 case ColType.NVarChar: Byte(0xE7); UShort(8000); Bytes(Collation); break;
                 case ColType.NVarCharMax: Byte(0xE7); UShort(0xFFFF); Bytes(Collation); break;
@@ -711,6 +714,7 @@ sealed class TdsWriter(Stream output, int packetSize, ushort spid)
                 case ColType.SmallInt: if (v == null) Byte(0); else { Byte(2); UShort((short)v); } break;
                 case ColType.Bit: if (v == null) Byte(0); else { Byte(1); Byte((bool)v ? (byte)1 : (byte)0); } break;
                 case ColType.Float: if (v == null) Byte(0); else { Byte(8); Bytes(BitConverter.GetBytes((double)v)); } break;
+                case ColType.Real: if (v == null) Byte(0); else { Byte(4); Bytes(BitConverter.GetBytes((float)v)); } break;
                 case ColType.DateTime:
                     if (v == null) { Byte(0); break; }
                     var dt = (DateTime)v;
