@@ -75,6 +75,7 @@ namespace AccompanyPC
                 case "MyInfo": new Dialog.MyInfoDialog(this).Show(); return null;
                 case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
                 case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
+                case "Company": return new Pages.CompanyPage();
                 default:
                     return null;
             }
