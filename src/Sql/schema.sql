@@ -27,7 +27,33 @@ CREATE TABLE ACCo_Company (
     co_name VARCHAR(100) NOT NULL,
     active INT NOT NULL DEFAULT 1,
     del CHAR(1) NOT NULL DEFAULT 'F',
-    reg_dt DATETIME NOT NULL DEFAULT NOW()
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    -- company details (issue "Companies"): contact, charges and times, commission rates, bill keys
+    call_group INT NOT NULL DEFAULT 0,
+    business_number VARCHAR(20) NOT NULL DEFAULT '',
+    ceo VARCHAR(50) NOT NULL DEFAULT '',
+    tel VARCHAR(30) NOT NULL DEFAULT '',
+    fax VARCHAR(30) NOT NULL DEFAULT '',
+    email VARCHAR(100) NOT NULL DEFAULT '',
+    address VARCHAR(200) NOT NULL DEFAULT '',
+    address_detail VARCHAR(200) NOT NULL DEFAULT '',
+    photo_url VARCHAR(300) NOT NULL DEFAULT '',
+    call_money INT NOT NULL DEFAULT 0,
+    base_charge INT NOT NULL DEFAULT 0,
+    base_time INT NOT NULL DEFAULT 0,
+    over_charge INT NOT NULL DEFAULT 0,
+    over_time INT NOT NULL DEFAULT 0,
+    add_charge INT NOT NULL DEFAULT 0,
+    add_time INT NOT NULL DEFAULT 0,
+    commission INT NOT NULL DEFAULT 0,
+    manager_commission_rate FLOAT NOT NULL DEFAULT 0,
+    with_holding_tex FLOAT NOT NULL DEFAULT 0,
+    bill_encodekey VARCHAR(200) NOT NULL DEFAULT '',
+    bill_mid VARCHAR(50) NOT NULL DEFAULT '',
+    bill_cancelpwd VARCHAR(50) NOT NULL DEFAULT '',
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    update_dt DATETIME NOT NULL DEFAULT NOW()
 );
 
 -- For every company: the group/center/jisa/member ids and names on its path (0 and '' where absent).
@@ -134,15 +160,788 @@ INSERT INTO ACCo_CommonCode (type, seq, name) VALUES
 -- Shared tables: orders, guests, patients, billing keys, managers, order steps, payment log, money history
 -- ==========================================================================================
 
+-- Codes used across these tables (the program's own enums):
+--   ACCo_Order.state      = ACCoOrder.OrderState: 0 대기, 1 접수, 2 배정, 3 시작, 4 정산, 5 종료, 6 취소, 7 문의
+--   ACCo_Order.order_type = OrderType: 1 병원동행, 2 귀가동행, 3 팻케어, 4 기타
+--   CO_MANAGER.state      = ManagerState: 0 신청, 1 인증, 2 반려, 3 대기, 4 퇴사
+--   card result codes: '0000' approved (PLAN 5); '' not yet paid.
+-- Texts the program sends as dates stay text: accompany_dt 'yyyy-MM-dd', times 'HH:mm' (24 h).
+-- Phone numbers are stored as the program sends them (guest/patient: digits without dashes, plain, since
+-- Guest.tel is matched with LIKE); columns the readers decrypt with AES.DecryptText (which gives plain text
+-- back unchanged) are wide enough for the Base64 cipher text: CO_MANAGER.tel/jumin_no, card_app_no.
+
+-- Orders (접수/배차): one row per order; the columns follow ACCo_order_Register's 60 arguments.
+-- dateN = when the order last entered state N (filled by the triggers below unless the statement sets it);
+-- update_dt moves on every change (ACCo_Order_Select polls it).
+CREATE TABLE ACCo_Order (
+    order_id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    order_type INT NOT NULL DEFAULT 1,
+    state INT NOT NULL DEFAULT 0,
+    order_step VARCHAR(100) NOT NULL DEFAULT '',          -- last OS step name (ACCo_CommonCode)
+    cancel_type VARCHAR(100) NOT NULL DEFAULT '',         -- CL cancel reason name
+    guest_id INT NOT NULL DEFAULT 0,
+    guest_name VARCHAR(50) NOT NULL DEFAULT '',
+    guest_tel VARCHAR(200) NOT NULL DEFAULT '',
+    patient_id INT NOT NULL DEFAULT 0,
+    patient_name VARCHAR(50) NOT NULL DEFAULT '',
+    patient_gender VARCHAR(10) NOT NULL DEFAULT '',
+    patient_weight INT NOT NULL DEFAULT 0,
+    patient_birthyear INT NOT NULL DEFAULT 0,
+    patient_relationship VARCHAR(50) NOT NULL DEFAULT '',
+    patient_tel VARCHAR(200) NOT NULL DEFAULT '',
+    patient_fall_3month BOOLEAN NOT NULL DEFAULT FALSE,
+    patient_past_history BOOLEAN NOT NULL DEFAULT FALSE,
+    patient_assistive_device VARCHAR(200) NOT NULL DEFAULT '',
+    accompany_dt VARCHAR(10) NOT NULL DEFAULT '',
+    accompany_time_start VARCHAR(10) NOT NULL DEFAULT '',
+    accompany_time_end VARCHAR(10) NOT NULL DEFAULT '',
+    hospital_address VARCHAR(200) NOT NULL DEFAULT '',
+    hospital_detail VARCHAR(200) NOT NULL DEFAULT '',
+    hospital_lat DOUBLE NOT NULL DEFAULT 0,
+    hospital_lng DOUBLE NOT NULL DEFAULT 0,
+    meeting_address VARCHAR(200) NOT NULL DEFAULT '',
+    meeting_detail VARCHAR(200) NOT NULL DEFAULT '',
+    meeting_lat DOUBLE NOT NULL DEFAULT 0,
+    meeting_lng DOUBLE NOT NULL DEFAULT 0,
+    return_address VARCHAR(200) NOT NULL DEFAULT '',
+    return_detail VARCHAR(200) NOT NULL DEFAULT '',
+    return_lat DOUBLE NOT NULL DEFAULT 0,
+    return_lng DOUBLE NOT NULL DEFAULT 0,
+    treatment_room BOOLEAN NOT NULL DEFAULT FALSE,        -- true 입원, false 외래
+    significant VARCHAR(1000) NOT NULL DEFAULT '',
+    manager_gender VARCHAR(10) NOT NULL DEFAULT '',       -- wished gender of the manager
+    manager_id INT NOT NULL DEFAULT 0,                    -- 0 = not assigned
+    manager_name VARCHAR(50) NOT NULL DEFAULT '',
+    one_way BOOLEAN NOT NULL DEFAULT FALSE,
+    -- base charge and its payment (cash, transfer, point, card)
+    cost INT NOT NULL DEFAULT 0,
+    commission INT NOT NULL DEFAULT 0,
+    withholding_tex INT NOT NULL DEFAULT 0,
+    other_expense_type VARCHAR(50) NOT NULL DEFAULT '',
+    other_expense INT NOT NULL DEFAULT 0,
+    final_deposit INT NOT NULL DEFAULT 0,                 -- 송금액
+    pay_cash INT NOT NULL DEFAULT 0,
+    pay_transfer INT NOT NULL DEFAULT 0,
+    pay_point INT NOT NULL DEFAULT 0,
+    pay_card INT NOT NULL DEFAULT 0,
+    pay_card_tid VARCHAR(100) NOT NULL DEFAULT '',
+    pay_card_app_no VARCHAR(200) NOT NULL DEFAULT '',
+    pay_card_result VARCHAR(20) NOT NULL DEFAULT '',
+    pay_card_result_msg VARCHAR(200) NOT NULL DEFAULT '',
+    -- added charge (추가요금) and its payment
+    add_cost INT NOT NULL DEFAULT 0,
+    add_commission INT NOT NULL DEFAULT 0,
+    add_withholding_tex INT NOT NULL DEFAULT 0,
+    add_other_expense_type VARCHAR(50) NOT NULL DEFAULT '',
+    add_other_expense INT NOT NULL DEFAULT 0,
+    add_final_deposit INT NOT NULL DEFAULT 0,
+    add_pay_cash INT NOT NULL DEFAULT 0,
+    add_pay_transfer INT NOT NULL DEFAULT 0,
+    add_pay_point INT NOT NULL DEFAULT 0,
+    add_pay_card INT NOT NULL DEFAULT 0,
+    add_pay_card_tid VARCHAR(100) NOT NULL DEFAULT '',
+    add_pay_card_app_no VARCHAR(200) NOT NULL DEFAULT '',
+    add_pay_card_result VARCHAR(20) NOT NULL DEFAULT '',
+    add_pay_card_result_msg VARCHAR(200) NOT NULL DEFAULT '',
+    date0 DATETIME NULL, date1 DATETIME NULL, date2 DATETIME NULL, date3 DATETIME NULL,
+    date4 DATETIME NULL, date5 DATETIME NULL, date6 DATETIME NULL, date7 DATETIME NULL,
+    user_id INT NOT NULL DEFAULT 0,                       -- staff user who registered it
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    update_dt DATETIME NOT NULL DEFAULT NOW() ON UPDATE NOW(),
+    KEY ix_order_co (co_id, update_dt),
+    KEY ix_order_guest (guest_id),
+    KEY ix_order_manager (manager_id, accompany_dt)
+);
+
+DELIMITER //
+CREATE TRIGGER ACCo_Order_State_Dt_Insert BEFORE INSERT ON ACCo_Order FOR EACH ROW
+BEGIN
+    SET NEW.date0 = IF(NEW.state = 0 AND NEW.date0 IS NULL, NOW(), NEW.date0),
+        NEW.date1 = IF(NEW.state = 1 AND NEW.date1 IS NULL, NOW(), NEW.date1),
+        NEW.date2 = IF(NEW.state = 2 AND NEW.date2 IS NULL, NOW(), NEW.date2),
+        NEW.date3 = IF(NEW.state = 3 AND NEW.date3 IS NULL, NOW(), NEW.date3),
+        NEW.date4 = IF(NEW.state = 4 AND NEW.date4 IS NULL, NOW(), NEW.date4),
+        NEW.date5 = IF(NEW.state = 5 AND NEW.date5 IS NULL, NOW(), NEW.date5),
+        NEW.date6 = IF(NEW.state = 6 AND NEW.date6 IS NULL, NOW(), NEW.date6),
+        NEW.date7 = IF(NEW.state = 7 AND NEW.date7 IS NULL, NOW(), NEW.date7);
+END //
+CREATE TRIGGER ACCo_Order_State_Dt_Update BEFORE UPDATE ON ACCo_Order FOR EACH ROW
+BEGIN
+    IF NEW.state <> OLD.state THEN
+        SET NEW.date0 = IF(NEW.state = 0 AND NEW.date0 <=> OLD.date0, NOW(), NEW.date0),
+            NEW.date1 = IF(NEW.state = 1 AND NEW.date1 <=> OLD.date1, NOW(), NEW.date1),
+            NEW.date2 = IF(NEW.state = 2 AND NEW.date2 <=> OLD.date2, NOW(), NEW.date2),
+            NEW.date3 = IF(NEW.state = 3 AND NEW.date3 <=> OLD.date3, NOW(), NEW.date3),
+            NEW.date4 = IF(NEW.state = 4 AND NEW.date4 <=> OLD.date4, NOW(), NEW.date4),
+            NEW.date5 = IF(NEW.state = 5 AND NEW.date5 <=> OLD.date5, NOW(), NEW.date5),
+            NEW.date6 = IF(NEW.state = 6 AND NEW.date6 <=> OLD.date6, NOW(), NEW.date6),
+            NEW.date7 = IF(NEW.state = 7 AND NEW.date7 <=> OLD.date7, NOW(), NEW.date7);
+    END IF;
+END //
+DELIMITER ;
+
+-- One order row exactly as SQLRepo.setOrderInfo (and SelectOrderInfo) reads it: for ACCo_Order_Select,
+-- ACCo_Order_Select_one, ACCo_Report_Select2, ACCo_Order_Previous_Select1, ACCo_order_select_byGuestId
+-- (SELECT v.* FROM ACCo_Order_View v WHERE ...). Text where read with GetString (the two patient flags as
+-- 'True'/'False', which GetString and Boolean.Parse both take), dateN 'yyyy-MM-dd HH:mm:ss' or ''.
+CREATE VIEW ACCo_Order_View AS
+SELECT o.co_id, IFNULL(c.co_name, '') AS co_name, o.order_id, o.order_type,
+       CASE o.order_type WHEN 1 THEN '병원동행' WHEN 2 THEN '귀가동행' WHEN 3 THEN '팻케어' WHEN 4 THEN '기타' ELSE '' END AS order_type_name,
+       o.state, o.order_step, o.cancel_type,
+       CASE o.state WHEN 0 THEN '대기' WHEN 1 THEN '접수' WHEN 2 THEN '배정' WHEN 3 THEN '시작' WHEN 4 THEN '정산'
+                    WHEN 5 THEN '종료' WHEN 6 THEN '취소' WHEN 7 THEN '문의' ELSE '' END AS state_name,
+       o.guest_id, o.guest_name, o.guest_tel,
+       o.patient_id, o.patient_name, o.patient_gender, o.patient_relationship, o.patient_weight,
+       IF(o.patient_birthyear > 0, YEAR(CURDATE()) - o.patient_birthyear, 0) AS patient_age,
+       o.patient_birthyear, o.patient_tel,
+       IF(o.patient_fall_3month, 'True', 'False') AS patient_fall_3month,
+       IF(o.patient_past_history, 'True', 'False') AS patient_past_history,
+       o.patient_assistive_device, o.significant, o.accompany_dt, o.accompany_time_start, o.accompany_time_end,
+       o.hospital_address, o.hospital_detail, o.hospital_lat, o.hospital_lng,
+       o.meeting_address, o.meeting_detail, o.meeting_lat, o.meeting_lng,
+       o.return_address, o.return_detail, o.return_lat, o.return_lng,
+       o.treatment_room, o.manager_gender, o.manager_id, o.manager_name, o.one_way,
+       o.cost, o.commission, o.withholding_tex, o.other_expense_type, o.other_expense, o.final_deposit,
+       o.pay_cash, o.pay_transfer, o.pay_card, o.pay_card_tid, o.pay_card_app_no, o.pay_card_result,
+       o.pay_card_result_msg, o.pay_point,
+       o.add_cost, o.add_commission, o.add_withholding_tex, o.add_other_expense_type, o.add_other_expense,
+       o.add_final_deposit, o.add_pay_cash, o.add_pay_transfer, o.add_pay_card, o.add_pay_card_tid,
+       o.add_pay_card_app_no, o.add_pay_card_result, o.add_pay_card_result_msg, o.add_pay_point,
+       IFNULL(DATE_FORMAT(o.date0, '%Y-%m-%d %H:%i:%s'), '') AS date0,
+       IFNULL(DATE_FORMAT(o.date1, '%Y-%m-%d %H:%i:%s'), '') AS date1,
+       IFNULL(DATE_FORMAT(o.date2, '%Y-%m-%d %H:%i:%s'), '') AS date2,
+       IFNULL(DATE_FORMAT(o.date3, '%Y-%m-%d %H:%i:%s'), '') AS date3,
+       IFNULL(DATE_FORMAT(o.date4, '%Y-%m-%d %H:%i:%s'), '') AS date4,
+       IFNULL(DATE_FORMAT(o.date5, '%Y-%m-%d %H:%i:%s'), '') AS date5,
+       IFNULL(DATE_FORMAT(o.date6, '%Y-%m-%d %H:%i:%s'), '') AS date6,
+       IFNULL(DATE_FORMAT(o.date7, '%Y-%m-%d %H:%i:%s'), '') AS date7,
+       o.user_id, o.user_name, o.reg_dt, o.update_dt
+FROM ACCo_Order o
+LEFT JOIN ACCo_Company c ON c.co_id = o.co_id;
+
+-- The order columns ManagerRepo.GetManagerScheduleList selects (STATE as text: it reads it with GetString).
+CREATE VIEW PT_REQ_ORDER_BASIC AS
+SELECT o.order_id AS ORDER_ID, CAST(o.state AS CHAR) AS STATE, o.accompany_dt AS ACCOMPANY_DT,
+       o.accompany_time_start AS ACCOMPANY_TIME_START, o.accompany_time_end AS ACCOMPANY_TIME_END,
+       o.manager_id AS MANAGER_ID, o.co_id AS CO_ID
+FROM ACCo_Order o;
+
+-- Order step history (배차 단계): one row per step/state change of an order.
+CREATE TABLE ACCo_Order_Step (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    order_id INT NOT NULL,
+    state INT NOT NULL DEFAULT 0,
+    step VARCHAR(100) NOT NULL DEFAULT '',
+    manager_id INT NOT NULL DEFAULT 0,
+    manager_name VARCHAR(50) NOT NULL DEFAULT '',
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_step_order (order_id)
+);
+
+-- Payments of an order (SQLRepo.BillLogList): log_type = BillPayType name (결제승인 / 승인취소) for card
+-- actions, '결제등록' for amounts set by ACCo_Order_Payment_Reg; payment_method = PayCardType name
+-- (기본요금 / 추가요금). card_result_cd '0000' = approved; result true when the step succeeded.
+CREATE TABLE ACCo_Order_Payment_Log (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL DEFAULT 0,
+    guest_id INT NOT NULL DEFAULT 0,
+    order_id INT NOT NULL,
+    log_type VARCHAR(20) NOT NULL DEFAULT '',
+    payment_method VARCHAR(20) NOT NULL DEFAULT '',
+    cash INT NOT NULL DEFAULT 0,
+    transfer INT NOT NULL DEFAULT 0,
+    point INT NOT NULL DEFAULT 0,
+    card INT NOT NULL DEFAULT 0,
+    card_tid VARCHAR(100) NOT NULL DEFAULT '',
+    card_app_no VARCHAR(200) NOT NULL DEFAULT '',
+    card_result_cd VARCHAR(20) NOT NULL DEFAULT '',
+    card_result_msg VARCHAR(200) NOT NULL DEFAULT '',
+    result BOOLEAN NOT NULL DEFAULT FALSE,
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_paylog_order (order_id),
+    KEY ix_paylog_guest (co_id, guest_id)
+);
+
+-- Guests (보호자), as GuestRepo's inline SQL names them; co_id = the company the guest was taken in for.
+CREATE TABLE Guest (
+    guest_id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    name VARCHAR(50) NOT NULL DEFAULT '',
+    tel VARCHAR(50) NOT NULL DEFAULT '',
+    gender VARCHAR(10) NOT NULL DEFAULT '',
+    birth VARCHAR(20) NOT NULL DEFAULT '',
+    email VARCHAR(100) NOT NULL DEFAULT '',
+    address VARCHAR(200) NOT NULL DEFAULT '',
+    address_detail VARCHAR(200) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_guest_tel (co_id, tel)
+);
+
+-- Patients (수혜자) of a guest, as PatientRepo's inline SQL names them; IsHomeCare 'Y'/'N'.
+CREATE TABLE ACCoPatient (
+    PatientId INT AUTO_INCREMENT PRIMARY KEY,
+    GuestId INT NOT NULL DEFAULT 0,
+    GuestTel VARCHAR(50) NOT NULL DEFAULT '',
+    Relationship VARCHAR(50) NOT NULL DEFAULT '',
+    Name VARCHAR(50) NOT NULL DEFAULT '',
+    Tel VARCHAR(50) NOT NULL DEFAULT '',
+    Gender VARCHAR(10) NOT NULL DEFAULT '',
+    BirthYear INT NOT NULL DEFAULT 0,
+    Age INT NOT NULL DEFAULT 0,
+    Weight INT NOT NULL DEFAULT 0,
+    RegDt DATETIME NOT NULL DEFAULT NOW(),
+    NurseId INT NOT NULL DEFAULT 0,
+    IsHomeCare CHAR(1) NOT NULL DEFAULT 'N',
+    KEY ix_patient_guest (GuestId)
+);
+
+-- Card billing keys (정기결제 카드) of a guest, as the billing service registers them; cardno as it reports
+-- it (masked).
+CREATE TABLE BillKey (
+    NID INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    guest_id INT NOT NULL,
+    MID VARCHAR(50) NOT NULL DEFAULT '',
+    BID VARCHAR(100) NOT NULL DEFAULT '',
+    encodeKey VARCHAR(200) NOT NULL DEFAULT '',
+    cancelpwd VARCHAR(50) NOT NULL DEFAULT '',
+    CardCI VARCHAR(100) NOT NULL DEFAULT '',
+    cardno VARCHAR(200) NOT NULL DEFAULT '',
+    cardname VARCHAR(50) NOT NULL DEFAULT '',
+    buyername VARCHAR(50) NOT NULL DEFAULT '',
+    buyertel VARCHAR(50) NOT NULL DEFAULT '',
+    buyeremail VARCHAR(100) NOT NULL DEFAULT '',
+    mastercard VARCHAR(20) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_billkey_guest (co_id, guest_id)
+);
+
+-- The companies under the names GuestRepo.selectGuest2 uses: highMarkCorpoartionId [sic] is the parent
+-- (p_id), so "ACCo_ID = x OR highMarkCorpoartionId = x" is company x and its direct children.
+CREATE VIEW ACCo AS
+SELECT c.co_id AS ACCo_ID, c.co_name AS coName, c.p_id AS highMarkCorpoartionId
+FROM ACCo_Company c;
+
+-- Care managers (매니저/동행인). co_id = the member company (회원사) the manager belongs to; center/jisa/
+-- member ids and names come from ACCo_Company_Path. tel and jumin_no hold what USP_COMANAGER_REG is given
+-- (readers decrypt jumin_no, and tel in the calc list, with AES.DecryptText, which passes plain text through).
+-- mileage = the deposit balance (적립금); CO_MANAGER_SAVE_MONEY holds its history.
+-- login_state/lat/lng/location_dt: the manager app's last reported location.
+CREATE TABLE CO_MANAGER (
+    manager_id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    state INT NOT NULL DEFAULT 0,
+    name VARCHAR(50) NOT NULL DEFAULT '',
+    tel VARCHAR(200) NOT NULL DEFAULT '',
+    jumin_no VARCHAR(200) NOT NULL DEFAULT '',
+    gender VARCHAR(10) NOT NULL DEFAULT '',
+    address VARCHAR(200) NOT NULL DEFAULT '',
+    address_detail VARCHAR(200) NOT NULL DEFAULT '',
+    email VARCHAR(100) NOT NULL DEFAULT '',
+    license_self BOOLEAN NOT NULL DEFAULT FALSE,
+    license_nurse BOOLEAN NOT NULL DEFAULT FALSE,
+    license_nurse_assistant BOOLEAN NOT NULL DEFAULT FALSE,
+    license_social_worker BOOLEAN NOT NULL DEFAULT FALSE,
+    license_care_worker BOOLEAN NOT NULL DEFAULT FALSE,
+    license_other VARCHAR(200) NOT NULL DEFAULT '',
+    insurance_type SMALLINT NOT NULL DEFAULT 0,           -- CbInsuranceType index
+    insurance_number VARCHAR(50) NOT NULL DEFAULT '',
+    insurance_start VARCHAR(10) NOT NULL DEFAULT '',
+    insurance_end VARCHAR(10) NOT NULL DEFAULT '',
+    introduce VARCHAR(2000) NOT NULL DEFAULT '',
+    photo_url VARCHAR(500) NOT NULL DEFAULT '',
+    id_card_url VARCHAR(500) NOT NULL DEFAULT '',
+    id_card_face_url VARCHAR(500) NOT NULL DEFAULT '',
+    my_face_icon_url VARCHAR(500) NOT NULL DEFAULT '',
+    virtual_account_id INT NOT NULL DEFAULT 0,            -- 0 = none issued
+    virtual_account_bank VARCHAR(50) NOT NULL DEFAULT '',
+    virtual_account_name VARCHAR(100) NOT NULL DEFAULT '', -- the virtual account number
+    withdrawal_account_bank VARCHAR(50) NOT NULL DEFAULT '',
+    withdrawal_account_no VARCHAR(50) NOT NULL DEFAULT '',
+    withdrawal_account_name VARCHAR(50) NOT NULL DEFAULT '',
+    mileage INT NOT NULL DEFAULT 0,
+    login_state BOOLEAN NOT NULL DEFAULT FALSE,
+    lat DOUBLE NOT NULL DEFAULT 0,
+    lng DOUBLE NOT NULL DEFAULT 0,
+    location_dt DATETIME NULL,
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_manager_co (co_id)
+);
+
+-- A manager's money book (적립금/정산 내역): every change of CO_MANAGER.mileage and every settlement entry.
+-- type = the account-book kind, numbered as the OPTION_xx flags of USP_REPORT_COMANAGER_ACCOUNT_BOOK
+-- (ManagerAccountBookTab's order): 0 Income, 10 Expense, 20 Order revenue, 30 Order refund, 40 Top-up,
+-- 1 Adjustment, 11 Settlement application, 21 Settlement processed, 31 Goal revenue, 41 Goal flow.
+-- USP_COMANAGER_SAVE_MONEY_HISTORY writes type 40 with sub_type '충전' (@TYPE 0) or '증정' (@TYPE 1).
+-- amount is signed (+ in, - out); balance = mileage after the entry (sum_total); order_id links order
+-- entries (meeting/hospital/cost/commission come from ACCo_Order); co_uid = staff user (0 = system).
+CREATE TABLE CO_MANAGER_SAVE_MONEY (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    manager_id INT NOT NULL,
+    type INT NOT NULL DEFAULT 40,
+    sub_type VARCHAR(50) NOT NULL DEFAULT '',
+    amount INT NOT NULL DEFAULT 0,
+    balance INT NOT NULL DEFAULT 0,
+    remark VARCHAR(500) NOT NULL DEFAULT '',
+    order_id INT NOT NULL DEFAULT 0,
+    co_uid INT NOT NULL DEFAULT 0,
+    co_username VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_money_manager (manager_id, reg_dt)
+);
+
 
 -- ==========================================================================================
 -- Staff users (회원): user list, registration, my info, password, memos
 -- ==========================================================================================
 
+-- A staff user with the company path, state and role names, as the user list and registration return it.
+CREATE VIEW AC_AppCo_User_View AS
+SELECT u.co_id, p.co_group_id, p.co_group_name, p.co_center_id, p.co_center_name,
+       p.co_jisa_id, p.co_jisa_name, p.co_member_id, p.co_member_name,
+       u.user_id, u.login_id, u.state, IFNULL(s.state_name, '') AS state_name, u.user_name,
+       u.address, u.address_detail, u.tel, u.email, u.role_id, IFNULL(r.role_name, '') AS role_name,
+       DATE_FORMAT(u.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt
+FROM AC_AppCo_User u
+JOIN ACCo_Company_Path p ON p.co_id = u.co_id
+LEFT JOIN AC_AppCo_UserState s ON s.state = u.state
+LEFT JOIN AC_AppCo_Role r ON r.role_id = u.role_id;
+
+-- A dated memo of a company; deleting sets is_delete and del_dt.
+CREATE TABLE ACCo_Memo (
+    id INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    date DATE NOT NULL,
+    title VARCHAR(200) NOT NULL,
+    contents TEXT NOT NULL,
+    user_id INT NOT NULL,
+    user_name VARCHAR(50) NOT NULL,
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    is_delete BOOLEAN NOT NULL DEFAULT FALSE,
+    del_dt DATETIME NULL
+);
+
+DELIMITER //
+
+-- Roles and states as JSON arrays in code order: the program keeps the list position as the code.
+CREATE PROCEDURE ACCo_Select_Users_Role()
+BEGIN
+    SELECT JSON_ARRAYAGG(JSON_OBJECT('auth', r.role_id, 'name', r.role_name) ORDER BY r.role_id) AS auth
+    FROM AC_AppCo_Role r;
+END //
+
+CREATE PROCEDURE ACCo_Select_Users_State()
+BEGIN
+    SELECT JSON_ARRAYAGG(JSON_OBJECT('state', s.state, 'name', s.state_name) ORDER BY s.state) AS state
+    FROM AC_AppCo_UserState s;
+END //
+
+-- Ids of 0 do not narrow; find is looked for in the phone number when find_type is 전화번호, else in the name.
+CREATE PROCEDURE AC_COUserList(IN center_id INT, IN jisa_id INT, IN member_id INT, IN user_id INT,
+                               IN find_type VARCHAR(20), IN find VARCHAR(100))
+BEGIN
+    SELECT v.* FROM AC_AppCo_User_View v
+    WHERE (IFNULL(center_id, 0) = 0 OR v.co_center_id = center_id)
+      AND (IFNULL(jisa_id, 0) = 0 OR v.co_jisa_id = jisa_id)
+      AND (IFNULL(member_id, 0) = 0 OR v.co_member_id = member_id)
+      AND (IFNULL(user_id, 0) = 0 OR v.user_id = user_id)
+      AND IF(find_type = '전화번호', v.tel, v.user_name) LIKE CONCAT('%', IFNULL(find, ''), '%')
+    ORDER BY v.user_id;
+END //
+
+-- user_id 0 adds a user, else updates it (an empty login_pw keeps the stored one). First result set
+-- result/msg, then on success the saved user.
+CREATE PROCEDURE AC_AppCoUser_Register(IN co_id INT, IN user_id INT, IN login_id VARCHAR(50), IN login_pw VARCHAR(100),
+                                       IN state INT, IN role INT, IN user_name VARCHAR(50), IN address VARCHAR(200),
+                                       IN address_detail VARCHAR(200), IN tel VARCHAR(30), IN email VARCHAR(100))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT TRUE;
+    DECLARE v_msg VARCHAR(100) DEFAULT '';
+    DECLARE v_user_id INT DEFAULT user_id;
+    IF NOT EXISTS (SELECT 1 FROM ACCo_Company c WHERE c.co_id = co_id) THEN
+        SET v_result = FALSE, v_msg = '소속을 선택하여 주시기 바랍니다.';
+    ELSEIF user_id > 0 THEN
+        UPDATE AC_AppCo_User u
+        SET u.co_id = co_id, u.login_pw = IF(login_pw = '', u.login_pw, login_pw), u.state = state, u.role_id = role,
+            u.user_name = user_name, u.address = address, u.address_detail = address_detail, u.tel = tel, u.email = email
+        WHERE u.user_id = user_id;
+        SET v_msg = '사용자 정보가 수정되었습니다.';
+    ELSEIF EXISTS (SELECT 1 FROM AC_AppCo_User u WHERE u.login_id = login_id) THEN
+        SET v_result = FALSE, v_msg = '이미 사용중인 로그인 ID입니다.';
+    ELSE
+        INSERT INTO AC_AppCo_User (co_id, login_id, login_pw, state, role_id, user_name, address, address_detail, tel, email)
+        VALUES (co_id, login_id, login_pw, state, role, user_name, address, address_detail, tel, email);
+        SET v_user_id = LAST_INSERT_ID(), v_msg = '사용자가 등록되었습니다.';
+    END IF;
+    SELECT v_result AS result, v_msg AS msg;
+    IF v_result THEN
+        SELECT v.* FROM AC_AppCo_User_View v WHERE v.user_id = v_user_id;
+    END IF;
+END //
+
+CREATE PROCEDURE AC_AppCo_User_ChangePassword(IN user_id INT, IN login_id VARCHAR(50), IN pw_now VARCHAR(100),
+                                              IN pw_change VARCHAR(100), IN pw_confirm VARCHAR(100))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT FALSE;
+    DECLARE v_msg VARCHAR(100);
+    IF NOT EXISTS (SELECT 1 FROM AC_AppCo_User u WHERE u.user_id = user_id AND u.login_id = login_id AND u.login_pw = pw_now) THEN
+        SET v_msg = '현재 비밀번호가 일치하지않습니다.';
+    ELSEIF pw_change <> pw_confirm THEN
+        SET v_msg = '변경하실 비밀번호와 비밀번호 확인이 일치하지않습니다.';
+    ELSE
+        UPDATE AC_AppCo_User u SET u.login_pw = pw_change WHERE u.user_id = user_id;
+        SET v_result = TRUE, v_msg = '비밀번호가 변경되었습니다.';
+    END IF;
+    SELECT v_result AS result, v_msg AS msg;
+END //
+
+-- result true: the login id is free.
+CREATE PROCEDURE AC_AppCoLoginDup_Check(IN login_id VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = NOT EXISTS (SELECT 1 FROM AC_AppCo_User u WHERE u.login_id = login_id);
+    SELECT v_result AS result, IF(v_result, '사용 가능한 로그인 ID입니다.', '이미 사용중인 로그인 ID입니다.') AS msg;
+END //
+
+-- user_id 0 adds an account with no company or role yet (co_id 0, role 0), else updates it.
+CREATE PROCEDURE AC_AppCo_InsertUpdate(IN user_id INT, IN login_id VARCHAR(50), IN login_pw VARCHAR(100), IN state INT,
+                                       IN user_name VARCHAR(50), IN user_address VARCHAR(200), IN user_address_detail VARCHAR(200),
+                                       IN user_tel VARCHAR(30), IN user_email VARCHAR(100))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT TRUE;
+    DECLARE v_msg VARCHAR(100);
+    IF user_id > 0 THEN
+        UPDATE AC_AppCo_User u
+        SET u.login_pw = IF(login_pw = '', u.login_pw, login_pw), u.state = state, u.user_name = user_name,
+            u.address = user_address, u.address_detail = user_address_detail, u.tel = user_tel, u.email = user_email
+        WHERE u.user_id = user_id;
+        SET v_msg = '계정 정보가 수정되었습니다.';
+    ELSEIF EXISTS (SELECT 1 FROM AC_AppCo_User u WHERE u.login_id = login_id) THEN
+        SET v_result = FALSE, v_msg = '이미 사용중인 로그인 ID입니다.';
+    ELSE
+        INSERT INTO AC_AppCo_User (co_id, login_id, login_pw, state, user_name, address, address_detail, tel, email)
+        VALUES (0, login_id, login_pw, state, user_name, user_address, user_address_detail, user_tel, user_email);
+        SET v_msg = '계정이 등록되었습니다.';
+    END IF;
+    SELECT v_result AS result, v_msg AS msg;
+END //
+
+CREATE PROCEDURE AC_CoUser_Delete(IN user_id INT)
+BEGIN
+    DECLARE v_result BOOLEAN;
+    DELETE u FROM AC_AppCo_User u WHERE u.user_id = user_id;
+    SET v_result = ROW_COUNT() > 0;
+    SELECT v_result AS result, IF(v_result, '삭제되었습니다.', '사용자 정보가 없습니다.') AS msg;
+END //
+
+-- id 0 adds a memo, else changes its title and contents; returns the memo's id (no row: not saved).
+CREATE PROCEDURE ACCo_Memo_Reg(IN id INT, IN co_id INT, IN date VARCHAR(10), IN title VARCHAR(200), IN contents TEXT,
+                               IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE v_id INT DEFAULT id;
+    IF id > 0 THEN
+        UPDATE ACCo_Memo m SET m.title = title, m.contents = contents WHERE m.id = id AND m.is_delete = FALSE;
+    ELSE
+        INSERT INTO ACCo_Memo (co_id, date, title, contents, user_id, user_name)
+        VALUES (co_id, date, title, contents, user_id, user_name);
+        SET v_id = LAST_INSERT_ID();
+    END IF;
+    SELECT m.id FROM ACCo_Memo m WHERE m.id = v_id AND m.is_delete = FALSE;
+END //
+
+CREATE PROCEDURE ACCo_Memo_Delete(IN id INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    UPDATE ACCo_Memo m SET m.is_delete = TRUE, m.del_dt = NOW() WHERE m.id = id AND m.is_delete = FALSE;
+    SET v_result = ROW_COUNT() > 0;
+    SELECT v_result AS result, IF(v_result, '메모가 삭제되었습니다.', '메모가 없습니다.') AS msg;
+END //
+
+-- The memos of that date of the user's company, deleted ones flagged.
+CREATE PROCEDURE ACCo_Memo_Select(IN date VARCHAR(10), IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT m.id, m.co_id, DATE_FORMAT(m.date, '%Y-%m-%d') AS date, m.title, m.contents, m.user_name,
+           DATE_FORMAT(m.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt, m.is_delete,
+           DATE_FORMAT(m.del_dt, '%Y-%m-%d %H:%i:%s') AS del_dt
+    FROM ACCo_Memo m
+    JOIN AC_AppCo_User u ON u.co_id = m.co_id AND u.user_id = user_id
+    WHERE m.date = date
+    ORDER BY m.id;
+END //
+
+DELIMITER ;
+
 
 -- ==========================================================================================
 -- Companies: company list and registration, inbound numbers, lookup lists
 -- ==========================================================================================
+
+-- active codes of a company (the CompanyPage status toggles, in their order)
+CREATE TABLE ACCo_Company_Active (
+    active INT PRIMARY KEY,
+    active_name VARCHAR(50) NOT NULL
+);
+
+-- manager (web) members: web_manager_join writes them, CompanyRepo.GetRole reads them
+CREATE TABLE ACCo_Member (
+    user_id INT AUTO_INCREMENT PRIMARY KEY,
+    login_id VARCHAR(50) NOT NULL UNIQUE,
+    login_pw VARCHAR(100) NOT NULL,
+    state INT NOT NULL DEFAULT 0,
+    role INT NOT NULL DEFAULT 1,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    address VARCHAR(200) NOT NULL DEFAULT '',
+    address_detail VARCHAR(200) NOT NULL DEFAULT '',
+    tel VARCHAR(30) NOT NULL DEFAULT '',
+    email VARCHAR(100) NOT NULL DEFAULT '',
+    active INT NOT NULL DEFAULT 1,
+    del CHAR(1) NOT NULL DEFAULT 'F',
+    reg_dt DATETIME NOT NULL DEFAULT NOW()
+);
+
+-- the inbound (DNIS) numbers of the companies: the happy-call inbound items and SQLRepo.DNISNumber
+CREATE TABLE ACCo_DNIS_Number (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    co_id INT NOT NULL,
+    tel_number VARCHAR(30) NOT NULL UNIQUE,
+    reg_dt DATETIME NOT NULL DEFAULT NOW()
+);
+
+CREATE TABLE ACCo_Sigungu (
+    sido VARCHAR(50) NOT NULL,
+    sigungu VARCHAR(50) NOT NULL,
+    PRIMARY KEY (sido, sigungu)
+);
+
+CREATE TABLE ACCo_Bank (
+    code VARCHAR(10) PRIMARY KEY,
+    name VARCHAR(50) NOT NULL
+);
+
+-- one row per company that is not deleted, in the columns CompanyRepo reads
+CREATE VIEW ACCo_Company_List AS
+SELECT c.co_id, p.co_group_id AS co_group_cd, p.co_group_name, p.co_center_id AS co_center_cd, p.co_center_name,
+       p.co_jisa_id AS co_jisa_cd, p.co_jisa_name, p.co_member_id AS co_member_cd, p.co_member_name,
+       c.call_group, c.active, IFNULL(a.active_name, '') AS active_name, c.co_name, c.business_number, c.ceo,
+       c.tel, c.fax, c.address, c.address_detail, c.email, c.photo_url, c.call_money, c.base_charge, c.base_time,
+       c.over_charge, c.over_time, c.add_charge, c.add_time, c.manager_commission_rate, c.commission,
+       c.with_holding_tex, c.bill_encodekey, c.bill_mid, c.bill_cancelpwd,
+       DATE_FORMAT(c.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt, DATE_FORMAT(c.update_dt, '%Y-%m-%d %H:%i:%s') AS update_dt,
+       c.user_id, c.user_name
+FROM ACCo_Company c
+JOIN ACCo_Company_Path p ON p.co_id = c.co_id
+LEFT JOIN ACCo_Company_Active a ON a.active = c.active
+WHERE c.del = 'F';
+
+DELIMITER //
+
+-- 0 (or NULL) puts no limit on a level; find looks in the name and the phone number.
+CREATE PROCEDURE web_manager_co_list(IN center_id INT, IN jisa_id INT, IN member_id INT, IN user_id INT,
+                                     IN find_type VARCHAR(20), IN find VARCHAR(100))
+BEGIN
+    SELECT l.* FROM ACCo_Company_List l
+    WHERE (IFNULL(center_id, 0) = 0 OR l.co_center_cd = center_id)
+      AND (IFNULL(jisa_id, 0) = 0 OR l.co_jisa_cd = jisa_id)
+      AND (IFNULL(member_id, 0) = 0 OR l.co_member_cd = member_id)
+      AND (IFNULL(user_id, 0) = 0 OR l.user_id = user_id)
+      AND (IFNULL(find, '') = '' OR l.co_name LIKE CONCAT('%', find, '%') OR l.tel LIKE CONCAT('%', find, '%'))
+    ORDER BY l.co_id;
+END //
+
+-- co_id 0: a new company under the deepest of the four given ids; co_id > 0: its details change.
+-- First result: result, msg; on success a second one: the saved company.
+CREATE PROCEDURE web_manager_co_insert(IN co_id INT, IN co_group_cd INT, IN co_center_cd INT, IN co_jisa_cd INT,
+    IN co_member_cd INT, IN call_group INT, IN active INT, IN co_name VARCHAR(100), IN business_number VARCHAR(20),
+    IN ceo VARCHAR(50), IN tel VARCHAR(30), IN fax VARCHAR(30), IN email VARCHAR(100), IN address VARCHAR(200),
+    IN address_detail VARCHAR(200), IN base_charge INT, IN base_time INT, IN over_charge INT, IN over_time INT,
+    IN add_charge INT, IN add_time INT, IN commission INT, IN manager_commission_rate FLOAT,
+    IN with_holding_tex FLOAT, IN photo_url VARCHAR(300), IN bill_encodekey VARCHAR(200), IN bill_mid VARCHAR(50),
+    IN bill_cancelpwd VARCHAR(50), IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT TRUE;
+    DECLARE message VARCHAR(100) DEFAULT '저장되었습니다.';
+    DECLARE saved_id INT DEFAULT co_id;
+    DECLARE parent_id INT DEFAULT 0;
+    DECLARE parent_level INT DEFAULT -1;
+    IF IFNULL(co_id, 0) > 0 THEN
+        IF NOT EXISTS (SELECT 1 FROM ACCo_Company c WHERE c.co_id = co_id AND c.del = 'F') THEN
+            SET ok = FALSE, message = '없는 회사입니다.';
+        ELSE
+            UPDATE ACCo_Company c SET c.call_group = call_group, c.active = active, c.co_name = co_name,
+                c.business_number = business_number, c.ceo = ceo, c.tel = tel, c.fax = fax, c.email = email,
+                c.address = address, c.address_detail = address_detail, c.base_charge = base_charge,
+                c.base_time = base_time, c.over_charge = over_charge, c.over_time = over_time,
+                c.add_charge = add_charge, c.add_time = add_time, c.commission = commission,
+                c.manager_commission_rate = manager_commission_rate, c.with_holding_tex = with_holding_tex,
+                c.photo_url = photo_url, c.bill_encodekey = bill_encodekey, c.bill_mid = bill_mid,
+                c.bill_cancelpwd = bill_cancelpwd, c.user_id = user_id, c.user_name = user_name, c.update_dt = NOW()
+            WHERE c.co_id = co_id;
+        END IF;
+    ELSE
+        SET parent_id = CASE WHEN co_member_cd > 0 THEN co_member_cd WHEN co_jisa_cd > 0 THEN co_jisa_cd
+                             WHEN co_center_cd > 0 THEN co_center_cd ELSE IFNULL(co_group_cd, 0) END;
+        SELECT c.level INTO parent_level FROM ACCo_Company c WHERE c.co_id = parent_id AND c.del = 'F';
+        IF parent_level >= 3 THEN
+            SET ok = FALSE, message = '회원사 아래에는 등록할 수 없습니다.';
+        ELSE
+            INSERT INTO ACCo_Company (p_id, level, co_name, call_group, active, business_number, ceo, tel, fax, email,
+                address, address_detail, base_charge, base_time, over_charge, over_time, add_charge, add_time,
+                commission, manager_commission_rate, with_holding_tex, photo_url, bill_encodekey, bill_mid,
+                bill_cancelpwd, user_id, user_name)
+            VALUES (IF(parent_level < 0, 0, parent_id), parent_level + 1, co_name, call_group, active, business_number,
+                ceo, tel, fax, email, address, address_detail, base_charge, base_time, over_charge, over_time,
+                add_charge, add_time, commission, manager_commission_rate, with_holding_tex, photo_url,
+                bill_encodekey, bill_mid, bill_cancelpwd, user_id, user_name);
+            SET saved_id = LAST_INSERT_ID(), message = '등록되었습니다.';
+        END IF;
+    END IF;
+    SELECT ok AS result, message AS msg;
+    IF ok THEN
+        SELECT l.* FROM ACCo_Company_List l WHERE l.co_id = saved_id;
+    END IF;
+END //
+
+-- user_id 0: a new member; a login id in use is refused.
+CREATE PROCEDURE web_manager_join(IN user_id INT, IN login_id VARCHAR(50), IN login_pw VARCHAR(100), IN state INT,
+    IN user_name VARCHAR(50), IN user_address VARCHAR(200), IN user_address_detail VARCHAR(200),
+    IN user_tel VARCHAR(30), IN user_email VARCHAR(100))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT TRUE;
+    DECLARE message VARCHAR(100) DEFAULT '등록되었습니다.';
+    IF EXISTS (SELECT 1 FROM ACCo_Member m WHERE m.login_id = login_id AND m.user_id <> IFNULL(user_id, 0)) THEN
+        SET ok = FALSE, message = '이미 사용중인 아이디입니다.';
+    ELSEIF IFNULL(user_id, 0) > 0 THEN
+        UPDATE ACCo_Member m SET m.login_id = login_id, m.login_pw = login_pw, m.state = state, m.user_name = user_name,
+            m.address = user_address, m.address_detail = user_address_detail, m.tel = user_tel, m.email = user_email
+        WHERE m.user_id = user_id;
+        SET message = '수정되었습니다.';
+    ELSE
+        INSERT INTO ACCo_Member (login_id, login_pw, state, user_name, address, address_detail, tel, email)
+        VALUES (login_id, login_pw, state, user_name, user_address, user_address_detail, user_tel, user_email);
+    END IF;
+    SELECT ok AS result, message AS msg;
+END //
+
+CREATE PROCEDURE web_manager_co_inbound_tel_item_list(IN co_id INT)
+BEGIN
+    SELECT d.nid, DATE_FORMAT(d.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt, d.tel_number AS tel
+    FROM ACCo_DNIS_Number d WHERE d.co_id = co_id ORDER BY d.nid;
+END //
+
+-- nid 0 adds the number, nid > 0 changes it; a number already in use is refused.
+CREATE PROCEDURE web_manager_co_inbound_tel_item_insert(IN nid INT, IN co_id INT, IN tel VARCHAR(30))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT TRUE;
+    DECLARE saved_nid INT DEFAULT nid;
+    IF EXISTS (SELECT 1 FROM ACCo_DNIS_Number d WHERE d.tel_number = tel AND d.nid <> IFNULL(nid, 0)) THEN
+        SET ok = FALSE;
+        SELECT ok AS sql_result, '이미 등록된 번호입니다.' AS sql_msg;
+    ELSE
+        IF IFNULL(nid, 0) > 0 THEN
+            UPDATE ACCo_DNIS_Number d SET d.tel_number = tel WHERE d.nid = nid AND d.co_id = co_id;
+        ELSE
+            INSERT INTO ACCo_DNIS_Number (co_id, tel_number) VALUES (co_id, tel);
+            SET saved_nid = LAST_INSERT_ID();
+        END IF;
+        SELECT ok AS sql_result, '저장되었습니다.' AS sql_msg, d.nid,
+               DATE_FORMAT(d.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt, d.tel_number AS tel
+        FROM ACCo_DNIS_Number d WHERE d.nid = saved_nid;
+    END IF;
+END //
+
+CREATE PROCEDURE web_manager_co_inbound_tel_item_delete(IN nid INT, IN co_id INT)
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT FALSE;
+    DELETE FROM ACCo_DNIS_Number WHERE ACCo_DNIS_Number.nid = nid AND ACCo_DNIS_Number.co_id = co_id;
+    SET ok = ROW_COUNT() > 0;
+    SELECT ok AS sql_result, IF(ok, '삭제되었습니다.', '없는 번호입니다.') AS sql_msg;
+END //
+
+-- The company tree as one JSON array: group > centerList > jisaList > memberList. Every list starts
+-- with an entry of co_id 0 ('전체': no limit at that level).
+CREATE PROCEDURE ACCo_Company_Select_home()
+BEGIN
+    SELECT JSON_MERGE_PRESERVE(
+        JSON_ARRAY(JSON_OBJECT('co_id', 0, 'co_name', '전체', 'level', 0, 'centerList', JSON_ARRAY())),
+        IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', g.co_id, 'co_name', g.co_name, 'level', g.level,
+            'centerList', JSON_MERGE_PRESERVE(
+                JSON_ARRAY(JSON_OBJECT('co_id', 0, 'co_name', '전체', 'level', 1, 'jisaList', JSON_ARRAY())),
+                IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', ce.co_id, 'co_name', ce.co_name, 'level', ce.level,
+                    'jisaList', JSON_MERGE_PRESERVE(
+                        JSON_ARRAY(JSON_OBJECT('co_id', 0, 'co_name', '전체', 'level', 2, 'memberList', JSON_ARRAY())),
+                        IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', j.co_id, 'co_name', j.co_name, 'level', j.level,
+                            'memberList', JSON_MERGE_PRESERVE(
+                                JSON_ARRAY(JSON_OBJECT('co_id', 0, 'co_name', '전체', 'level', 3)),
+                                IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', m.co_id, 'co_name', m.co_name,
+                                    'level', m.level) ORDER BY m.co_id)
+                                    FROM ACCo_Company m WHERE m.p_id = j.co_id AND m.level = 3 AND m.del = 'F'), JSON_ARRAY()))
+                        ) ORDER BY j.co_id)
+                        FROM ACCo_Company j WHERE j.p_id = ce.co_id AND j.level = 2 AND j.del = 'F'), JSON_ARRAY()))
+                ) ORDER BY ce.co_id)
+                FROM ACCo_Company ce WHERE ce.p_id = g.co_id AND ce.level = 1 AND ce.del = 'F'), JSON_ARRAY()))
+        ) ORDER BY g.co_id)
+        FROM ACCo_Company g WHERE g.level = 0 AND g.del = 'F'), JSON_ARRAY())) AS setting;
+END //
+
+-- Centers (level 1); all = 1 takes deleted and inactive ones too.
+CREATE PROCEDURE ACCo_Center_Selct_Active(IN `all` INT)
+BEGIN
+    SELECT c.co_id, c.level, c.p_id, c.co_name FROM ACCo_Company c
+    WHERE c.level = 1 AND (IFNULL(`all`, 0) = 1 OR (c.del = 'F' AND c.active = 1))
+    ORDER BY c.co_id;
+END //
+
+-- The active branches (지사) as one JSON array.
+CREATE PROCEDURE ACCo_Company_Select_Branch()
+BEGIN
+    SELECT IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', c.co_id, 'co_name', c.co_name, 'level', c.level,
+               'p_id', c.p_id) ORDER BY c.co_id)
+           FROM ACCo_Company c WHERE c.level = 2 AND c.active = 1 AND c.del = 'F'), JSON_ARRAY()) AS setting;
+END //
+
+-- The call groups (the centers a company's call_group names) as one JSON array.
+CREATE PROCEDURE ACCo_Select_CallGroup()
+BEGIN
+    SELECT IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', c.co_id, 'co_name', c.co_name) ORDER BY c.co_id)
+           FROM ACCo_Company c WHERE c.level = 1 AND c.del = 'F'), JSON_ARRAY()) AS p_id;
+END //
+
+CREATE PROCEDURE ACCo_Branch_Select()
+BEGIN
+    SELECT c.co_name AS name, c.address FROM ACCo_Company c WHERE c.level = 2 AND c.del = 'F' ORDER BY c.co_id;
+END //
+
+CREATE PROCEDURE ACCo_Sido_Sigungu_Select()
+BEGIN
+    SELECT DISTINCT s.sido FROM ACCo_Sigungu s ORDER BY s.sido;
+    SELECT s.sido, s.sigungu FROM ACCo_Sigungu s ORDER BY s.sido, s.sigungu;
+END //
+
+CREATE PROCEDURE ACCo_Bank_Select()
+BEGIN
+    SELECT b.code, b.name FROM ACCo_Bank b ORDER BY b.code;
+END //
+
+DELIMITER ;
+
+INSERT INTO ACCo_Company_Active (active, active_name) VALUES
+    (0, 'Near'), (1, 'Polymerization'), (2, 'Interim'), (3, 'Out'), (10, 'UA'), (20, 'UB'), (30, 'UC');
+
+UPDATE ACCo_Company c SET c.tel = '0212345678', c.address = '서울특별시 강남구 테헤란로 1' WHERE c.co_id = 3;
+
+INSERT INTO ACCo_Sigungu (sido, sigungu) VALUES
+    ('서울특별시', '강남구'), ('서울특별시', '서초구'), ('서울특별시', '종로구'),
+    ('경기도', '성남시'), ('경기도', '수원시');
+
+INSERT INTO ACCo_Bank (code, name) VALUES
+    ('003', 'IBK기업은행'), ('004', 'KB국민은행'), ('011', 'NH농협은행'), ('020', '우리은행'), ('081', '하나은행'),
+    ('088', '신한은행');
 
 
 -- ==========================================================================================
