@@ -162,8 +162,15 @@ namespace AccompanyPC.Models
             } catch(Exception e) {
                 // Every failure, including a null row, ends here and is not rethrown. The caller
                 // gets no signal beyond the non-modal dialog, and the object may be partly filled.
-                new ShowInfoDialog("DB 정보 생성중 오류", e.Message, "닫기", true, "").Show();
+                ShowError(e);
             }
+        }
+
+        // Kept out of setBillKey, so that reading a row does not load the window classes (WPF) until an error
+        // is shown.
+        private static void ShowError(Exception e)
+        {
+            new ShowInfoDialog("DB 정보 생성중 오류", e.Message, "닫기", true, "").Show();
         }
     }
 }

@@ -131,8 +131,9 @@ namespace AccompanyPC.Sql
                         item.Name = rw.GetString("Name");
                         item.Tel = rw.GetString("Tel");
                         item.Gender = rw.GetString("Gender");
-                        item.BirthYear = rw.GetInt32("BirthYear");
-                        item.Age = rw.GetInt32("Age");
+                        // IIF(x<1, '10', x) may come back as text, so these two are parsed.
+                        item.BirthYear = int.Parse(rw["BirthYear"].ToString());
+                        item.Age = int.Parse(rw["Age"].ToString());
                         item.RegDt = rw.GetDateTime("RegDt").ToString("yyyy-MM-dd");
                     }
                 }

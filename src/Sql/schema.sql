@@ -948,6 +948,66 @@ INSERT INTO ACCo_Bank (code, name) VALUES
 -- Guests, patients, billing keys, payment log
 -- ==========================================================================================
 
+DELIMITER //
+
+-- A guest's billing keys (SQLRepo.BillKeyList; BillKey.setBillKey reads them by name).
+CREATE PROCEDURE ACCo_BillKey_Select(IN co_id INT, IN guest_id INT)
+BEGIN
+    SELECT b.NID, b.MID, b.encodeKey, b.BID, b.cancelpwd, b.CardCI, b.cardname, b.cardno, b.mastercard,
+           b.buyername, b.buyertel, b.buyeremail
+    FROM BillKey b WHERE b.co_id = co_id AND b.guest_id = guest_id ORDER BY b.NID;
+END //
+
+-- The same for the guest with this phone number (GuestRepo.selectGuest's Table1).
+CREATE PROCEDURE ACCo_Guest_BillKey_Select(IN co_id INT, IN tel VARCHAR(50))
+BEGIN
+    SELECT b.NID, b.MID, b.encodeKey, b.BID, b.cancelpwd, b.CardCI, b.cardname, b.cardno, b.mastercard,
+           b.buyername, b.buyertel, b.buyeremail
+    FROM BillKey b JOIN Guest g ON g.guest_id = b.guest_id AND g.co_id = b.co_id
+    WHERE g.co_id = co_id AND g.tel = tel ORDER BY b.NID;
+END //
+
+-- A company's card merchant settings (GuestRepo.selectGuest's Table2, selectGuest2's Table1 → CommonValues.CBillInfo).
+CREATE PROCEDURE ACCo_Co_BillInfo_Select(IN co_id INT)
+BEGIN
+    SELECT c.co_id AS corporationId, c.bill_mid AS mid, c.bill_encodekey AS encodeKey, c.bill_cancelpwd AS cancelpwd
+    FROM ACCo_Company c WHERE c.co_id = co_id;
+END //
+
+-- nid comes as text ('12'); NULL deletes nothing.
+CREATE PROCEDURE ACCo_BillKey_Delete(IN co_id INT, IN guest_id INT, IN nid VARCHAR(20))
+BEGIN
+    DELETE FROM BillKey WHERE BillKey.co_id = co_id AND BillKey.guest_id = guest_id AND BillKey.NID = nid;
+END //
+
+-- An order's payment log (order_id > 0), or else all of a guest's (SQLRepo.BillLogList).
+CREATE PROCEDURE ACCo_Order_Payment_Log_Select(IN co_id INT, IN guest_id INT, IN order_id INT, IN login_id VARCHAR(50))
+BEGIN
+    SELECT l.order_id, l.log_type, l.payment_method, l.cash, l.transfer, l.point, l.card, l.card_app_no,
+           l.card_result_cd, l.card_result_msg, l.result, l.user_id, l.user_name,
+           DATE_FORMAT(l.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt
+    FROM ACCo_Order_Payment_Log l
+    WHERE (IFNULL(order_id, 0) > 0 AND l.order_id = order_id)
+       OR (IFNULL(order_id, 0) = 0 AND l.co_id = co_id AND l.guest_id = guest_id)
+    ORDER BY l.nid;
+END //
+
+-- A guest's orders, newest first (GuestPage's order history).
+CREATE PROCEDURE ACCo_order_select_byGuestId(IN guest_id INT)
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v WHERE v.guest_id = guest_id ORDER BY v.order_id DESC;
+END //
+
+-- An order's steps (GuestPage's step log).
+CREATE PROCEDURE ACCo_Order_Step_Select(IN order_id INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT s.nid, s.order_id, s.step, s.manager_id, s.manager_name,
+           DATE_FORMAT(s.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt
+    FROM ACCo_Order_Step s WHERE s.order_id = order_id ORDER BY s.nid;
+END //
+
+DELIMITER ;
+
 
 -- ==========================================================================================
 -- Orders: board, registration, state steps, cancel, assignment, job log

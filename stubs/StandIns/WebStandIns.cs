@@ -294,6 +294,7 @@ public static class WebStandIns
                 CardName = "테스트카드",
             };
             lock (Gate) Keys[key.BID] = key;
+            StoreKey(body, key);
             return new JsonObject
             {
                 ["success"] = "Y",
@@ -305,6 +306,37 @@ public static class WebStandIns
                 ["CardName"] = key.CardName,
                 ["AuthDate"] = Stamp(),
             };
+        }
+
+        /// <summary>
+        /// Stores the issued key in the BillKey table of MariaDB (when it can), as the billing service does: the
+        /// program lists a guest's keys from there (SQLRepo.BillKeyList) right after a registration.
+        /// </summary>
+        private static void StoreKey(JsonObject body, Key key)
+        {
+            try
+            {
+                using var conn = new MySqlConnection(new MySqlConnectionStringBuilder(_mysql) { ConnectionTimeout = 3 }.ConnectionString);
+                conn.Open();
+                using var cmd = new MySqlCommand(
+                    "INSERT INTO BillKey (co_id, guest_id, MID, BID, encodeKey, cardno, cardname, buyername, buyertel, buyeremail) " +
+                    "VALUES (@co, @guest, @mid, @bid, @enc, @no, @name, @bn, @bt, @be)", conn);
+                cmd.Parameters.AddWithValue("@co", Int(body, "CoID"));
+                cmd.Parameters.AddWithValue("@guest", Int(body, "GuestID"));
+                cmd.Parameters.AddWithValue("@mid", Str(body, "MID"));
+                cmd.Parameters.AddWithValue("@bid", key.BID);
+                cmd.Parameters.AddWithValue("@enc", Str(body, "EncodeKey"));
+                cmd.Parameters.AddWithValue("@no", key.CardNo);
+                cmd.Parameters.AddWithValue("@name", key.CardName);
+                cmd.Parameters.AddWithValue("@bn", Str(body, "BuyerName"));
+                cmd.Parameters.AddWithValue("@bt", Str(body, "BuyerTel"));
+                cmd.Parameters.AddWithValue("@be", Str(body, "BuyerEmail"));
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception)
+            {
+                // no database here: the key lives in memory only
+            }
         }
 
         private static JsonObject RegisterRefused(string code, string msg) => new()

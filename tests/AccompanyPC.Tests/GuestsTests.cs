@@ -1,0 +1,202 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Reflection;
+using System.Text;
+using System.Threading.Tasks;
+using AccompanyPC.Models;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace AccompanyPC.Tests
+{
+    /// <summary>
+    /// Guests, companions, billing keys and the payment log: the calls GuestPage, NewGuestDialog,
+    /// CompanionInputDialog, BillKeyManager/BillKeyRegister and ShowBillKeyLog make, against the stand-ins.
+    /// </summary>
+    public class GuestsTests
+    {
+        static int _serial;
+        readonly SQLHelper sql = new SQLHelper();
+
+        // A guest saved as NewGuestDialog saves a new one (GuestId 0), with a phone number of its own; CoId as the
+        // guest list gives it (RegisterGuest does not read it back).
+        static ACCoGuest NewGuest(int coId, string name)
+        {
+            var g = TestDb.Db.Guest.RegisterGuest(new ACCoGuest
+            {
+                CoId = coId, GuestId = 0, Name = name, tel = "0107" + (++_serial).ToString("0000000"), Gender = "남",
+                Birth = "1960-01-02", Email = "guest@localhost", Address = "서울특별시 강남구 테헤란로 1", AddressDetail = "1층"
+            });
+            g.CoId = coId;
+            return g;
+        }
+
+        static object Field(object row, string name) => row.GetType().GetProperty(name).GetValue(row);
+
+        // The repos' internal methods (the tests are another assembly).
+        static T Internal<T>(object repo, string name, params object[] args) =>
+            (T)repo.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, args);
+
+        static List<ACCoGuest> GuestList(int coId, string keyword) =>
+            Internal<List<ACCoGuest>>(TestDb.Db.Guest, "selectGuest2", coId, "", keyword);
+
+        static List<ACCoPatient> Patients(int nurseId, string isHomeCare) =>
+            Internal<List<ACCoPatient>>(TestDb.Db.Patient, "selectPatientListForNurse", nurseId, isHomeCare);
+
+        static Task<ApiResponse<JObject>> RegisterCard(ACCoGuest g, string cardNo) =>
+            new RestAPI().PostAsync<JObject>(ApiType.BillkeyRegister, new BillKeyRegisterRequest
+            {
+                CoID = g.CoId, GuestID = g.GuestId, UserID = "admin", MID = "mid0002", EncodeKey = "enc0002", CardNo = cardNo,
+                ExpMonth = "12", ExpYear = (DateTime.Now.Year % 100 + 1).ToString("00"), BuyerName = g.Name, BuyerTel = g.Tel,
+                BuyerEmail = g.Email, Dev = false
+            });
+
+        [Fact]
+        public void NewGuestsGetTheirOwnIdAndAnEditChangesTheSameRow()
+        {
+            var first = NewGuest(2, "김보호");
+            var second = NewGuest(2, "이보호");
+            Assert.True(first.GuestId > 0);
+            Assert.Equal(first.GuestId + 1, second.GuestId);
+            Assert.Equal("김보호", first.Name);
+            Assert.Equal("1층", first.AddressDetail);
+
+            var edited = TestDb.Db.Guest.RegisterGuest(new ACCoGuest
+            {
+                CoId = 2, GuestId = first.GuestId, Name = "김수정", tel = first.tel, Gender = "여", Birth = "1961-03-04",
+                Email = "", Address = "서울특별시 서초구", AddressDetail = "2층"
+            });
+
+            Assert.Equal(first.GuestId, edited.GuestId);
+            Assert.Equal("김수정", edited.Name);
+            Assert.Equal("여", edited.Gender);
+            var rows = GuestList(2, first.tel);
+            Assert.Equal("서초구 2층", rows.Single().Address.Substring(6) + " " + rows.Single().AddressDetail);
+        }
+
+        [Fact]
+        public void GuestListIsTheSignedInUsersCenterAndSearchesNameAndPhone()
+        {
+            var user = TestDb.SignIn();
+            var mine = NewGuest(2, "박목록");
+            var other = NewGuest(1, "박본사");
+            sql.RunQueryEx("UPDATE ACCo_Company SET bill_mid = 'mid0002' WHERE co_id = 2");
+
+            var list = GuestList(user.coCenter.co_id, "");
+
+            Assert.Contains(list, g => g.GuestId == mine.GuestId && g.CenterName == "서울센타" && g.Tel == mine.tel);
+            Assert.DoesNotContain(list, g => g.GuestId == other.GuestId);
+            Assert.Equal(2, CommonValues.CBillInfo.CoID);
+            Assert.Equal("mid0002", CommonValues.CBillInfo.MID);
+            Assert.Equal(mine.GuestId, GuestList(2, "박목록").Single().GuestId);
+            Assert.Equal(mine.GuestId, GuestList(2, mine.tel.Substring(5)).Single().GuestId);
+        }
+
+        [Fact]
+        public async Task GuestByPhoneCarriesItsCardsAndTheCentersMerchant()
+        {
+            var g = NewGuest(2, "최카드");
+            sql.RunQueryEx("UPDATE ACCo_Company SET bill_mid = 'mid0002', bill_encodekey = 'enc0002', bill_cancelpwd = '1234' WHERE co_id = 2");
+            Assert.True((await RegisterCard(g, "9410123456781234")).IsSuccess);
+            CommonValues.CBillInfo = null;
+
+            var found = TestDb.Db.Guest.selectGuest(2, g.tel);
+
+            Assert.Equal(g.GuestId, found.GuestId);
+            Assert.Equal("최카드", found.Name);
+            Assert.Equal("941012******1234", found.BillKey.Single().CardNo);
+            Assert.Equal("1234", CommonValues.CBillInfo.CancelPwd);
+            Assert.Null(TestDb.Db.Guest.selectGuest(2, "01000000009"));
+
+            var byDigits = Internal<List<object>>(TestDb.Db.Guest, "selectGuest4", 2, g.tel.Substring(3));
+            Assert.Equal(g.tel, Field(byDigits.Single(), "tel"));
+            Assert.Equal(g.GuestId.ToString(), Field(byDigits.Single(), "guest_id"));
+        }
+
+        [Fact]
+        public async Task CardIsRegisteredListedPaidOnlyWhenApprovedAndDeleted()
+        {
+            var g = NewGuest(2, "정결제");
+
+            var registered = await RegisterCard(g, "5310987654321098");
+
+            Assert.Equal("Y", registered.Data.GetValue("success").ToString());
+            var key = TestDb.Db.SQL.BillKeyList(2, g.GuestId).Single();
+            Assert.Equal("531098******1098", key.CardNo);
+            Assert.Equal(key.BID, TestDb.Db.Guest.selectBillKey(2, g.GuestId).Single().BID);
+
+            var pay = new BillKeyRequest { CoID = 2, GuestID = g.GuestId, UserID = "admin", MID = key.MID, EncodeKey = key.EncodeKey,
+                BID = key.BID, Moid = 1, GoodsName = "병원동행", AmtType = "기본요금", Amt = 30000, CardQuota = "00" };
+            var refused = await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay);
+            Assert.Equal("E299", refused.Data["ResultCode"].ToString());
+            JObject approved;
+            using (var http = new HttpClient())
+            {
+                await http.PostAsync("http://127.0.0.1:18080/billing/_test/approve", new StringContent("{\"approve\":true}", Encoding.UTF8, "application/json"));
+                approved = (await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay)).Data;
+                await http.PostAsync("http://127.0.0.1:18080/billing/_test/approve", new StringContent("{\"approve\":false}", Encoding.UTF8, "application/json"));
+            }
+            Assert.Equal("0000", approved["ResultCode"].ToString());
+            Assert.False(string.IsNullOrEmpty(approved["TID"].ToString()));
+
+            Assert.Equal(0, TestDb.Db.SQL.BillKeyDelete(2, g.GuestId, key.NID.ToString()));
+            Assert.Empty(TestDb.Db.SQL.BillKeyList(2, g.GuestId));
+        }
+
+        [Fact]
+        public void CompanionIsRegisteredEditedFoundAndDeleted()
+        {
+            var g = NewGuest(2, "한보호");
+            TestDb.Db.Patient.RegistCompanion(new ACCoPatient { GuestId = g.GuestId, GuestTel = g.tel, PatientId = 0, Name = "한환자",
+                Tel = "01011112222", Gender = "여", BirthYear = 1950, Weight = 55, Relationship = "부모" }, out bool saved);
+            Assert.True(saved);
+            var p = Patients(0, "N").Single(x => x.GuestId == g.GuestId);
+            Assert.Equal(1950, p.BirthYear);
+
+            // The edit form sends the patient's own id and the birth year typed in.
+            TestDb.Db.Patient.RegistCompanion(new ACCoPatient { GuestId = 0, GuestTel = "", PatientId = p.PatientId, Name = "한수정",
+                Tel = "01011113333", Gender = "여", BirthYear = 1951, Weight = 56, Relationship = "형제" }, out saved);
+            Assert.True(saved);
+            var edited = Patients(0, "N").Single(x => x.GuestId == g.GuestId);
+            Assert.Equal(new object[] { p.PatientId, "한수정", 1951, "형제", g.tel },
+                new object[] { edited.PatientId, edited.Name, edited.BirthYear, edited.Relationship, edited.GuestTel });
+
+            sql.RunQueryEx($"UPDATE ACCoPatient SET IsHomeCare = 'Y', NurseId = 7 WHERE PatientId = {p.PatientId}");
+            var home = Patients(7, "Y").Single();
+            var args = new object[] { home, null };
+            var login = Internal<ACCoPatient>(TestDb.Db.Patient, "selectLoginInfo", args);
+            Assert.Equal(new object[] { true, p.PatientId, 1951 }, new object[] { args[1], login.PatientId, login.BirthYear });
+            home.Name = "다른이름";
+            Internal<ACCoPatient>(TestDb.Db.Patient, "selectLoginInfo", args);
+            Assert.Equal(false, args[1]);
+
+            Assert.True(TestDb.Db.Patient.deletePatient(p.PatientId).result);
+            Assert.Empty(Patients(7, "Y"));
+        }
+
+        [Fact]
+        public void GuestOrderHistoryStepsAndPaymentLog()
+        {
+            TestDb.SignIn();
+            var g = NewGuest(2, "윤이력");
+            sql.RunQueryEx($"INSERT INTO ACCo_Order (co_id, guest_id, guest_name, guest_tel, state, accompany_dt) VALUES (2, {g.GuestId}, '윤이력', '{g.tel}', 1, '2025-05-01')");
+
+            var order = TestDb.Db.SQL.OrdersByGuestId(g.GuestId).Single();
+            Assert.Equal("윤이력", order.guest_name);
+            Assert.Equal("2025-05-01", order.accompany_dt);
+
+            sql.RunQueryEx($"INSERT INTO ACCo_Order_Step (order_id, step, manager_id, manager_name) VALUES ({order.order_id}, '배차완료', 5, '강매니저'), ({order.order_id}, '출발', 5, '강매니저')");
+            var steps = TestDb.Db.SQL.GetOrderStepList(order.order_id);
+            Assert.Equal(new[] { "배차완료", "출발" }, steps.Select(s => s.step));
+            Assert.Equal("강매니저", steps[0].manager_name);
+
+            sql.RunQueryEx($"INSERT INTO ACCo_Order_Payment_Log (co_id, guest_id, order_id, log_type, payment_method, card, card_result_cd, result) VALUES (2, {g.GuestId}, {order.order_id}, '결제승인', '기본요금', 30000, '0000', TRUE)");
+            var log = Internal<List<object>>(TestDb.Db.SQL, "BillLogList", order.co_id, 0, order.order_id).Single();
+            Assert.Equal(order.order_id, Field(log, "order_id"));
+            Assert.Equal("결제승인", Field(log, "log_type"));
+            Assert.Equal(30000, Field(log, "card"));
+        }
+    }
+}
