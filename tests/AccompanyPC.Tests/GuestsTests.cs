@@ -72,8 +72,8 @@ namespace AccompanyPC.Tests
             Assert.Equal(first.GuestId, edited.GuestId);
             Assert.Equal("김수정", edited.Name);
             Assert.Equal("여", edited.Gender);
-            var rows = GuestList(2, first.tel);
-            Assert.Equal("서초구 2층", rows.Single().Address.Substring(6) + " " + rows.Single().AddressDetail);
+            var row = GuestList(2, first.tel).Single();
+            Assert.Equal(("서울특별시 서초구", "2층"), (row.Address, row.AddressDetail));
         }
 
         [Fact]
