@@ -71,6 +71,8 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "ManagerCalc": return new Pages.ManagerCalculateTabs.ManagerCalcTab();
+                case "ManagerAccountBook": return new Pages.ManagerCalculateTabs.ManagerAccountBookTab();
                 default:
                     return null;
             }

@@ -437,13 +437,13 @@ namespace AccompanyPC.Sql
         #endregion
         #region 리포트 개인 출결현황
 
-        public List<ManagerIndividualAccountBook> GetReportManagerIndividualAccountBook(int manager_id, string start_dt, string end_dt,  bool option_00, bool option_10, bool option_20, bool option_30,  bool option_01, bool option_11, bool option_21, bool option_31)
+        public List<ManagerIndividualAccountBook> GetReportManagerIndividualAccountBook(int manager_id, string start_dt, string end_dt,  bool option_00, bool option_10, bool option_20, bool option_30,  bool option_40, bool option_01, bool option_11, bool option_21)
         {
             List<ManagerIndividualAccountBook> list = new List<ManagerIndividualAccountBook>();
             string sql = string.Format(@"USP_REPORT_COMANAGER_ACCOUNT_BOOK @MANAGER_ID={0}, @START_DT='{1}', @END_DT='{2}', @CO_ID='{3}', @OPTION_00={4}, @OPTION_10={5}, @OPTION_20={6}, @OPTION_30={7}",
                                             manager_id, EscapeSql(start_dt), EscapeSql(end_dt), 0, option_00, option_10, option_20, option_30)
-                       + string.Format(@",@OPTION_01={0}, @OPTION_11={1}, @OPTION_21={2}, @OPTION_31={3}, @OPTION_41=0 ",
-                                            option_01, option_11, option_21, option_31);
+                       + string.Format(@",@OPTION_40={0}, @OPTION_01={1}, @OPTION_11={2}, @OPTION_21={3}, @OPTION_31=0, @OPTION_41=0 ",
+                                            option_40, option_01, option_11, option_21);
             using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())

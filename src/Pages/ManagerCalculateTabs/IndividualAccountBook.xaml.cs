@@ -32,13 +32,13 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
 
             if (id == 0)
             {
-                // A zero manager id stops the query with a prompt only when needRingBell is false.
-                if (!needRingBell)
+                // A zero manager id always stops the query; the prompt shows only when needRingBell is true.
+                if (needRingBell)
                 {
                     new ShowInfoDialog(Strings.DialogLangNotify, Strings.SelectManagerFirst, Strings.ButtonOk,
                         Config.DevMode, "400").Show();
-                    return;
                 }
+                return;
             }
 
             if (start == "" || end == "")

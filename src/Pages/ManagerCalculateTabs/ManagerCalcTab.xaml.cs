@@ -110,7 +110,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
             if (CmBxCenter.Items.Count > 2)
                 CmBxCenter.SelectedIndex = 2;
 
-            var site = SessionManager.GetSession("SITEINFO");
+            var site = SessionManager.GetSession("userSession");
             if (site != null)
             {
                 if (site.coGroup.co_id > 0)
@@ -149,17 +149,11 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 UpdateDataGridSource();
             }
             var selectedGroup = CmBxGroup.SelectedItem;
-            // The query is deferred, so the co_id lookup runs only when CmBxCenter enumerates it,
-            // after the null check below. Evaluating it early would throw when nothing is
-            // selected.
-            var list =
-                from data in this.selectCompanyList
-                where data != null && data.parent_id == (selectedGroup as dynamic).co_id
-                select data;
-
+            // The child list (centerList > jisaList > memberList) is read only after the null
+            // check below.
             if (selectedGroup != null)
             {
-                CmBxCenter.ItemsSource = list;
+                CmBxCenter.ItemsSource = (selectedGroup as dynamic).centerList;
 
                 CmBxCenter.DisplayMemberPath = "co_name";
 
@@ -182,14 +176,9 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 UpdateDataGridSource();
             }
             var selectedCenter = CmBxCenter.SelectedItem;
-            var list =
-                from data in this.selectCompanyList
-                where data != null && data.parent_id == (selectedCenter as dynamic).co_id
-                select data;
-
             if (selectedCenter != null)
             {
-                CmBxJisa.ItemsSource = list;
+                CmBxJisa.ItemsSource = (selectedCenter as dynamic).jisaList;
 
                 CmBxJisa.DisplayMemberPath = "co_name";
 
@@ -209,14 +198,9 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 UpdateDataGridSource();
             }
             var selectedJisa = CmBxJisa.SelectedItem;
-            var list =
-                from data in this.selectCompanyList
-                where data != null && data.parent_id == (selectedJisa as dynamic).co_id
-                select data;
-
             if (selectedJisa != null)
             {
-                CmBxMember.ItemsSource = list;
+                CmBxMember.ItemsSource = (selectedJisa as dynamic).memberList;
 
                 CmBxMember.DisplayMemberPath = "co_name";
 
@@ -244,7 +228,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
             int groupId = 0;
             int centerId = 0;
             int jisaId = 0;
-            List<ACCoManager> list = MainWindow.dbManager.Manager.GetManagerCalcList(groupId, centerId, jisaId, 1);
+            List<ACCoManager> list = MainWindow.dbManager.Manager.GetManagerCalcList(center_id: centerId, jisa_id: jisaId, co_id: groupId, member_id: 1);
             UpdateDataGrid(list);
             // This restores the previously chosen manager when the page is loaded again.
             if (mgSelectData.ManagerId > 0)
@@ -346,7 +330,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                     return false;
                 }
 
-                // The state is matched on the displayed item text: 재직→1, 승인중→0, 퇴사→2, and 전체
+                // The state is matched on the displayed item text: 재직→1, 승인중→0, 퇴사→4 (ManagerState), and 전체
                 // applies no check. Renaming the XAML items silently disables the match.
                 if (CmBxManagerType.Text == "재직")
                 {
@@ -368,7 +352,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
 
                 if (CmBxManagerType.Text == "퇴사")
                 {
-                    state = 2;
+                    state = (int)ManagerState.퇴사;
                     if (manager.state != state)
                     {
                         return false;

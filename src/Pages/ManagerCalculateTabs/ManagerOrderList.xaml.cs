@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using AccompanyPC.Dialog;
 using AccompanyPC.Models;
-using DatabaseMannaer;
 
 namespace AccompanyPC.Pages.ManagerCalculateTabs
 {
