@@ -169,6 +169,108 @@ INSERT INTO ACCo_CommonCode (type, seq, name) VALUES
 -- Manager settlement reports
 -- ==========================================================================================
 
+-- The figures come from the shared tables: a manager's order counts when it is completed (state 5 종료),
+-- on its accompany_dt; per order cost = cost + add_cost (요금), income = final_deposit + add_final_deposit
+-- (송금액, what the manager is paid), commission = commission + add_commission, tax = withholding_tex +
+-- add_withholding_tex. Money-book entries (CO_MANAGER_SAVE_MONEY) count on their reg_dt.
+
+DELIMITER //
+
+-- A manager's orders in the period (ManagerOrderList). The tab passes its "진행" box as complete and its
+-- "완료" box as cancel: complete keeps the orders in progress (2 배정, 3 시작, 4 정산), cancel the completed
+-- ones (5 종료); with neither ticked every order of the manager is listed.
+CREATE PROCEDURE ACCo_Report_Select2(IN manager_id INT, IN start_dt VARCHAR(10), IN end_dt VARCHAR(10),
+                                     IN complete BOOLEAN, IN cancel BOOLEAN)
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v
+    WHERE v.manager_id = manager_id AND v.accompany_dt BETWEEN start_dt AND end_dt
+      AND ((NOT IFNULL(complete, FALSE) AND NOT IFNULL(cancel, FALSE))
+           OR (complete AND v.state IN (2, 3, 4)) OR (cancel AND v.state = 5))
+    ORDER BY v.accompany_dt, v.accompany_time_start, v.order_id;
+END //
+
+-- A manager's income by day (ManagerIncomeList). MEMBER_ID carries the manager id, as the tab passes it.
+CREATE PROCEDURE USP_REPORT_INCOME_MANAGER(IN MEMBER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10))
+BEGIN
+    SELECT o.accompany_dt AS dt, COUNT(*) AS cnt, SUM(o.cost + o.add_cost) AS cost,
+           SUM(o.final_deposit + o.add_final_deposit) AS receipts
+    FROM ACCo_Order o
+    WHERE o.manager_id = MEMBER_ID AND o.state = 5 AND o.accompany_dt BETWEEN START_DT AND END_DT
+    GROUP BY o.accompany_dt ORDER BY o.accompany_dt;
+END //
+
+-- A manager's income by month (ManagerMonthAccount): month_dt 'yyyy-MM'.
+CREATE PROCEDURE USP_REPORT_INCOME_MANAGER_MONTH_SALES(IN MANAGER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10))
+BEGIN
+    SELECT LEFT(o.accompany_dt, 7) AS month_dt, COUNT(*) AS cnt, SUM(o.cost + o.add_cost) AS cost,
+           SUM(o.final_deposit + o.add_final_deposit) AS income, SUM(o.commission + o.add_commission) AS commission,
+           SUM(o.withholding_tex + o.add_withholding_tex) AS taxpay
+    FROM ACCo_Order o
+    WHERE o.manager_id = MANAGER_ID AND o.state = 5 AND o.accompany_dt BETWEEN START_DT AND END_DT
+    GROUP BY LEFT(o.accompany_dt, 7) ORDER BY month_dt;
+END //
+
+-- A manager's completed orders (ManagerCompleteCount), one row per day and order type, in the account-book
+-- columns: amount = the count, sub_type = the order type, remark = the order ids, sum_total = the running
+-- count over the period.
+CREATE PROCEDURE USP_REPORT_COMANAGER_COMPLETE_COUNT(IN MANAGER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10))
+BEGIN
+    SELECT c.manager_id, '완료' AS type_string, c.cnt AS amount, c.accompany_dt AS amount_dt, 0 AS co_uid,
+           c.remark, c.order_type_name AS sub_type,
+           SUM(c.cnt) OVER (ORDER BY c.accompany_dt, c.order_type) AS sum_total
+    FROM (SELECT v.manager_id, v.accompany_dt, v.order_type, v.order_type_name, COUNT(*) AS cnt,
+                 GROUP_CONCAT(CAST(v.order_id AS CHAR) ORDER BY v.order_id) AS remark
+          FROM ACCo_Order_View v
+          WHERE v.manager_id = MANAGER_ID AND v.state = 5 AND v.accompany_dt BETWEEN START_DT AND END_DT
+          GROUP BY v.manager_id, v.accompany_dt, v.order_type, v.order_type_name) c
+    ORDER BY c.accompany_dt, c.order_type;
+END //
+
+-- The account book (IndividualAccountBook with MANAGER_ID, ManagerAccountBookTab for every manager):
+-- every money-book entry, plus an 'Order revenue' (20) entry for each completed order the money book holds
+-- no type-20 entry for. OPTION_xx keeps the entries of kind xx (CO_MANAGER_SAVE_MONEY.type); no option
+-- set keeps every kind. sum_total = the manager's running total of amount over all his entries up to this
+-- one. CO_ID (0 = all) keeps the managers under that company.
+CREATE PROCEDURE USP_REPORT_COMANAGER_ACCOUNT_BOOK(IN MANAGER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10),
+    IN CO_ID INT, IN OPTION_00 BOOLEAN, IN OPTION_10 BOOLEAN, IN OPTION_20 BOOLEAN, IN OPTION_30 BOOLEAN,
+    IN OPTION_40 BOOLEAN, IN OPTION_01 BOOLEAN, IN OPTION_11 BOOLEAN, IN OPTION_21 BOOLEAN, IN OPTION_31 BOOLEAN,
+    IN OPTION_41 BOOLEAN)
+BEGIN
+    DECLARE kinds VARCHAR(40) DEFAULT CONCAT_WS(',', IF(OPTION_00, '0', NULL), IF(OPTION_10, '10', NULL),
+        IF(OPTION_20, '20', NULL), IF(OPTION_30, '30', NULL), IF(OPTION_40, '40', NULL), IF(OPTION_01, '1', NULL),
+        IF(OPTION_11, '11', NULL), IF(OPTION_21, '21', NULL), IF(OPTION_31, '31', NULL), IF(OPTION_41, '41', NULL));
+    SELECT b.manager_id, m.name,
+           CASE b.kind WHEN 0 THEN 'Income' WHEN 10 THEN 'Expense' WHEN 20 THEN 'Order revenue'
+                WHEN 30 THEN 'Order refund' WHEN 40 THEN 'Top-up' WHEN 1 THEN 'Adjustment'
+                WHEN 11 THEN 'Settlement application' WHEN 21 THEN 'Settlement processed'
+                WHEN 31 THEN 'Goal revenue' WHEN 41 THEN 'Goal flow' ELSE '' END AS type_string,
+           b.amount, b.amount_dt, b.co_uid, b.remark, b.sub_type, b.sum_total,
+           IFNULL(o.meeting_address, '') AS meeting, IFNULL(o.meeting_detail, '') AS meeting_detail,
+           IFNULL(o.hospital_address, '') AS hospital, IFNULL(o.hospital_detail, '') AS hospital_detail,
+           IFNULL(o.cost + o.add_cost, 0) AS cost, IFNULL(o.commission + o.add_commission, 0) AS commission
+    FROM (SELECT r.*, SUM(r.amount) OVER (PARTITION BY r.manager_id ORDER BY r.amount_dt, r.nid) AS sum_total
+          FROM (SELECT s.manager_id, s.nid, s.type AS kind, s.sub_type, s.amount,
+                       DATE_FORMAT(s.reg_dt, '%Y-%m-%d %H:%i:%s') AS amount_dt, s.co_uid, s.remark, s.order_id
+                FROM CO_MANAGER_SAVE_MONEY s
+                UNION ALL
+                SELECT v.manager_id, 0, 20, v.order_type_name, v.final_deposit + v.add_final_deposit,
+                       TRIM(CONCAT(v.accompany_dt, ' ', v.accompany_time_end)), v.user_id,
+                       CONCAT('오더 ', v.order_id), v.order_id
+                FROM ACCo_Order_View v
+                WHERE v.state = 5 AND v.manager_id > 0
+                  AND NOT EXISTS (SELECT 1 FROM CO_MANAGER_SAVE_MONEY x WHERE x.order_id = v.order_id AND x.type = 20)) r
+          WHERE IFNULL(MANAGER_ID, 0) = 0 OR r.manager_id = MANAGER_ID) b
+    JOIN CO_MANAGER m ON m.manager_id = b.manager_id
+    JOIN ACCo_Company_Path p ON p.co_id = m.co_id
+    LEFT JOIN ACCo_Order o ON o.order_id = b.order_id
+    WHERE LEFT(b.amount_dt, 10) BETWEEN START_DT AND END_DT
+      AND (kinds = '' OR FIND_IN_SET(b.kind, kinds))
+      AND (IFNULL(CO_ID, 0) = 0 OR CO_ID IN (p.co_group_id, p.co_center_id, p.co_jisa_id, p.co_member_id))
+    ORDER BY b.manager_id, b.amount_dt, b.nid;
+END //
+
+DELIMITER ;
+
 
 -- ==========================================================================================
 -- Notices and dashboard counts
