@@ -71,6 +71,8 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "Notice":
+                    return new Pages.NoticePage();
                 default:
                     return null;
             }

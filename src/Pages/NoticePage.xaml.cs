@@ -28,7 +28,7 @@ namespace AccompanyPC.Pages
             InitializeAsync();
         }
 
-        private readonly ACCoUser session = SessionManager.GetSession("user");
+        private readonly ACCoUser session = SessionManager.GetSession("userSession");
         private string scheme = "";
         private int page_no = 1;
 
@@ -179,8 +179,8 @@ namespace AccompanyPC.Pages
                     }
                 }
 
-                string javascript = "__getNoticeListCallback(";
-                string paging = "__getNoticePagingCallback(";
+                string javascript = "";
+                string paging = "";
                 if (notice.Count > 0)
                 {
                     int max_page_no = 1;

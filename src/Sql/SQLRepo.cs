@@ -646,10 +646,8 @@ namespace AccompanyPC.Sql {
                              + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name))
                              + "";
                 DataTable data = iDB.GetQueryToTable(sql);
-                // Success is reported whenever the call does not throw; the returned table is not
-                // inspected.
-                result.result = true;
-                result.msg = "저장완료";
+                result.result = bool.Parse(data.Rows[0]["result"].ToString());
+                result.msg = data.Rows[0]["msg"].ToString();
             } catch (Exception ex) { }
             return result;
         }
@@ -697,7 +695,7 @@ namespace AccompanyPC.Sql {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     // guestCnt and managerCnt must be integers; a NULL in either throws.
-                    var graph = new GraphRegData(reader["date0"].ToString(), int.Parse(reader["guestCnt"].ToString()), int.Parse(reader["managerCnt"].ToString()));
+                    var graph = new GraphRegData(reader["date0"].ToString(), int.Parse(reader["managerCnt"].ToString()), int.Parse(reader["guestCnt"].ToString()));
                     ret.Add(graph);
                 }
                 return ret;
