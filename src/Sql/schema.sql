@@ -174,6 +174,94 @@ INSERT INTO ACCo_CommonCode (type, seq, name) VALUES
 -- Notices and dashboard counts
 -- ==========================================================================================
 
+-- Notices: token is the key the notice pages and NoticeSave/NoticeDelete use; is_delete hides a deleted one.
+CREATE TABLE ACCo_Notice (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    token VARCHAR(40) NOT NULL UNIQUE,
+    co_id INT NOT NULL DEFAULT 0,
+    is_checked BOOLEAN NOT NULL DEFAULT FALSE,
+    check_dt DATETIME NULL,
+    start_dt DATE NULL,
+    end_dt DATE NULL,
+    caption VARCHAR(200) NOT NULL DEFAULT '',
+    content TEXT NOT NULL,
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    upt_user_name VARCHAR(50) NULL,
+    upt_dt DATETIME NULL,
+    hit_count INT NOT NULL DEFAULT 0,
+    is_delete BOOLEAN NOT NULL DEFAULT FALSE
+);
+
+DELIMITER //
+
+-- Ten notices a page, newest first; row_num numbers the notices from the oldest (1), max_page_no is on every row.
+CREATE PROCEDURE ACCo_Notice_Select(IN page_no INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE page_size INT DEFAULT 10;
+    DECLARE total INT;
+    DECLARE skip INT;
+    SELECT COUNT(*) INTO total FROM ACCo_Notice n WHERE n.is_delete = FALSE;
+    SET skip = (GREATEST(IFNULL(page_no, 1), 1) - 1) * page_size;
+    SELECT x.* FROM (
+        SELECT n.nid, n.token, n.co_id, IFNULL(DATE_FORMAT(n.check_dt, '%Y-%m-%d %H:%i'), '') AS check_dt,
+               IFNULL(DATE_FORMAT(n.start_dt, '%Y-%m-%d'), '') AS start_dt,
+               IFNULL(DATE_FORMAT(n.end_dt, '%Y-%m-%d'), '') AS end_dt,
+               n.caption, n.content, n.user_name, DATE_FORMAT(n.reg_dt, '%Y-%m-%d %H:%i') AS reg_dt,
+               IFNULL(n.upt_user_name, '') AS upt_user_name, IFNULL(DATE_FORMAT(n.upt_dt, '%Y-%m-%d %H:%i'), '') AS upt_dt,
+               n.hit_count, ROW_NUMBER() OVER (ORDER BY n.nid) AS row_num,
+               (total + page_size - 1) DIV page_size AS max_page_no
+        FROM ACCo_Notice n
+        WHERE n.is_delete = FALSE
+    ) x
+    ORDER BY x.nid DESC
+    LIMIT skip, page_size;
+END //
+
+-- Parameters in the order SQLRepo.NoticeSave sends them. An empty or NULL token registers a new notice;
+-- otherwise the notice with that token is changed (result false when there is none).
+CREATE PROCEDURE ACCo_Notice_Save(IN token VARCHAR(40), IN is_checked BOOLEAN, IN start_dt VARCHAR(20),
+                                  IN end_dt VARCHAR(20), IN caption VARCHAR(200), IN content TEXT,
+                                  IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE result BOOLEAN DEFAULT TRUE;
+    DECLARE msg VARCHAR(100) DEFAULT '저장완료';
+    IF IFNULL(token, '') = '' THEN
+        INSERT INTO ACCo_Notice (token, co_id, is_checked, check_dt, start_dt, end_dt, caption, content, user_id, user_name)
+        VALUES (REPLACE(UUID(), '-', ''), IFNULL((SELECT u.co_id FROM AC_AppCo_User u WHERE u.user_id = user_id), 0),
+                IFNULL(is_checked, FALSE), IF(is_checked, NOW(), NULL), NULLIF(start_dt, ''), NULLIF(end_dt, ''),
+                IFNULL(caption, ''), IFNULL(content, ''), IFNULL(user_id, 0), IFNULL(user_name, ''));
+    ELSEIF NOT EXISTS (SELECT 1 FROM ACCo_Notice n WHERE n.token = token AND n.is_delete = FALSE) THEN
+        SET result = FALSE;
+        SET msg = '공지사항이 없습니다.';
+    ELSE
+        UPDATE ACCo_Notice n
+        SET n.is_checked = IFNULL(is_checked, FALSE), n.check_dt = IF(is_checked, IFNULL(n.check_dt, NOW()), NULL),
+            n.start_dt = NULLIF(start_dt, ''), n.end_dt = NULLIF(end_dt, ''),
+            n.caption = IFNULL(caption, ''), n.content = IFNULL(content, ''),
+            n.upt_user_name = IFNULL(user_name, ''), n.upt_dt = NOW()
+        WHERE n.token = token;
+    END IF;
+    SELECT result AS result, msg AS msg;
+END //
+
+CREATE PROCEDURE ACCo_Notice_Delete(IN token VARCHAR(40), IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE result BOOLEAN DEFAULT TRUE;
+    DECLARE msg VARCHAR(100) DEFAULT '삭제완료';
+    IF NOT EXISTS (SELECT 1 FROM ACCo_Notice n WHERE n.token = token AND n.is_delete = FALSE) THEN
+        SET result = FALSE;
+        SET msg = '공지사항이 없습니다.';
+    ELSE
+        UPDATE ACCo_Notice n SET n.is_delete = TRUE, n.upt_user_name = IFNULL(user_name, ''), n.upt_dt = NOW()
+        WHERE n.token = token;
+    END IF;
+    SELECT result AS result, msg AS msg;
+END //
+
+DELIMITER ;
+
 
 -- ==========================================================================================
 -- Phone link: dialled numbers
