@@ -71,6 +71,7 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "Managers": return new Pages.ManagersPage();
                 default:
                     return null;
             }

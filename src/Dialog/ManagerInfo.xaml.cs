@@ -282,7 +282,7 @@ namespace AccompanyPC.Dialog
             dynamic selectedItem = CbCenter.SelectedItem;
             if (selectedItem != null)
             {
-                CbBranch.ItemsSource = (IEnumerable)selectedItem.CenterList;
+                CbBranch.ItemsSource = (IEnumerable)selectedItem.centerList;
                 CbBranch.DisplayMemberPath = LanguageInterpreter.Get(416);
                 if (CbBranch.Items.Count > 1)
                 {
@@ -296,7 +296,7 @@ namespace AccompanyPC.Dialog
             dynamic selectedItem = CbBranch.SelectedItem;
             if (selectedItem != null)
             {
-                CbJisa.ItemsSource = (IEnumerable)selectedItem.JisaList;
+                CbJisa.ItemsSource = (IEnumerable)selectedItem.jisaList;
                 CbJisa.DisplayMemberPath = LanguageInterpreter.Get(416);
                 if (CbJisa.Items.Count > 1)
                 {
@@ -311,7 +311,7 @@ namespace AccompanyPC.Dialog
             dynamic selectedItem = CbJisa.SelectedItem;
             if (selectedItem != null)
             {
-                CbTeam.ItemsSource = (IEnumerable)selectedItem.TeamList;
+                CbTeam.ItemsSource = (IEnumerable)selectedItem.memberList;
                 CbTeam.DisplayMemberPath = LanguageInterpreter.Get(416);
                 if (CbTeam.Items.Count > 1)
                 {

@@ -101,7 +101,7 @@ namespace AccompanyPC.Pages
                 goCenter.SelectedIndex = 0;
             }
             
-            var session = Class.SessionManager.GetSession("Account");
+            var session = Class.SessionManager.GetSession("userSession");
             if (session != null)
             {
                 if (session.coGroup.co_id > 0)
@@ -144,9 +144,9 @@ namespace AccompanyPC.Pages
             var group = goGroup.SelectedItem as dynamic;
             if (group != null)
             {
-                // Items are read through dynamic, so every node must expose children, co_name and
-                // co_id, or the call fails at run time.
-                goCenter.ItemsSource = ((dynamic)goGroup.SelectedItem).children;
+                // Items are read through dynamic, so every node must expose its child list
+                // (centerList, jisaList, memberList), co_name and co_id, or the call fails at run time.
+                goCenter.ItemsSource = ((dynamic)goGroup.SelectedItem).centerList;
                 goCenter.DisplayMemberPath = "co_name";
 
                 // Clearing the lower levels means the filter treats them as unconstrained until
@@ -171,7 +171,7 @@ namespace AccompanyPC.Pages
             var center = goCenter.SelectedItem as dynamic;
             if (center != null)
             {
-                goJisa.ItemsSource = ((dynamic)goCenter.SelectedItem).children;
+                goJisa.ItemsSource = ((dynamic)goCenter.SelectedItem).jisaList;
                 goJisa.DisplayMemberPath = "co_name";
 
                 goMember.ItemsSource = null;
@@ -193,7 +193,7 @@ namespace AccompanyPC.Pages
             var jisa = goJisa.SelectedItem as dynamic;
             if (jisa != null)
             {
-                goMember.ItemsSource = ((dynamic)goJisa.SelectedItem).children;
+                goMember.ItemsSource = ((dynamic)goJisa.SelectedItem).memberList;
                 goMember.DisplayMemberPath = "co_name";
                 
                 if (goMember.Items.Count > 0)
@@ -339,7 +339,7 @@ namespace AccompanyPC.Pages
             string selection = "이 름";
             string value = "";
 
-            var getManagerList = MainWindow.dbManager.Manager.GetManagerList(companyNum, centerNum, jisaNum, managerNum, selection, value);
+            var getManagerList = MainWindow.dbManager.Manager.GetManagerList(center_id: centerNum, jisa_id: jisaNum, co_id: companyNum, member_id: managerNum, findType: selection, find: value);
             TempFilterList(getManagerList);
 
             Loading = false;
@@ -415,6 +415,10 @@ namespace AccompanyPC.Pages
             {
                 ResultCallback = (result) =>
                 {
+                    if (result == true)
+                    {
+                        RefreshList();
+                    }
                 }
             }.Show();
         }
@@ -437,7 +441,7 @@ namespace AccompanyPC.Pages
                 var point = Mouse.GetPosition(dataGrid);
                 // The column is found from the cell under the pointer, but the row comes from
                 // SelectedItem, which the first click of the double click has set.
-                var dataGridCell = Get.VisualParent<DataGridCell>(VisualTreeHelper.HitTest(dataGrid, point).VisualHit);
+                var dataGridCell = DataGridHelper.FindVisualParent<DataGridCell>(VisualTreeHelper.HitTest(dataGrid, point).VisualHit);
                 if (dataGridCell == null)
                     return;
 

@@ -51,7 +51,7 @@ namespace AccompanyPC.Sql
                         manager_id = DataReaderEx.GetInt32(rd, "manager_id"),
                         state = DataReaderEx.GetInt32(rd, "state"),
                         name = DataReaderEx.GetString(rd, "name"),
-                        tel = DataReaderEx.GetString(rd, "tel"),
+                        tel = AES.DecryptText(DataReaderEx.GetString(rd, "tel")),
                         gender = DataReaderEx.GetString(rd, "gender"),
                         jumin_no = AES.DecryptText(DataReaderEx.GetString(rd, "jumin_no")),
                         address = DataReaderEx.GetString(rd, "address"),
@@ -184,7 +184,7 @@ namespace AccompanyPC.Sql
            ,manager_id = DataReaderEx.GetInt32(rd,"manager_id")
            ,state = DataReaderEx.GetInt32(rd, "state")
            ,name = DataReaderEx.GetString(rd, "name")
-           ,tel = DataReaderEx.GetString(rd, "tel")
+           ,tel = AES.DecryptText(DataReaderEx.GetString(rd, "tel"))
            ,gender = DataReaderEx.GetString(rd, "gender")
            ,jumin_no = AES.DecryptText(DataReaderEx.GetString(rd, "jumin_no"))
            ,address = DataReaderEx.GetString(rd, "address")
@@ -258,7 +258,7 @@ namespace AccompanyPC.Sql
                                 WITH (NOLOCK) WHERE MANAGER_ID = " + 
                                 string.Format(@"{0}", managerId);
 
-            return iDB.GetQueryToTable(strsql).Rows[0]["tel"].ToString();
+            return AES.DecryptText(iDB.GetQueryToTable(strsql).Rows[0]["tel"].ToString());
         }
         #endregion
         #region ManagerRegisterest 매니저등록
@@ -270,8 +270,8 @@ namespace AccompanyPC.Sql
                 + string.Format(@"{0},", info.manager_id)
                 + string.Format(@"{0},", info.state)
                 + "'" + EscapeSql(info.name)
-                + "','" + EscapeSql(info.tel)
-                + "','" + EscapeSql(info.jumin_no)
+                + "','" + EscapeSql(info.Tel)
+                + "','" + EscapeSql(info.jumin_no.Encrypt())
                 + "','" + EscapeSql(info.gender)
                 + "','" + EscapeSql(info.address)
                 + "','" + EscapeSql(info.address_detail)
@@ -540,7 +540,7 @@ namespace AccompanyPC.Sql
                         manager_id = DataReaderEx.GetInt32(rd, "manager_id"),
                         name = DataReaderEx.GetString(rd, "name"),
                         gender = DataReaderEx.GetString(rd, "gender"),
-                        tel = DataReaderEx.GetString(rd, "tel"),
+                        tel = AES.DecryptText(DataReaderEx.GetString(rd, "tel")),
 
                         login_state = DataReaderEx.GetBoolean(rd, "login_state"),
                         lat = DataReaderEx.GetDouble(rd, "lat"),
