@@ -71,6 +71,11 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "Users": return new Pages.UsersPage();
+                case "MyInfo": new Dialog.MyInfoDialog(this).Show(); return null;
+                case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
+                case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
+                case "Company": return new Pages.CompanyPage();
                 case "Managers": return new Pages.ManagersPage();
                 default:
                     return null;
