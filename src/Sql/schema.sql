@@ -963,6 +963,167 @@ INSERT INTO ACCo_Bank (code, name) VALUES
 -- Care managers: list, registration, deposits, locations
 -- ==========================================================================================
 
+-- One manager row as ManagerRepo reads it (GetManagerList, GetManagerCalcList, GetManagerAssignList):
+-- the company path of the manager's member company, no branch table (branch 0 / '') and no insurance
+-- names (insurance_type is the program's combo index).
+CREATE VIEW CO_MANAGER_View AS
+SELECT p.co_center_id AS center_id, p.co_center_name AS center_name, p.co_jisa_id AS jisa_id,
+       p.co_jisa_name AS jisa_name, p.co_member_id AS member_id, p.co_member_name AS member_name,
+       m.co_id, m.manager_id, m.state, m.name, m.tel, m.gender, m.jumin_no, m.address, m.address_detail, m.email,
+       m.license_self, m.license_nurse, m.license_nurse_assistant, m.license_social_worker, m.license_care_worker,
+       m.license_other, m.insurance_type, '' AS insurance_name, m.insurance_number, m.insurance_start,
+       m.insurance_end, m.introduce, m.photo_url, m.id_card_url, m.id_card_face_url, m.my_face_icon_url,
+       0 AS branch_id, '' AS branch_name, m.virtual_account_id, m.virtual_account_name,
+       m.withdrawal_account_bank, m.withdrawal_account_no, m.withdrawal_account_name, m.mileage, m.reg_dt
+FROM CO_MANAGER m
+JOIN ACCo_Company_Path p ON p.co_id = m.co_id;
+
+DELIMITER //
+
+-- CENTER_ID/JISA_ID: the manager's center/jisa; CO_ID: the member company (CO_MANAGER.co_id); MEMBER_ID: the
+-- manager (as GetManagerScheduleList uses member_id). 0 or 9999 = all (ManagersPage sends 9999 for every
+-- company and manager). FIND: part of the name.
+CREATE PROCEDURE USP_CO_MANAGER_LIST(IN CENTER_ID INT, IN JISA_ID INT, IN CO_ID INT, IN MEMBER_ID INT,
+                                     IN FIND_TYPE VARCHAR(20), IN FIND VARCHAR(100))
+BEGIN
+    SELECT v.* FROM CO_MANAGER_View v
+    WHERE (IFNULL(CENTER_ID, 0) IN (0, 9999) OR v.center_id = CENTER_ID)
+      AND (IFNULL(JISA_ID, 0) IN (0, 9999) OR v.jisa_id = JISA_ID)
+      AND (IFNULL(CO_ID, 0) IN (0, 9999) OR v.co_id = CO_ID)
+      AND (IFNULL(MEMBER_ID, 0) IN (0, 9999) OR v.manager_id = MEMBER_ID)
+      AND (IFNULL(FIND, '') = '' OR v.name LIKE CONCAT('%', FIND, '%'))
+    ORDER BY v.manager_id;
+END //
+
+-- The same list for the settlement screen (ids as in USP_CO_MANAGER_LIST).
+CREATE PROCEDURE USP_CO_MANAGER_CALC_LIST(IN CENTER_ID INT, IN JISA_ID INT, IN CO_ID INT, IN MEMBER_ID INT)
+BEGIN
+    CALL USP_CO_MANAGER_LIST(CENTER_ID, JISA_ID, CO_ID, MEMBER_ID, '', '');
+END //
+
+-- Register (MANAGER_ID 0) or update a manager. Empty photo names on an update keep the stored ones.
+CREATE PROCEDURE USP_COMANAGER_REG(IN CO_ID INT, IN MANAGER_ID INT, IN STATE INT, IN NAME VARCHAR(50),
+    IN TEL VARCHAR(200), IN JUMIN_NO VARCHAR(200), IN GENDER VARCHAR(10), IN ADDRESS VARCHAR(200),
+    IN ADDRESS_DETAIL VARCHAR(200), IN LICENSE_SELF BOOLEAN, IN LICENSE_NURSE BOOLEAN,
+    IN LICENSE_NURSE_ASSISTANT BOOLEAN, IN LICENSE_SOCIAL_WORKER BOOLEAN, IN LICENSE_CARE_WORKER BOOLEAN,
+    IN LICENSE_OTHER VARCHAR(200), IN INSURANCE_TYPE SMALLINT, IN INSURANCE_NUMBER VARCHAR(50),
+    IN INSURANCE_START VARCHAR(10), IN INSURANCE_END VARCHAR(10), IN INTRODUCE VARCHAR(2000),
+    IN ID_CARD_URL VARCHAR(500), IN ID_CARD_FACE_URL VARCHAR(500), IN MY_FACE_ICON_URL VARCHAR(500),
+    IN WD_ACCOUNT_BANK VARCHAR(50), IN WD_ACCOUNT_NO VARCHAR(50), IN WD_ACCOUNT_NAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT TRUE;
+    IF MANAGER_ID = 0 THEN
+        INSERT INTO CO_MANAGER (co_id, state, name, tel, jumin_no, gender, address, address_detail, license_self,
+            license_nurse, license_nurse_assistant, license_social_worker, license_care_worker, license_other,
+            insurance_type, insurance_number, insurance_start, insurance_end, introduce, id_card_url,
+            id_card_face_url, my_face_icon_url, withdrawal_account_bank, withdrawal_account_no, withdrawal_account_name)
+        VALUES (CO_ID, STATE, NAME, TEL, JUMIN_NO, GENDER, ADDRESS, ADDRESS_DETAIL, LICENSE_SELF, LICENSE_NURSE,
+            LICENSE_NURSE_ASSISTANT, LICENSE_SOCIAL_WORKER, LICENSE_CARE_WORKER, LICENSE_OTHER, INSURANCE_TYPE,
+            INSURANCE_NUMBER, INSURANCE_START, INSURANCE_END, INTRODUCE, ID_CARD_URL, ID_CARD_FACE_URL,
+            MY_FACE_ICON_URL, WD_ACCOUNT_BANK, WD_ACCOUNT_NO, WD_ACCOUNT_NAME);
+        SELECT v_result AS RESULT, '매니저가 등록되었습니다.' AS MESSAGE;
+    ELSEIF EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID) THEN
+        UPDATE CO_MANAGER m SET m.co_id = CO_ID, m.state = STATE, m.name = NAME, m.tel = TEL, m.jumin_no = JUMIN_NO,
+            m.gender = GENDER, m.address = ADDRESS, m.address_detail = ADDRESS_DETAIL, m.license_self = LICENSE_SELF,
+            m.license_nurse = LICENSE_NURSE, m.license_nurse_assistant = LICENSE_NURSE_ASSISTANT,
+            m.license_social_worker = LICENSE_SOCIAL_WORKER, m.license_care_worker = LICENSE_CARE_WORKER,
+            m.license_other = LICENSE_OTHER, m.insurance_type = INSURANCE_TYPE, m.insurance_number = INSURANCE_NUMBER,
+            m.insurance_start = INSURANCE_START, m.insurance_end = INSURANCE_END, m.introduce = INTRODUCE,
+            m.id_card_url = IF(ID_CARD_URL = '', m.id_card_url, ID_CARD_URL),
+            m.id_card_face_url = IF(ID_CARD_FACE_URL = '', m.id_card_face_url, ID_CARD_FACE_URL),
+            m.my_face_icon_url = IF(MY_FACE_ICON_URL = '', m.my_face_icon_url, MY_FACE_ICON_URL),
+            m.withdrawal_account_bank = WD_ACCOUNT_BANK, m.withdrawal_account_no = WD_ACCOUNT_NO,
+            m.withdrawal_account_name = WD_ACCOUNT_NAME
+        WHERE m.manager_id = MANAGER_ID;
+        SELECT v_result AS RESULT, '매니저 정보가 수정되었습니다.' AS MESSAGE;
+    ELSE
+        SET v_result = FALSE;
+        SELECT v_result AS RESULT, '매니저 정보가 없습니다.' AS MESSAGE;
+    END IF;
+END //
+
+CREATE PROCEDURE USP_COMANAGER_STATE_UPDATE(IN MANAGER_ID INT, IN STATE INT, IN CO_UID INT, IN CO_USERNAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID);
+    UPDATE CO_MANAGER m SET m.state = STATE WHERE m.manager_id = MANAGER_ID;
+    SELECT v_result AS result, IF(v_result, '상태가 변경되었습니다.', '매니저 정보가 없습니다.') AS msg;
+END //
+
+-- Issues the manager a virtual account (a local number) if it has none yet.
+CREATE PROCEDURE USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE(IN MANAGER_ID INT, IN CO_UID INT, IN CO_USERNAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT FALSE;
+    DECLARE v_issued INT;
+    SELECT m.virtual_account_id INTO v_issued FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    IF v_issued = 0 THEN
+        UPDATE CO_MANAGER m SET m.virtual_account_id = m.manager_id,
+            m.virtual_account_name = CONCAT('9100', LPAD(m.manager_id, 8, '0'))
+        WHERE m.manager_id = MANAGER_ID;
+        SET v_result = TRUE;
+        SELECT v_result AS result, CONCAT('가상계좌가 발급되었습니다. ', m.virtual_account_name) AS msg
+        FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    ELSE
+        SELECT v_result AS result, IF(v_issued IS NULL, '매니저 정보가 없습니다.', '이미 발급된 가상계좌가 있습니다.') AS msg;
+    END IF;
+END //
+
+CREATE PROCEDURE USP_COMANAGER_WITHDRAWAL_ACCOUNT(IN MANAGER_ID INT, IN WD_ACCOUNT_BANK VARCHAR(50),
+    IN WD_ACCOUNT_NO VARCHAR(50), IN WD_ACCOUNT_NAME VARCHAR(50), IN CO_UID INT, IN CO_USERNAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID);
+    UPDATE CO_MANAGER m SET m.withdrawal_account_bank = WD_ACCOUNT_BANK, m.withdrawal_account_no = WD_ACCOUNT_NO,
+        m.withdrawal_account_name = WD_ACCOUNT_NAME
+    WHERE m.manager_id = MANAGER_ID;
+    SELECT v_result AS result, IF(v_result, '출금계좌가 등록되었습니다.', '매니저 정보가 없습니다.') AS msg;
+END //
+
+-- Certified managers (state 1 인증) of a member company (MEMBER_ID, 0 = all) with their order counts:
+-- isaccompany = their orders on ACCOMPANY_DT that are not cancelled, stateN_count = their orders in state N.
+CREATE PROCEDURE USP_COMANAGER_ASSIGN_LIST(IN MEMBER_ID INT, IN ACCOMPANY_DT VARCHAR(10))
+BEGIN
+    SELECT v.*,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id) AS total_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id
+                AND o.accompany_dt = IFNULL(ACCOMPANY_DT, '') AND o.state <> 6) AS isaccompany,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 2) AS state2_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 3) AS state3_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 4) AS state4_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 5) AS state5_count
+    FROM CO_MANAGER_View v
+    WHERE v.state = 1 AND (IFNULL(MEMBER_ID, 0) = 0 OR v.co_id = MEMBER_ID)
+    ORDER BY v.manager_id;
+END //
+
+-- Deposit: TYPE 0 top-up (충전), 1 gift (증정); the amount goes onto mileage and into the money book.
+CREATE PROCEDURE USP_COMANAGER_SAVE_MONEY_HISTORY(IN MANAGER_ID INT, IN TYPE INT, IN AMOUNT INT, IN REMARK VARCHAR(500))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID);
+    IF v_result THEN
+        UPDATE CO_MANAGER m SET m.mileage = m.mileage + AMOUNT WHERE m.manager_id = MANAGER_ID;
+        INSERT INTO CO_MANAGER_SAVE_MONEY (manager_id, type, sub_type, amount, balance, remark)
+        SELECT m.manager_id, 40, IF(TYPE = 1, '증정', '충전'), AMOUNT, m.mileage, IFNULL(REMARK, '')
+        FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+        SELECT v_result AS result, CONCAT(IF(TYPE = 1, '증정', '충전'), ' 완료, 잔액 ', m.mileage) AS msg
+        FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    ELSE
+        SELECT v_result AS result, '매니저 정보가 없습니다.' AS msg;
+    END IF;
+END //
+
+-- Every manager's last reported location (the program keeps those with login_state true).
+CREATE PROCEDURE USP_CO_MANAGER_LOCATION_LIST()
+BEGIN
+    SELECT m.co_id, p.co_center_name AS center_name, p.co_jisa_name AS jisa_name, m.manager_id, m.name, m.gender,
+           m.tel, m.login_state, m.lat, m.lng, IFNULL(m.location_dt, m.reg_dt) AS reg_dt
+    FROM CO_MANAGER m
+    JOIN ACCo_Company_Path p ON p.co_id = m.co_id
+    ORDER BY m.manager_id;
+END //
+
+DELIMITER ;
 
 -- ==========================================================================================
 -- Manager settlement reports
