@@ -89,7 +89,7 @@ public partial class ManagerDepositDialog
         var money = int.Parse(TbMoney.Text.Replace("充值金额", "").Replace("元", ""));
         var remark = TbRemark.Text.Trim();
 
-        new ShowInfoDialog(this, "提示", $"充值总金额为 {money:D} 金币\n确认充值吗？", "确定", false, "取消")
+        new ShowInfoDialog(this, "提示", $"充值总金额为 {money:D} 金币\n确认充值吗？", "确定", true, "取消")
         {
             ResultCallback = b =>
             {

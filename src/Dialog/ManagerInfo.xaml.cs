@@ -162,7 +162,7 @@ namespace AccompanyPC.Dialog
 
         private void BtAddress_OnClick(object sender, RoutedEventArgs e)
         {
-            AddressSearch addressSearch = new AddressSearch(this, true);
+            AddressSearch addressSearch = new AddressSearch(this, false);
             addressSearch.ResultCallback = result =>
             {
                 if (result == true)
