@@ -1220,6 +1220,43 @@ BEGIN
     SELECT result AS result, msg AS msg;
 END //
 
+-- Dashboard: the seven days up to dt (text 'yyyy-MM-dd'; today when it is not a date), oldest first. date0 is the
+-- day; dateN counts the orders that entered state N (ACCo_Order.dateN) that day.
+CREATE PROCEDURE ACCo_Order_Select_State_Count(IN dt VARCHAR(20))
+BEGIN
+    DECLARE last_day DATE DEFAULT IFNULL(DATE(dt), CURDATE());
+    SELECT DATE_FORMAT(k.day, '%Y-%m-%d') AS date0,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date1) = k.day) AS date1,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date2) = k.day) AS date2,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date3) = k.day) AS date3,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date4) = k.day) AS date4,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date5) = k.day) AS date5,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date6) = k.day) AS date6
+    FROM (SELECT last_day - INTERVAL w.n DAY AS day
+          FROM (SELECT 0 AS n UNION ALL SELECT 1 UNION ALL SELECT 2 UNION ALL SELECT 3
+                UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6) w) k
+    ORDER BY k.day;
+END //
+
+-- Dashboard: guests and managers registered on each of the seven days up to dt, oldest first.
+CREATE PROCEDURE ACCo_Order_Count_Reg(IN dt VARCHAR(20))
+BEGIN
+    DECLARE last_day DATE DEFAULT IFNULL(DATE(dt), CURDATE());
+    SELECT DATE_FORMAT(k.day, '%Y-%m-%d') AS date0,
+           (SELECT COUNT(*) FROM Guest g WHERE DATE(g.reg_dt) = k.day) AS guestCnt,
+           (SELECT COUNT(*) FROM CO_MANAGER m WHERE DATE(m.reg_dt) = k.day) AS managerCnt
+    FROM (SELECT last_day - INTERVAL w.n DAY AS day
+          FROM (SELECT 0 AS n UNION ALL SELECT 1 UNION ALL SELECT 2 UNION ALL SELECT 3
+                UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6) w) k
+    ORDER BY k.day;
+END //
+
+-- Dashboard totals: all guests and all managers.
+CREATE PROCEDURE ACCo_Guest_Count_Select(IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT (SELECT COUNT(*) FROM Guest g) AS guestCount, (SELECT COUNT(*) FROM CO_MANAGER m) AS managerCount;
+END //
+
 DELIMITER ;
 
 

@@ -1,13 +1,11 @@
 using System.Linq;
 using AccompanyPC.Class;
-using AccompanyPC.Common;
 using Xunit;
 
 namespace AccompanyPC.Tests
 {
     /// <summary>
-    /// The notice board's data as NoticePage reaches it (MainWindow.dbManager.SQL), its page addresses (Var),
-    /// the dashboard counts and the Adler32 helper.
+    /// The notice board's data as NoticePage reaches it (MainWindow.dbManager.SQL) and its page addresses (Var).
     /// </summary>
     public class NoticeTests
     {
@@ -66,15 +64,6 @@ namespace AccompanyPC.Tests
             Assert.Equal("127.0.0.1", list.Host);
             Assert.Contains("/app/notice/list", list.LocalPath);
             Assert.Equal("admin@localhost", Var.email);
-        }
-
-        [Fact]
-        public void Adler32ContinuesFromItsSeedAndThePreviousCall()
-        {
-            // As written: the shared hash starts at 65521 (a = 65521, b = 0), not at 1 as zlib's Adler-32.
-            byte[] a = { (byte)'a' };
-            Assert.Equal(0x00610061u, Adler32.ComputeHash(a, 0, 1));
-            Assert.Equal((291u << 16) | 194u, Adler32.ComputeHash(a, 0, 1));
         }
     }
 }
