@@ -76,6 +76,8 @@ namespace AccompanyPC
                 case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
                 case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
                 case "Company": return new Pages.CompanyPage();
+                case "Managers": return new Pages.ManagersPage();
+                case "Notice": return new Pages.NoticePage();
                 case "ManagerCalc": return new Pages.ManagerCalculateTabs.ManagerCalcTab();
                 case "ManagerAccountBook": return new Pages.ManagerCalculateTabs.ManagerAccountBookTab();
                 default:
