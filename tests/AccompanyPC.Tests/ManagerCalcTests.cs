@@ -68,6 +68,14 @@ namespace AccompanyPC.Tests
         private readonly ManagerCalcData d;
         public ManagerCalcTests(ManagerCalcData d) { this.d = d; }
 
+        [Fact]
+        public void SettlementScreenListsEveryManager()
+        {
+            var list = TestDb.Db.Manager.GetManagerCalcList(center_id: 0, jisa_id: 0, co_id: 0, member_id: 0);
+
+            Assert.Equal(new[] { "정산김", "정산이" }, list.Where(m => m.manager_id == d.M1 || m.manager_id == d.M2).Select(m => m.name));
+        }
+
         [Theory]
         [InlineData(false, false, new[] { 0, 1, 2, 3, 4 })]
         [InlineData(true, false, new[] { 3 })]
@@ -123,6 +131,18 @@ namespace AccompanyPC.Tests
             var order = mine[3];
             Assert.Equal(("Order revenue", 46020, "정산집", "정산병원", 60000, 12000), (order.type_string, order.amount, order.meeting, order.hospital, order.cost, order.commission));
             Assert.Equal(("정산이", 7000), all.Where(r => r.manager_id == d.M2 && r.type_string == "Top-up").Select(r => (r.name, r.amount)).Single());
+        }
+
+        [Fact]
+        public void DepositIsATopUpInTheAccountBook()
+        {
+            string today = DateTime.Today.ToString("yyyy-MM-dd");
+            Assert.True(TestDb.Db.Manager.ManagerSaveMoney(d.M2, 0, 12000, "정산충전").result);
+
+            var rows = TestDb.Db.Manager.GetReportManagerIndividualAccountBook(d.M2, today, today,
+                false, false, false, false, true, false, false, false);
+
+            Assert.Equal(("Top-up", 12000, "정산충전", 30680 + 7000 + 12000), rows.Select(r => (r.type_string, r.amount, r.remark, r.sum_total)).Single());
         }
 
         /// <summary>The same box (in the pages' order) keeps the same kind on the all-managers page and the individual tab.</summary>

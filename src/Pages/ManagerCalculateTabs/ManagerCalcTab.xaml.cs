@@ -228,7 +228,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
             int groupId = 0;
             int centerId = 0;
             int jisaId = 0;
-            List<ACCoManager> list = MainWindow.dbManager.Manager.GetManagerCalcList(center_id: centerId, jisa_id: jisaId, co_id: groupId, member_id: 1);
+            List<ACCoManager> list = MainWindow.dbManager.Manager.GetManagerCalcList(center_id: centerId, jisa_id: jisaId, co_id: groupId, member_id: 0);
             UpdateDataGrid(list);
             // This restores the previously chosen manager when the page is loaded again.
             if (mgSelectData.ManagerId > 0)
