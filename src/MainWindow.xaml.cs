@@ -78,6 +78,7 @@ namespace AccompanyPC
                 case "Company": return new Pages.CompanyPage();
                 case "Managers": return new Pages.ManagersPage();
                 case "Notice": return new Pages.NoticePage();
+                case "Guest": return new Pages.GuestPage();
                 default:
                     return null;
             }
