@@ -71,6 +71,7 @@ namespace AccompanyPC
         {
             switch (tag)
             {
+                case "OrderPage": return new Pages.OrderPage();
                 default:
                     return null;
             }

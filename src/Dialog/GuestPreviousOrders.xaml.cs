@@ -1,4 +1,3 @@
-using AccompanyPC.API;
 using AccompanyPC.Common;
 using AccompanyPC.Models;
 using System;

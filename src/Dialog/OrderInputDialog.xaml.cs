@@ -162,7 +162,7 @@ namespace AccompanyPC.Dialog
                 CmbHospital.SelectedIndex = 0;
             }
 
-            var session = SessionManager.GetSession("AccompanyPCSession");
+            var session = SessionManager.GetSession("userSession");
 
             if (session != null)
             {
@@ -389,7 +389,7 @@ namespace AccompanyPC.Dialog
 
             if (TbxPatientName.CText.Trim().Length == 0)
             {
-                new ShowInfoDialog(this, "알림", "보호자명을 입력해 주세요", "확인").Show();
+                new ShowInfoDialog(this, "알림", "환자명을 입력해 주세요", "확인").Show();
                 return;
             }
 
@@ -467,9 +467,9 @@ namespace AccompanyPC.Dialog
             }
 
             // Registration requires the charge window to be open and its data to pass. Payment
-            // (302) is sent even when the charge window is closed, and in that case no cost fields
+            // (정산) is sent even when the charge window is closed, and in that case no cost fields
             // are filled.
-            this.orderInfoSave(Order.order_id, 301, _cargeData);
+            this.orderInfoSave(Order.order_id, (int)ACCoOrder.OrderState.접수, _cargeData);
         }
 
 
@@ -490,12 +490,12 @@ namespace AccompanyPC.Dialog
                 _addcargeData = _ChargeInfo.GetAddChargeData();
             }
 
-            this.orderInfoSave(Order.order_id, 302, _cargeData, _addcargeData);
+            this.orderInfoSave(Order.order_id, (int)ACCoOrder.OrderState.정산, _cargeData, _addcargeData);
         }
 
         private void orderInfoSave(int orderId, int state, ChargeData cargeData=null , ChargeData addCargeData=null)
         {
-            var session = SessionManager.GetSession("AccompanyPCSession");
+            var session = SessionManager.GetSession("userSession");
             ACCompanyInfo data = new ACCompanyInfo();
             data.coId = _GuestInfo.CoId;
             data.orderId = orderId;
@@ -520,9 +520,9 @@ namespace AccompanyPC.Dialog
            
             try
             {
-                // Only text that is all digits after spaces are removed will parse. Anything else,
-                // including a unit suffix, stores a weight of 0.
-                string weight = TbxPatientWeight.CText.Replace(" ", "");
+                // Spaces and a "kg" unit (as setOrderInfo adds and the default "60 Kg" shows) are
+                // removed first. Any other text stores a weight of 0.
+                string weight = TbxPatientWeight.CText.Replace(" ", "").ToLower().Replace("kg", "");
                 data.aCCoPatient.Weight = Int32.Parse(weight);
             }
             catch (Exception ex)
@@ -612,9 +612,9 @@ namespace AccompanyPC.Dialog
             // res is treated as the id of the saved order. It is only used on the card path below.
             int res = MainWindow.dbManager.SQL.OrderRegister(data);
 
-            // The card-result check runs only when a card amount was sent and state is below 303.
+            // The card-result check runs only when a card amount was sent and state is below 종료.
             // Every other save goes straight to the success message.
-            if (data.CardAmt > 0 && data.state < 303)
+            if (data.CardAmt > 0 && data.state < (int)ACCoOrder.OrderState.종료)
             {
                 if (res > 0)
                 {
@@ -663,9 +663,10 @@ namespace AccompanyPC.Dialog
                 {
                     if (result == true)
                     {
-                        // Success closes through the same path as the close button, so the owner's
-                        // callback receives false here too.
-                        BtClose_OnClick(null, null);
+                        // Success closes the previous-orders window as the close button does, and
+                        // the owner's callback receives true.
+                        _PreviousOrderWindow?.Close();
+                        Close(true);
                     }
                 }
             }.Show();

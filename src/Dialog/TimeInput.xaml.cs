@@ -140,9 +140,14 @@ namespace AccompanyPC.Dialog
 
                 // 转换为24小时制
                 var time = DateTime.ParseExact(time12, "hh:mm", CultureInfo.InvariantCulture);
-                if (!isPm)
+                // 12:xx is hour 12 as parsed: AM makes it 00:xx, PM adds 12 to hours 1-11.
+                if (time.Hour == 12)
                 {
                     time = time.AddHours(-12);
+                }
+                if (isPm)
+                {
+                    time = time.AddHours(12);
                 }
 
                 // 更新24小时制显示
@@ -183,9 +188,14 @@ namespace AccompanyPC.Dialog
 
                 // 转换为24小时制
                 var time = DateTime.ParseExact(time12, "hh:mm", CultureInfo.InvariantCulture);
-                if (!isPm)
+                // 12:xx is hour 12 as parsed: AM makes it 00:xx, PM adds 12 to hours 1-11.
+                if (time.Hour == 12)
                 {
                     time = time.AddHours(-12);
+                }
+                if (isPm)
+                {
+                    time = time.AddHours(12);
                 }
 
                 // 更新24小时制显示
@@ -251,7 +261,7 @@ namespace AccompanyPC.Dialog
                 // 更新12小时制显示
                 TextBoxTimeStart12.Text = time24.ToString("hh:mm");
                 // 根据24小时制时间设置AM/PM
-                ToggleAmPmStart.IsChecked = time24.Hour < 12;
+                ToggleAmPmStart.IsChecked = time24.Hour >= 12;
                 // This reruns the 12-to-24 conversion from the new 12-hour text and toggle state.
                 // It rewrites the 24-hour box and refreshes the span. The outer handler has
                 // already set isUpdating, so that write does not re-enter here.
@@ -291,7 +301,7 @@ namespace AccompanyPC.Dialog
                 // 更新12小时制显示
                 TextBoxTimeEnd12.Text = time24.ToString("hh:mm");
                 // 根据24小时制时间设置AM/PM
-                ToggleAmPmEnd.IsChecked = time24.Hour < 12;
+                ToggleAmPmEnd.IsChecked = time24.Hour >= 12;
                 ToggleAmPm_Click(ToggleAmPmEnd, null);
 
                 TimeCorrect = true;

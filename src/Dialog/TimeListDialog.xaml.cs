@@ -72,7 +72,7 @@ namespace AccompanyPC.Dialog
 
         private void DeActiveEvent(object sender, EventArgs e)
         {
-            CloseDialog(true);
+            CloseDialog(false);
         }
         /// <summary>
         /// ダイアログを閉じ結果を返す
@@ -161,8 +161,8 @@ namespace AccompanyPC.Dialog
             if (TimeListBox.SelectedItem != null)
             {
                 string _timeStr = TimeListBox.SelectedItem.ToString();
-                // The space before the dash is kept, so "07:05 - AM 07:05" gives "07:05 ".
-                selectedTime24 = _timeStr.Split('-')[0];
+                // The space before the dash is dropped, so "07:05 - AM 07:05" gives "07:05".
+                selectedTime24 = _timeStr.Split('-')[0].Trim();
                 CloseDialog(true);
             }
         }
@@ -186,9 +186,8 @@ namespace AccompanyPC.Dialog
 
             if (e.Key == Key.Escape)
             {
-                // Escape reports true just like a pick, and selectedTime24 keeps its previous
-                // value.
-                CloseDialog(true);
+                // Escape reports false, so the field keeps its time.
+                CloseDialog(false);
             }
         }
     }

@@ -7,7 +7,7 @@ namespace AccompanyPC.Models
         /// The numeric values must match the codes stored in state. Renumbering shifts every status
         /// shown, and renaming a member changes the text StateName returns.
         /// </summary>
-        private enum OrderState : int
+        public enum OrderState : int
         {
             대기 = 0,
             접수 = 1,

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -98,16 +99,16 @@ namespace AccompanyPC.Pages
             if (!(DgOrders.SelectedItem is ACCoOrder selectedOrder))
                 return;
 
-            // State steps can be changed only on orders in state 5470; any other state gets a
+            // State steps can be changed only on assigned orders (배정); any other state gets a
             // notice and no database call.
-            if (selectedOrder.state != 5470)
+            if (selectedOrder.state != (int)ACCoOrder.OrderState.배정)
             {
                 var dialog2 = new ShowInfoDialog("알림", "배차된 콜만 변경 가능합니다.", "확인", false, "");
                 dialog2.Show();
                 return;
             }
             string stateName = clickedMenuItem.Header.ToString();
-            var result = MainWindow.dbManager.SQL.OrderStateStepUpdate(selectedOrder.order_id, 3486, stateName);
+            var result = MainWindow.dbManager.SQL.OrderStateStepUpdate(selectedOrder.order_id, (int)ACCoOrder.OrderState.배정, stateName);
             if (result.result == false)
             {
                 var dialog2 = new ShowInfoDialog("변경 실패", result.msg ?? "", "확인", true, "");
@@ -124,7 +125,7 @@ namespace AccompanyPC.Pages
 
             // As with state steps, the cancel reason sent is the menu item's header text.
             string stateName = clickedMenuItem.Header.ToString();
-            var result = MainWindow.dbManager.SQL.OrderCancel(selectedOrder.order_id, 5387, stateName);
+            var result = MainWindow.dbManager.SQL.OrderCancel(selectedOrder.order_id, (int)ACCoOrder.OrderState.취소, stateName);
             if (result.result == false)
             {
                 var dialog2 = new ShowInfoDialog("변경 실패", result.msg ?? "", "확인", true, "");
@@ -137,21 +138,22 @@ namespace AccompanyPC.Pages
             if (item is ACCoOrder carOrder)
             {
                 // Every check box widens the view: an order shows if any checked box matches it.
-                // For example, order_type 2439 with state 5472 is shown while FilterOrderTypeNew
-                // is checked, even though FilterStateDone starts unchecked.
-                if (FilterOrderTypeNew.IsChecked == true && carOrder.order_type == 2439) return true;
-                if (FilterOrderTypeCall.IsChecked == true && carOrder.order_type == 2440) return true;
-                if (FilterOrderTypeReservation.IsChecked == true && carOrder.order_type == 5438) return true;
+                // For example, an order of type 기타 (the 긴급 toggle of OrderInputDialog) in state
+                // 종료 is shown while FilterOrderTypeNew is checked, even though FilterStateDone
+                // starts unchecked.
+                if (FilterOrderTypeNew.IsChecked == true && carOrder.order_type == (int)OrderType.기타) return true;
+                if (FilterOrderTypeCall.IsChecked == true && carOrder.order_type == (int)OrderType.팻케어) return true;
+                if (FilterOrderTypeReservation.IsChecked == true && carOrder.order_type == (int)OrderType.귀가동행) return true;
                 // The app-call and queue boxes test state, not order_type.
                 if (FilterOrderTypeAppCall.IsChecked == true && carOrder.state == 0) return true;
-                if (FilterOrderTypeQueue.IsChecked == true && carOrder.state == 5439) return true;
+                if (FilterOrderTypeQueue.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.접수) return true;
                 
-                if (FilterStateWait.IsChecked == true && carOrder.state == 5440) return true;
-                if (FilterStateAssigned.IsChecked == true && carOrder.state == 5470) return true;
-                if (FilterStateBoarded.IsChecked == true && carOrder.state == 5471) return true;
-                if (FilterStateDone.IsChecked == true && carOrder.state == 5472) return true;
-                if (FilterStateCanceled.IsChecked == true && carOrder.state == 5473) return true;
-                if (FilterStateFailed.IsChecked == true && carOrder.state == 5474) return true;
+                if (FilterStateWait.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.대기) return true;
+                if (FilterStateAssigned.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.배정) return true;
+                if (FilterStateBoarded.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.시작) return true;
+                if (FilterStateDone.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.종료) return true;
+                if (FilterStateCanceled.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.취소) return true;
+                if (FilterStateFailed.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.문의) return true;
                 return false;
             }
 
@@ -200,6 +202,36 @@ namespace AccompanyPC.Pages
             // UpdateCarOrders runs on a pool thread so the dispatcher stays free. Anything it does
             // to controls, or to _carOrders behind the view, has to reach the UI thread.
             await Task.Run(() => UpdateCarOrders());
+        }
+
+        // 마지막으로 받은 주문의 변경시각: 다음 조회는 이 시각 이후에 바뀐 주문만 읽는다.
+        private string _lastUpdateDt = "2000-01-01 00:00:00";
+
+        private void UpdateCarOrders()
+        {
+            _isBusy = true;
+            try
+            {
+                var orders = MainWindow.dbManager.SQL.OrderSelect(_lastUpdateDt);
+                // _carOrders is bound to the grid, so it is changed on the UI thread only.
+                Dispatcher.Invoke(() =>
+                {
+                    foreach (var order in orders)
+                    {
+                        var old = _carOrders.FirstOrDefault(o => o.order_id == order.order_id);
+                        if (old != null) _carOrders[_carOrders.IndexOf(old)] = order;
+                        else _carOrders.Add(order);
+                        if (string.CompareOrdinal(order.update_dt, _lastUpdateDt) > 0) _lastUpdateDt = order.update_dt;
+                    }
+                });
+            }
+            catch (Exception ex)
+            {
+            }
+            finally
+            {
+                _isBusy = false;
+            }
         }
 
         private void MyPage_Loaded(object sender, RoutedEventArgs e)
@@ -318,16 +350,16 @@ namespace AccompanyPC.Pages
                 DgOrders.SelectedItem = row.Item;
                 if (DgOrders.SelectedItem is ACCoOrder selectedOrder)
                 {
-                    // Menu items follow the selected order's state: start only below 5470, assign
-                    // only below 5471, accept and cancel for any state but 5470, complete only for
-                    // 5470 or 5471.
-                    MenuStart.Visibility = selectedOrder.state < 5470 ? Visibility.Visible : Visibility.Collapsed;
-                    MenuAssign.Visibility = selectedOrder.state < 5471 ? Visibility.Visible : Visibility.Collapsed;
+                    // Menu items follow the selected order's state: start only below 배정, assign
+                    // only below 시작, accept and cancel for any state but 배정, complete only for
+                    // 배정 or 시작.
+                    MenuStart.Visibility = selectedOrder.state < (int)ACCoOrder.OrderState.배정 ? Visibility.Visible : Visibility.Collapsed;
+                    MenuAssign.Visibility = selectedOrder.state < (int)ACCoOrder.OrderState.시작 ? Visibility.Visible : Visibility.Collapsed;
                     
-                    MenuAccept.Visibility = selectedOrder.state != 5470 ? Visibility.Visible : Visibility.Collapsed;
-                    MenuCancel.Visibility = selectedOrder.state != 5470 ? Visibility.Visible : Visibility.Collapsed;
+                    MenuAccept.Visibility = selectedOrder.state != (int)ACCoOrder.OrderState.배정 ? Visibility.Visible : Visibility.Collapsed;
+                    MenuCancel.Visibility = selectedOrder.state != (int)ACCoOrder.OrderState.배정 ? Visibility.Visible : Visibility.Collapsed;
 
-                    MenuComplete.Visibility = selectedOrder.state == 5470 || selectedOrder.state == 5471
+                    MenuComplete.Visibility = selectedOrder.state == (int)ACCoOrder.OrderState.배정 || selectedOrder.state == (int)ACCoOrder.OrderState.시작
                         ? Visibility.Visible
                         : Visibility.Collapsed;
                 }
@@ -375,16 +407,16 @@ namespace AccompanyPC.Pages
                 case 5472:
                     new MSP_Tcp().Call("CALL", selectedOrder.guest_tel);
                     break;
-                // Tags 5473, 5474 and 5475 set the order state to 5471, 5472 and 5473
+                // Tags 5473, 5474 and 5475 set the order state to 시작, 종료 and 취소
                 // respectively.
                 case 5473:
-                    MainWindow.dbManager.SQL.OrderStateUpdate(selectedOrder.order_id, 5471);
+                    MainWindow.dbManager.SQL.OrderStateUpdate(selectedOrder.order_id, (int)ACCoOrder.OrderState.시작);
                     break;
                 case 5474:
-                    MainWindow.dbManager.SQL.OrderStateUpdate(selectedOrder.order_id, 5472);
+                    MainWindow.dbManager.SQL.OrderStateUpdate(selectedOrder.order_id, (int)ACCoOrder.OrderState.종료);
                     break;
                 case 5475:
-                    MainWindow.dbManager.SQL.OrderStateUpdate(selectedOrder.order_id, 5473);
+                    MainWindow.dbManager.SQL.OrderStateUpdate(selectedOrder.order_id, (int)ACCoOrder.OrderState.취소);
                     break;
                 case 5440:
                     // The grid stays disabled until the log dialog's ResultCallback runs.

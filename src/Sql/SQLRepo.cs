@@ -230,7 +230,7 @@ namespace AccompanyPC.Sql {
                 hospital_lng = float.Parse(reader["hospital_lng"].ToString()),
                 meeting_address = reader.GetString("meeting_address"),
                 meeting_detail = reader.GetString("meeting_detail"),
-                meeting_lat = float.Parse(reader["hospital_lat"].ToString()),
+                meeting_lat = float.Parse(reader["meeting_lat"].ToString()),
                 meeting_lng = float.Parse(reader["meeting_lng"].ToString()),
                 return_address = reader.GetString("return_address"),
                 return_detail = reader.GetString("return_detail"),
@@ -460,7 +460,7 @@ namespace AccompanyPC.Sql {
                     orderInfo.AccompanyHospital.lng = double.Parse(reader["hospital_lng"].ToString());
                     orderInfo.MeetingLocation.address = reader["meeting_address"].ToString();
                     orderInfo.MeetingLocation.address_detail = reader["meeting_detail"].ToString();
-                    orderInfo.MeetingLocation.lat = double.Parse(reader["hospital_lat"].ToString());
+                    orderInfo.MeetingLocation.lat = double.Parse(reader["meeting_lat"].ToString());
                     orderInfo.MeetingLocation.lng = double.Parse(reader["meeting_lng"].ToString());
                     orderInfo.ReturnLocation.address = reader["return_address"].ToString();
                     orderInfo.ReturnLocation.address_detail = reader["return_detail"].ToString();
@@ -901,13 +901,13 @@ namespace AccompanyPC.Sql {
 
         public List<object> selectCenterList() {
             List<object> resultList = new List<object>();
-            // The synthetic entry with id 0 is always first. Later entries carry the raw DataRow
-            // values as object, so id, level and p_id are not guaranteed to be int there.
+            // The synthetic entry with co_id 0 is always first. Later entries carry the raw DataRow
+            // values as object, so co_id, level and p_id are not guaranteed to be int there.
             resultList.Add(new {
-                id = (int) 0,
+                co_id = (int) 0,
                 level = 0,
                 p_id = 0,
-                name = "전체(삭제포함)"
+                co_name = "전체(삭제포함)"
             });
             // @all = 1 is passed by name, which matches the first entry's label that includes
             // deleted centers.
@@ -916,10 +916,10 @@ namespace AccompanyPC.Sql {
                 if (ds != null) {
                     foreach (DataRow row in ds.Tables["result_data"].Rows) {
                         resultList.Add(new {
-                            id = row["co_id"],
+                            co_id = row["co_id"],
                             level = row["level"],
                             p_id = row["p_id"],
-                            name = row["co_name"]
+                            co_name = row["co_name"]
                         });
                     }
                 }

@@ -129,6 +129,16 @@ namespace AccompanyPC.UserControls
             set { SetValue(InputFilterProperty, value); }
             get { return (InputFilterType)GetValue(InputFilterProperty); }
         }
+
+        // 입력 글자 가로 정렬
+        public TextAlignment CTextAlignment
+        {
+            set { TbxInput.TextAlignment = value; }
+            get { return TbxInput.TextAlignment; }
+        }
+
+        // 스타일 리소스 키 (CustomTextBlock 과 같은 이름으로 받아 둔다)
+        public string StyleResourceKey { get; set; }
         #endregion
 
         public CustomTextBox()
