@@ -71,7 +71,12 @@ namespace AccompanyPC
         {
             switch (tag)
             {
-                case "OrderPage": return new Pages.OrderPage();
+                case "Users": return new Pages.UsersPage();
+                case "MyInfo": new Dialog.MyInfoDialog(this).Show(); return null;
+                case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
+                case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
+                case "Company": return new Pages.CompanyPage();
+                case "Order": return new Pages.OrderPage();
                 default:
                     return null;
             }
