@@ -220,8 +220,8 @@ namespace AccompanyPC.Dialog
             ReturnLocation.lat = order.return_lat;
             ReturnLocation.lng = order.return_lng;
             TbxReturn.CText = order.return_detail;
-            ToggleButton_Fall_Yes.IsChecked = order.patient_fall_3month == "Y"; // 낙상
-            PatientPastHistoryYes.IsChecked = order.patient_past_history == "Y";
+            ToggleButton_Fall_Yes.IsChecked = order.patient_fall_3month == "True"; // 낙상
+            PatientPastHistoryYes.IsChecked = order.patient_past_history == "True";
             // The item is selected only if the stored text equals one of the four entries.
             CmbSignificant.SelectedItem = order.patient_assistive_device;
             TreatmentCheckbox.IsChecked = order.treatment_room;

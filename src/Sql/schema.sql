@@ -953,6 +953,191 @@ INSERT INTO ACCo_Bank (code, name) VALUES
 -- Orders: board, registration, state steps, cancel, assignment, job log
 -- ==========================================================================================
 
+-- What was done to an order, by whom (SQLRepo.JobLogSelect); written by the order procedures below.
+CREATE TABLE ACCo_Job_Log (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    order_id INT NOT NULL,
+    job VARCHAR(50) NOT NULL DEFAULT '',
+    memo VARCHAR(500) NOT NULL DEFAULT '',
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_joblog_order (order_id)
+);
+
+DELIMITER //
+
+-- One step row (ACCo_Order_Step, with the order's manager) and one job log row for a change of an order.
+CREATE PROCEDURE ACCo_Order_Log(IN order_id INT, IN step VARCHAR(100), IN job VARCHAR(50), IN memo VARCHAR(500),
+    IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    INSERT INTO ACCo_Order_Step (order_id, state, step, manager_id, manager_name, user_id, user_name)
+    SELECT o.order_id, o.state, step, o.manager_id, o.manager_name, IFNULL(user_id, 0), IFNULL(user_name, '')
+    FROM ACCo_Order o WHERE o.order_id = order_id;
+    INSERT INTO ACCo_Job_Log (order_id, job, memo, user_id, user_name)
+    VALUES (order_id, job, IFNULL(memo, ''), IFNULL(user_id, 0), IFNULL(user_name, ''));
+END //
+
+-- The board: orders changed at or after update_dt, of the companies under the caller's center (all of them
+-- for a group-level company).
+CREATE PROCEDURE ACCo_Order_Select(IN co_id INT, IN update_dt VARCHAR(30))
+BEGIN
+    DECLARE center_id INT DEFAULT 0;
+    SELECT IFNULL(MAX(p.co_center_id), 0) INTO center_id FROM ACCo_Company_Path p WHERE p.co_id = co_id;
+    SELECT v.* FROM ACCo_Order_View v
+    JOIN ACCo_Company_Path op ON op.co_id = v.co_id
+    WHERE v.update_dt >= IFNULL(NULLIF(update_dt, ''), '1900-01-01')
+      AND (center_id = 0 OR op.co_center_id = center_id)
+    ORDER BY v.update_dt, v.order_id;
+END //
+
+-- One order (OrderInfo passes order_id only; SelectOrderInfo also the user).
+CREATE PROCEDURE ACCo_Order_Select_one(IN order_id INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v WHERE v.order_id = order_id;
+END //
+
+-- The earlier orders of a guest's phone number (co_id 0: of every company), newest first.
+CREATE PROCEDURE ACCo_Order_Previous_Select1(IN co_id INT, IN guest_tel VARCHAR(50))
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v
+    WHERE v.guest_tel = REPLACE(guest_tel, '-', '') AND (IFNULL(co_id, 0) = 0 OR v.co_id = co_id)
+    ORDER BY v.accompany_dt DESC, v.order_id DESC;
+END //
+
+-- New order (order_id 0) or edit of one. An edit never moves the state back and keeps the assigned manager
+-- when none is given (OrderInputDialog sends manager 0). Gives the order_id.
+CREATE PROCEDURE ACCo_order_Register(IN co_id INT, IN order_id INT, IN order_type INT, IN state INT,
+    IN guest_id INT, IN guest_name VARCHAR(50), IN guest_tel VARCHAR(200), IN patient_id INT,
+    IN patient_name VARCHAR(50), IN patient_gender VARCHAR(10), IN patient_weight INT, IN patient_birthyear INT,
+    IN patient_relationship VARCHAR(50), IN patient_tel VARCHAR(200), IN patient_fall_3month BOOLEAN,
+    IN patient_past_history BOOLEAN, IN patient_assistive_device VARCHAR(200), IN accompany_dt VARCHAR(10),
+    IN accompany_time_start VARCHAR(10), IN accompany_time_end VARCHAR(10),
+    IN hospital_address VARCHAR(200), IN hospital_detail VARCHAR(200), IN hospital_lat DOUBLE, IN hospital_lng DOUBLE,
+    IN meeting_address VARCHAR(200), IN meeting_detail VARCHAR(200), IN meeting_lat DOUBLE, IN meeting_lng DOUBLE,
+    IN return_address VARCHAR(200), IN return_detail VARCHAR(200), IN return_lat DOUBLE, IN return_lng DOUBLE,
+    IN treatment_room BOOLEAN, IN significant VARCHAR(1000), IN manager_gender VARCHAR(10), IN manager_id INT,
+    IN manager_name VARCHAR(50), IN one_way BOOLEAN,
+    IN cost INT, IN commission INT, IN withholding_tex INT, IN other_expense_type VARCHAR(50), IN other_expense INT,
+    IN final_deposit INT, IN pay_cash INT, IN pay_transfer INT, IN pay_point INT, IN pay_card INT,
+    IN add_cost INT, IN add_commission INT, IN add_withholding_tex INT, IN add_other_expense_type VARCHAR(50),
+    IN add_other_expense INT, IN add_final_deposit INT, IN add_pay_cash INT, IN add_pay_transfer INT,
+    IN add_pay_point INT, IN add_pay_card INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE id INT DEFAULT IFNULL(order_id, 0);
+    IF id = 0 THEN
+        INSERT INTO ACCo_Order (co_id, order_type, state, guest_id, guest_name, guest_tel, patient_id, patient_name,
+            patient_gender, patient_weight, patient_birthyear, patient_relationship, patient_tel, patient_fall_3month,
+            patient_past_history, patient_assistive_device, accompany_dt, accompany_time_start, accompany_time_end,
+            hospital_address, hospital_detail, hospital_lat, hospital_lng, meeting_address, meeting_detail,
+            meeting_lat, meeting_lng, return_address, return_detail, return_lat, return_lng, treatment_room,
+            significant, manager_gender, manager_id, manager_name, one_way, user_id, user_name)
+        VALUES (co_id, order_type, state, guest_id, IFNULL(guest_name, ''), IFNULL(guest_tel, ''), IFNULL(patient_id, 0),
+            IFNULL(patient_name, ''), IFNULL(patient_gender, ''), IFNULL(patient_weight, 0), IFNULL(patient_birthyear, 0),
+            IFNULL(patient_relationship, ''), IFNULL(patient_tel, ''), IFNULL(patient_fall_3month, FALSE),
+            IFNULL(patient_past_history, FALSE), IFNULL(patient_assistive_device, ''), IFNULL(accompany_dt, ''),
+            IFNULL(accompany_time_start, ''), IFNULL(accompany_time_end, ''), IFNULL(hospital_address, ''),
+            IFNULL(hospital_detail, ''), IFNULL(hospital_lat, 0), IFNULL(hospital_lng, 0), IFNULL(meeting_address, ''),
+            IFNULL(meeting_detail, ''), IFNULL(meeting_lat, 0), IFNULL(meeting_lng, 0), IFNULL(return_address, ''),
+            IFNULL(return_detail, ''), IFNULL(return_lat, 0), IFNULL(return_lng, 0), IFNULL(treatment_room, FALSE),
+            IFNULL(significant, ''), IFNULL(manager_gender, ''), IFNULL(manager_id, 0), IFNULL(manager_name, ''),
+            IFNULL(one_way, FALSE), IFNULL(user_id, 0), IFNULL(user_name, ''));
+        SET id = LAST_INSERT_ID();
+    ELSE
+        UPDATE ACCo_Order o SET o.co_id = co_id, o.order_type = order_type, o.state = GREATEST(o.state, state),
+            o.guest_id = guest_id, o.guest_name = IFNULL(guest_name, ''), o.guest_tel = IFNULL(guest_tel, ''),
+            o.patient_id = IFNULL(patient_id, 0), o.patient_name = IFNULL(patient_name, ''),
+            o.patient_gender = IFNULL(patient_gender, ''), o.patient_weight = IFNULL(patient_weight, 0),
+            o.patient_birthyear = IFNULL(patient_birthyear, 0), o.patient_relationship = IFNULL(patient_relationship, ''),
+            o.patient_tel = IFNULL(patient_tel, ''), o.patient_fall_3month = IFNULL(patient_fall_3month, FALSE),
+            o.patient_past_history = IFNULL(patient_past_history, FALSE),
+            o.patient_assistive_device = IFNULL(patient_assistive_device, ''), o.accompany_dt = IFNULL(accompany_dt, ''),
+            o.accompany_time_start = IFNULL(accompany_time_start, ''), o.accompany_time_end = IFNULL(accompany_time_end, ''),
+            o.hospital_address = IFNULL(hospital_address, ''), o.hospital_detail = IFNULL(hospital_detail, ''),
+            o.hospital_lat = IFNULL(hospital_lat, 0), o.hospital_lng = IFNULL(hospital_lng, 0),
+            o.meeting_address = IFNULL(meeting_address, ''), o.meeting_detail = IFNULL(meeting_detail, ''),
+            o.meeting_lat = IFNULL(meeting_lat, 0), o.meeting_lng = IFNULL(meeting_lng, 0),
+            o.return_address = IFNULL(return_address, ''), o.return_detail = IFNULL(return_detail, ''),
+            o.return_lat = IFNULL(return_lat, 0), o.return_lng = IFNULL(return_lng, 0),
+            o.treatment_room = IFNULL(treatment_room, FALSE), o.significant = IFNULL(significant, ''),
+            o.manager_gender = IFNULL(manager_gender, ''),
+            o.manager_name = IF(IFNULL(manager_id, 0) > 0, IFNULL(manager_name, ''), o.manager_name),
+            o.manager_id = IF(IFNULL(manager_id, 0) > 0, manager_id, o.manager_id), o.one_way = IFNULL(one_way, FALSE)
+        WHERE o.order_id = id;
+    END IF;
+    UPDATE ACCo_Order o SET o.cost = IFNULL(cost, 0), o.commission = IFNULL(commission, 0),
+        o.withholding_tex = IFNULL(withholding_tex, 0), o.other_expense_type = IFNULL(other_expense_type, ''),
+        o.other_expense = IFNULL(other_expense, 0), o.final_deposit = IFNULL(final_deposit, 0),
+        o.pay_cash = IFNULL(pay_cash, 0), o.pay_transfer = IFNULL(pay_transfer, 0), o.pay_point = IFNULL(pay_point, 0),
+        o.pay_card = IFNULL(pay_card, 0), o.add_cost = IFNULL(add_cost, 0), o.add_commission = IFNULL(add_commission, 0),
+        o.add_withholding_tex = IFNULL(add_withholding_tex, 0),
+        o.add_other_expense_type = IFNULL(add_other_expense_type, ''), o.add_other_expense = IFNULL(add_other_expense, 0),
+        o.add_final_deposit = IFNULL(add_final_deposit, 0), o.add_pay_cash = IFNULL(add_pay_cash, 0),
+        o.add_pay_transfer = IFNULL(add_pay_transfer, 0), o.add_pay_point = IFNULL(add_pay_point, 0),
+        o.add_pay_card = IFNULL(add_pay_card, 0)
+    WHERE o.order_id = id;
+    CALL ACCo_Order_Log(id, IF(IFNULL(order_id, 0) = 0, '등록', '수정'), IF(IFNULL(order_id, 0) = 0, '등록', '수정'),
+        '', user_id, user_name);
+    SELECT id AS order_id;
+END //
+
+-- Set an order's state (시작, 종료, 취소 from the board's menu).
+CREATE PROCEDURE ACCo_Order_State_Update(IN order_id INT, IN state INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.state = state WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id),
+            '상태변경', (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id), user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '변경되었습니다.', '주문이 없습니다.') AS msg;
+END //
+
+-- Record a dispatch step (an "OS" code name) of an order and set its state.
+CREATE PROCEDURE ACCo_Order_State_Step_Update(IN order_id INT, IN state INT, IN step VARCHAR(100), IN user_id INT,
+    IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.state = state, o.order_step = IFNULL(step, '') WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, step, '배차단계', step, user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '변경되었습니다.', '주문이 없습니다.') AS msg;
+END //
+
+-- Cancel an order with a reason (a "CL" code name).
+CREATE PROCEDURE ACCo_Order_Cancel(IN order_id INT, IN state INT, IN reason VARCHAR(100), IN user_id INT,
+    IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.state = state, o.cancel_type = IFNULL(reason, '') WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, reason, '취소', reason, user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '취소되었습니다.', '주문이 없습니다.') AS msg;
+END //
+
+-- Assign a manager to an order (state 배정).
+CREATE PROCEDURE ACCo_Order_Manager_Assignment(IN order_id INT, IN manager_id INT, IN name VARCHAR(50), IN user_id INT,
+    IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.manager_id = manager_id, o.manager_name = IFNULL(name, ''), o.state = 2
+        WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, '배정', '매니저배정', name, user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '배정되었습니다.', '주문이 없습니다.') AS message, IFNULL(order_id, 0) AS order_id;
+END //
+
+-- The job log of an order after entry nid (0: all of it).
+CREATE PROCEDURE ACCo_Job_Log_Select(IN order_id INT, IN nid INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT j.nid, j.job, j.memo, j.user_name, DATE_FORMAT(j.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt
+    FROM ACCo_Job_Log j WHERE j.order_id = order_id AND j.nid > IFNULL(nid, 0) ORDER BY j.nid;
+END //
+
+DELIMITER ;
 
 -- ==========================================================================================
 -- Charges and card payments
