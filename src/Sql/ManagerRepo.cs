@@ -258,7 +258,9 @@ namespace AccompanyPC.Sql
                                 WITH (NOLOCK) WHERE MANAGER_ID = " + 
                                 string.Format(@"{0}", managerId);
 
-            return AES.DecryptText(iDB.GetQueryToTable(strsql).Rows[0]["tel"].ToString());
+            // An order with no manager (manager_id 0) finds no row: "" tells OrderPage to make no call.
+            DataTable table = iDB.GetQueryToTable(strsql);
+            return table.Rows.Count == 0 ? "" : AES.DecryptText(table.Rows[0]["tel"].ToString());
         }
         #endregion
         #region ManagerRegisterest 매니저등록

@@ -1139,6 +1139,25 @@ END //
 
 DELIMITER ;
 
+DELIMITER //
+
+-- Manual assignment from the board (ManagerRepo.ManagerManualAssign): the order gets the manager and state 배정.
+CREATE PROCEDURE USP_COMANAGER_MANUAL_ASSIGN(IN MANAGER_ID INT, IN ORDER_ID INT)
+BEGIN
+    DECLARE v_result BOOLEAN;
+    DECLARE v_name VARCHAR(50);
+    SELECT m.name INTO v_name FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    SET v_result = v_name IS NOT NULL AND EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = ORDER_ID);
+    IF v_result THEN
+        UPDATE ACCo_Order o SET o.manager_id = MANAGER_ID, o.manager_name = v_name, o.state = 2
+        WHERE o.order_id = ORDER_ID;
+        CALL ACCo_Order_Log(ORDER_ID, '배정', '매니저배정', v_name, 0, '');
+    END IF;
+    SELECT v_result AS result, IF(v_result, '배정되었습니다.', '주문 또는 매니저 정보가 없습니다.') AS msg;
+END //
+
+DELIMITER ;
+
 -- ==========================================================================================
 -- Charges and card payments
 -- ==========================================================================================

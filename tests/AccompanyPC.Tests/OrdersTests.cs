@@ -136,6 +136,24 @@ namespace AccompanyPC.Tests
         }
 
         [Fact]
+        public void ManagerPickedFromTheAssignListIsAssignedAndCalledByHisNumber()
+        {
+            int id = TestDb.Db.SQL.OrderRegister(NewOrder("01055550008"));
+            new SQLHelper().RunQueryEx("INSERT INTO CO_MANAGER (co_id, state, name, tel) VALUES (4, 1, '배정매니저', '01016160000')");
+
+            // AssignManagerList's list, then OrderPage.AssignManager with the picked manager
+            var manager = TestDb.Db.Manager.GetManagerAssignList().Single(m => m.name == "배정매니저");
+            var result = TestDb.Db.Manager.ManagerManualAssign(manager.manager_id, id);
+
+            Assert.True(result.result, result.msg);
+            var o = TestDb.Db.SQL.OrderInfo(id);
+            Assert.Equal(new object[] { "배정", manager.manager_id, "배정매니저" }, new object[] { o.StateName, o.manager_id, o.manager_name });
+            // menu 5471 (call the manager): his number, and "" (no call) for an order nobody is assigned to
+            Assert.Equal("01016160000", TestDb.Db.Manager.ManagerTelSearch(o.manager_id));
+            Assert.Equal("", TestDb.Db.Manager.ManagerTelSearch(0));
+        }
+
+        [Fact]
         public void PreviousOrdersAreTheGuestsOwnNewestFirst()
         {
             int first = TestDb.Db.SQL.OrderRegister(NewOrder("01055550006"));
