@@ -77,6 +77,7 @@ namespace AccompanyPC
                 case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
                 case "Company": return new Pages.CompanyPage();
                 case "Managers": return new Pages.ManagersPage();
+                case "Notice": return new Pages.NoticePage();
                 case "Order": return new Pages.OrderPage();
                 default:
                     return null;
