@@ -153,7 +153,7 @@ namespace AccompanyPC.Dialog
             _CenterList = MainWindow.dbManager.SQL.selectCenterList();
             foreach (dynamic center in _CenterList)
             {
-                CmbHospital.Items.Add(center.co_name.ToString());
+                CmbHospital.Items.Add(center.name.ToString());
             }
 
             // The first center is preselected so that a search always has a valid index to use.
@@ -251,10 +251,10 @@ namespace AccompanyPC.Dialog
                 // center and locked.
                 foreach (dynamic center in _CenterList)
                 {
-                    if (center.co_id == _GuestInfo.CoId)
+                    if (center.id == _GuestInfo.CoId)
                     {
-                        guestId = center.co_name;
-                        CmbHospital.Text = center.co_name;
+                        guestId = center.name;
+                        CmbHospital.Text = center.name;
                         CmbHospital.IsEnabled = false;
                         break;
                     }
@@ -870,7 +870,7 @@ namespace AccompanyPC.Dialog
             // This relies on CmbHospital's items lining up one-to-one with _CenterList, since
             // InitPage adds them in the same order. A SelectedIndex of -1, with no centers or no
             // selection, would throw here.
-            int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).co_id;
+            int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).id;
 
             // A search runs only with 8 or more characters once dashes are removed. One match
             // loads that guest. Several matches go to the result list. No match falls through to
@@ -1158,7 +1158,7 @@ namespace AccompanyPC.Dialog
             if(_GuestInfo != null)
             {
                 // The combo's current center is used here, not the guest's own CoId.
-                int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).co_id;
+                int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).id;
                 ShowPreviousOrderList(coId, _GuestInfo.tel);
             }
         }

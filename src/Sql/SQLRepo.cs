@@ -899,13 +899,13 @@ namespace AccompanyPC.Sql {
 
         public List<object> selectCenterList() {
             List<object> resultList = new List<object>();
-            // The synthetic entry with co_id 0 is always first. Later entries carry the raw DataRow
-            // values as object, so co_id, level and p_id are not guaranteed to be int there.
+            // The synthetic entry with id 0 is always first. Later entries carry the raw DataRow
+            // values as object, so id, level and p_id are not guaranteed to be int there.
             resultList.Add(new {
-                co_id = (int) 0,
+                id = (int) 0,
                 level = 0,
                 p_id = 0,
-                co_name = "전체(삭제포함)"
+                name = "전체(삭제포함)"
             });
             // @all = 1 is passed by name, which matches the first entry's label that includes
             // deleted centers.
@@ -914,10 +914,10 @@ namespace AccompanyPC.Sql {
                 if (ds != null) {
                     foreach (DataRow row in ds.Tables["result_data"].Rows) {
                         resultList.Add(new {
-                            co_id = row["co_id"],
+                            id = row["co_id"],
                             level = row["level"],
                             p_id = row["p_id"],
-                            co_name = row["co_name"]
+                            name = row["co_name"]
                         });
                     }
                 }

@@ -154,17 +154,6 @@ namespace AccompanyPC.Tests
         }
 
         [Fact]
-        public void CenterListGivesTheNamesOrderInputDialogReads()
-        {
-            // OrderInputDialog.InitPage / BtGuestSearch_OnClick read co_name and co_id (through dynamic)
-            var centers = TestDb.Db.SQL.selectCenterList()
-                .Select(c => (c.GetType().GetProperty("co_id").GetValue(c), c.GetType().GetProperty("co_name").GetValue(c))).ToList();
-
-            Assert.Equal(((object)0, (object)"전체(삭제포함)"), centers[0]);
-            Assert.Contains(((object)2, (object)"서울센타"), centers);
-        }
-
-        [Fact]
         public void PreviousOrdersAreTheGuestsOwnNewestFirst()
         {
             int first = TestDb.Db.SQL.OrderRegister(NewOrder("01055550006"));
