@@ -79,6 +79,7 @@ namespace AccompanyPC
                 case "Managers": return new Pages.ManagersPage();
                 case "Notice": return new Pages.NoticePage();
                 case "Guest": return new Pages.GuestPage();
+                case "Order": return new Pages.OrderPage();
                 default:
                     return null;
             }

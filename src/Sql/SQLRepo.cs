@@ -230,7 +230,7 @@ namespace AccompanyPC.Sql {
                 hospital_lng = float.Parse(reader["hospital_lng"].ToString()),
                 meeting_address = reader.GetString("meeting_address"),
                 meeting_detail = reader.GetString("meeting_detail"),
-                meeting_lat = float.Parse(reader["hospital_lat"].ToString()),
+                meeting_lat = float.Parse(reader["meeting_lat"].ToString()),
                 meeting_lng = float.Parse(reader["meeting_lng"].ToString()),
                 return_address = reader.GetString("return_address"),
                 return_detail = reader.GetString("return_detail"),
@@ -460,7 +460,7 @@ namespace AccompanyPC.Sql {
                     orderInfo.AccompanyHospital.lng = double.Parse(reader["hospital_lng"].ToString());
                     orderInfo.MeetingLocation.address = reader["meeting_address"].ToString();
                     orderInfo.MeetingLocation.address_detail = reader["meeting_detail"].ToString();
-                    orderInfo.MeetingLocation.lat = double.Parse(reader["hospital_lat"].ToString());
+                    orderInfo.MeetingLocation.lat = double.Parse(reader["meeting_lat"].ToString());
                     orderInfo.MeetingLocation.lng = double.Parse(reader["meeting_lng"].ToString());
                     orderInfo.ReturnLocation.address = reader["return_address"].ToString();
                     orderInfo.ReturnLocation.address_detail = reader["return_detail"].ToString();
