@@ -78,6 +78,8 @@ namespace AccompanyPC
                 case "Company": return new Pages.CompanyPage();
                 case "Managers": return new Pages.ManagersPage();
                 case "Notice": return new Pages.NoticePage();
+                case "Guest": return new Pages.GuestPage();
+                case "Order": return new Pages.OrderPage();
                 case "ManagerCalc": return new Pages.ManagerCalculateTabs.ManagerCalcTab();
                 case "ManagerAccountBook": return new Pages.ManagerCalculateTabs.ManagerAccountBookTab();
                 default:

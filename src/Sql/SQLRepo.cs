@@ -230,7 +230,7 @@ namespace AccompanyPC.Sql {
                 hospital_lng = float.Parse(reader["hospital_lng"].ToString()),
                 meeting_address = reader.GetString("meeting_address"),
                 meeting_detail = reader.GetString("meeting_detail"),
-                meeting_lat = float.Parse(reader["hospital_lat"].ToString()),
+                meeting_lat = float.Parse(reader["meeting_lat"].ToString()),
                 meeting_lng = float.Parse(reader["meeting_lng"].ToString()),
                 return_address = reader.GetString("return_address"),
                 return_detail = reader.GetString("return_detail"),
@@ -460,7 +460,7 @@ namespace AccompanyPC.Sql {
                     orderInfo.AccompanyHospital.lng = double.Parse(reader["hospital_lng"].ToString());
                     orderInfo.MeetingLocation.address = reader["meeting_address"].ToString();
                     orderInfo.MeetingLocation.address_detail = reader["meeting_detail"].ToString();
-                    orderInfo.MeetingLocation.lat = double.Parse(reader["hospital_lat"].ToString());
+                    orderInfo.MeetingLocation.lat = double.Parse(reader["meeting_lat"].ToString());
                     orderInfo.MeetingLocation.lng = double.Parse(reader["meeting_lng"].ToString());
                     orderInfo.ReturnLocation.address = reader["return_address"].ToString();
                     orderInfo.ReturnLocation.address_detail = reader["return_detail"].ToString();
@@ -810,7 +810,7 @@ namespace AccompanyPC.Sql {
 
         internal List<object> BillLogList(int co_id, int guest_id, int order_id) {
             ACCoUser user = SessionManager.GetSession("userSession");
-            string sql = string.Format("ACCo_Order_Payment_Log_Select {0},{1},{2},{3}", co_id, guest_id, order_id, user.login_id);
+            string sql = string.Format("ACCo_Order_Payment_Log_Select {0},{1},{2},'{3}'", co_id, guest_id, order_id, SqlEscape(user.login_id));
             List<object> ret = new List<object>();
             // Any error is swallowed. The list then holds only the rows added before the failure,
             // possibly none.
