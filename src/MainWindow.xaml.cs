@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using AccompanyPC.Models;
@@ -26,6 +27,25 @@ namespace AccompanyPC
         {
             InitializeComponent();
             _commonCodes = dbManager.SQL.GetCodeList();
+            ListenIncomingCalls();
+        }
+
+        /// <summary>
+        /// 전화 연동 장치의 착신 알림을 기다리다가, 걸려온 전화마다 수배정보 작성 창을 연다.
+        /// 장치에 연결할 수 없으면 착신 알림 없이 지낸다.
+        /// </summary>
+        private void ListenIncomingCalls()
+        {
+            new Thread(() =>
+            {
+                try
+                {
+                    new MSP_Tcp().Listen(new SQLRepo(), data => Dispatcher.Invoke(() => new Dialog.OrderInputDialog(this, data).Show()));
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
