@@ -76,6 +76,7 @@ namespace AccompanyPC
                 case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
                 case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
                 case "Guest": return new Pages.GuestPage();
+                case "OrderPage": return new Pages.OrderPage();
                 default:
                     return null;
             }
