@@ -77,6 +77,7 @@ namespace AccompanyPC
                 case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
                 case "Guest": return new Pages.GuestPage();
                 case "OrderPage": return new Pages.OrderPage();
+                case "Company": return new Pages.CompanyPage();
                 default:
                     return null;
             }
