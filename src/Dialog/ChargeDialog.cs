@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using AccompanyPC.Class;
@@ -29,13 +31,14 @@ public partial class ChargeDialog
     public ChargeDialog(OrderInputDialog _orderInputDialog)
     {
         // The pin setting is read before InitializeComponent. Setting IsChecked below does not
-        // raise Click, so SetChargeSnap is not called during construction.
+        // raise Click, so the owner is told the stored setting directly.
         mIsSnap = Properties.Settings.Default.ChargeSnap;
         InitializeComponent();
         Owner = _orderInputDialog;
         mGuest = null;
         mOrderInputDialog = _orderInputDialog;
         TgBtSnap.IsChecked = mIsSnap;
+        mOrderInputDialog.SetChargeSnap(mIsSnap);
 
         if (Order != null)
         {
@@ -242,26 +245,26 @@ public partial class ChargeDialog
                 Tbx_Card.IsEnabled = true;
                 Lb_CardPassState.Content = "승인";
                 Lb_CardPassState.Background = new SolidColorBrush(Colors.DarkBlue);
-                Btn_Card_BillPay.Content = BillPayType.취소.ToString();
+                Btn_Card_BillPay.Content = BillPayType.승인취소.ToString();
             }
             else if (acCoOrder.pay_card_result.Equals("E9999") || acCoOrder.pay_card_result.Equals("CANCEL"))
             {
                 Lb_CardPassState.Background =new SolidColorBrush(Colors.Red);
                 Lb_CardPassState.Content = "취소";
-                Btn_Card_BillPay.Content = BillPayType.결제.ToString();
+                Btn_Card_BillPay.Content = BillPayType.결제승인.ToString();
             }
-            else if (acCoOrder.state == 800 && !acCoOrder.pay_card_result.Equals("CANCEL") &&
+            else if (acCoOrder.state == (int)ACCoOrder.OrderState.정산 && !acCoOrder.pay_card_result.Equals("CANCEL") &&
                      acCoOrder.pay_card_result.Length == 0)
             {
                 Lb_CardPassState.Background =new SolidColorBrush(Colors.Red);
                 Lb_CardPassState.Content = "미정산";
-                Btn_Card_BillPay.Content = BillPayType.결제.ToString();
+                Btn_Card_BillPay.Content = BillPayType.결제승인.ToString();
             }
             else
             {
                 Lb_CardPassState.Background =new SolidColorBrush(Colors.Red);
                 Lb_CardPassState.Content = "실패";
-                Btn_Card_BillPay.Content = BillPayType.결제.ToString();
+                Btn_Card_BillPay.Content = BillPayType.결제승인.ToString();
             }
         }
 
@@ -271,27 +274,27 @@ public partial class ChargeDialog
             {
                 Lb_AddCardPassState.Content = "승인";
                 Lb_AddCardPassState.Background =new SolidColorBrush(Colors.DarkBlue);
-                Btn_AddCard_BillPay.Content = BillPayType.취소.ToString();
+                Btn_AddCard_BillPay.Content = BillPayType.승인취소.ToString();
             }
             else if (acCoOrder.add_pay_card_result.Equals("E9999") || acCoOrder.add_pay_card_result.Equals("CANCEL"))
             {
                 Lb_AddCardPassState.Background =new SolidColorBrush(Colors.Red);
                 Lb_AddCardPassState.Content = "취소";
-                Btn_AddCard_BillPay.Content = BillPayType.결제.ToString();
+                Btn_AddCard_BillPay.Content = BillPayType.결제승인.ToString();
             }
-            else if (acCoOrder.state == 800 && !acCoOrder.add_pay_card_result.Equals("CANCEL") &&
+            else if (acCoOrder.state == (int)ACCoOrder.OrderState.정산 && !acCoOrder.add_pay_card_result.Equals("CANCEL") &&
                      acCoOrder.add_pay_card_result.Length == 0)
             {
                 Lb_AddCardPassState.Background =new SolidColorBrush(Colors.Red);
         
                 Lb_AddCardPassState.Content = "미정산";
-                Btn_AddCard_BillPay.Content = BillPayType.결제.ToString();
+                Btn_AddCard_BillPay.Content = BillPayType.결제승인.ToString();
             }
             else
             {
                 Lb_AddCardPassState.Background =new SolidColorBrush(Colors.Red);
                 Lb_AddCardPassState.Content = "실패";
-                Btn_AddCard_BillPay.Content = BillPayType.결제.ToString();
+                Btn_AddCard_BillPay.Content = BillPayType.결제승인.ToString();
             }
         }
 
@@ -309,6 +312,8 @@ public partial class ChargeDialog
     {
         mIsSnap = TgBtSnap.IsChecked ?? false;
         mOrderInputDialog.SetChargeSnap(mIsSnap);
+        Properties.Settings.Default.ChargeSnap = mIsSnap;
+        Properties.Settings.Default.Save();
     }
 
     private void BtClose_OnClick(object sender, RoutedEventArgs e)
@@ -443,7 +448,7 @@ public partial class ChargeDialog
 
         string date1 = Order.date3;
         string date2 = Order.date4;
-        if (Order.state != 200 && string.IsNullOrEmpty(date1) || string.IsNullOrEmpty(date2))
+        if (Order.state != (int)ACCoOrder.OrderState.배정 && string.IsNullOrEmpty(date1) || string.IsNullOrEmpty(date2))
         {
             var info = new ShowInfoDialog("알림", "진행 시간이 없습니다.", "확인", true)
             {
@@ -505,9 +510,9 @@ public partial class ChargeDialog
     /// </summary>
     private void BtAccompanyFinish_OnClick(object sender, RoutedEventArgs e)
     {
-        // Checks run in this order: the state-600 rejection, the added-charge gate, the state-800
+        // Checks run in this order: the 종료 rejection, the added-charge gate, the 정산
         // requirement, card approval, and only then the save.
-        if (Order.state == 600)
+        if (Order.state == (int)ACCoOrder.OrderState.종료)
         {
             var info = new ShowInfoDialog(this, "알림", "이미 완료된 건입니다.", "확인", true)
             {
@@ -527,7 +532,7 @@ public partial class ChargeDialog
             return;
         }
 
-        if (Order.state != 800)
+        if (Order.state != (int)ACCoOrder.OrderState.정산)
         {
             var info = new ShowInfoDialog(this, "알림", "가능한 상태가 아닙니다.", "확인",
                 true)
@@ -539,7 +544,7 @@ public partial class ChargeDialog
         }
 
         // Completion works only from the added-payment section. The four amounts passed to
-        // OrderCompleteReg are the added cash, transfer, point and card values.
+        // OrderCompleteReg are the added cash, transfer, card and point values.
         var data = GetAddChargeData();
 
         #region << 프론트 계산 실패 형식 >>
@@ -567,7 +572,7 @@ public partial class ChargeDialog
             if (data.IsPass)
             {
                 var result = MainWindow.dbManager.SQL.OrderCompleteReg(Order.co_id, Order.order_id,
-                    data.CashAmt, data.TransferAmt, data.PointAmt, data.CardAmt);
+                    data.CashAmt, data.TransferAmt, data.CardAmt, data.PointAmt);
                 if (result.result)
                 {
                     var info = new ShowInfoDialog(this, "알림", result.msg, "확인", true)
@@ -718,6 +723,74 @@ public partial class ChargeDialog
         {
             Tbx_OnLostFocus(sender, null);
         }
+    }
+
+    /// <summary>
+    /// 차지 입력 후 결제 분배 합계를 차지에 맞추기
+    /// </summary>
+    private void Tbx_OnLostFocusPayTotalSetting(object sender)
+    {
+        SetDistribution(sender == Tbx_AddCharge, -1);
+    }
+
+    /// <summary>
+    /// 차지, 기타지출 변경시 수수료, 원천세, 최종입금 계산
+    /// </summary>
+    private void charge_TextChange(object sender)
+    {
+        var isAdd = sender == Tbx_AddCharge || sender == Tbx_AddOtherExpense;
+        var data = ChargeData.Calc(ACStringUtil.GetFormatNumber((isAdd ? Tbx_AddCharge : Tbx_Charge).Text),
+            ACStringUtil.GetFormatNumber((isAdd ? Tbx_AddOtherExpense : Tbx_OtherExpense).Text), MainWindow.settingValue);
+        (isAdd ? Tbx_AddCommission : Tbx_Commission).Text = data.Commission.ToString("#");
+        (isAdd ? Tbx_AddWithholdingTex : Tbx_WithholdingTex).Text = data.WithholdingTex.ToString("#");
+        (isAdd ? Tbx_AddFinalDeposit : Tbx_FinalDeposit).Text = data.FinalDeposit.ToString("#");
+    }
+
+    /// <summary>
+    /// 분배 금액 입력시 나머지 금액을 다른 켜진 수단으로 옮기기
+    /// </summary>
+    private void Distribution_TextChange(object sender)
+    {
+        var isAdd = Array.IndexOf(PayBoxes(true), sender) >= 0;
+        SetDistribution(isAdd, Array.IndexOf(PayBoxes(isAdd), sender));
+    }
+
+    /// <summary>
+    /// 분배 수단은 하나 이상 켜져 있어야 하며, 켜고 끌 때 금액을 다시 나눈다
+    /// </summary>
+    private void EnsureAtLeastOneToggleActive(object sender, RoutedEventArgs e)
+    {
+        // SetPayInfo sets the toggles from the order; its amounts are kept as they are.
+        if (!mIsEnableSave)
+            return;
+
+        var isAdd = Array.IndexOf(PayToggles(true), sender) >= 0;
+        if (PayToggles(isAdd).All(t => t.IsChecked != true))
+        {
+            ((ToggleButton)sender).IsChecked = true;
+            return;
+        }
+
+        SetDistribution(isAdd, -1);
+    }
+
+    // 분배 순서: 현금, 이체, 포인트, 카드
+    private ToggleButton[] PayToggles(bool isAdd) => isAdd
+        ? new[] { Tab_AddCash, Tab_AddTransfer, Tab_AddPoint, Tab_AddCard }
+        : new[] { Tb_Cash, Tb_Transfer, Tb_Point, Tb_Card };
+
+    private TextBox[] PayBoxes(bool isAdd) => isAdd
+        ? new[] { Tbx_AddCash, Tbx_AddTransfer, Tbx_AddPoint, Tbx_AddCard }
+        : new[] { Tbx_Cash, Tbx_Transfer, Tbx_Point, Tbx_Card };
+
+    private void SetDistribution(bool isAdd, int edited)
+    {
+        var boxes = PayBoxes(isAdd);
+        var amounts = ChargeData.SplitPay(ACStringUtil.GetFormatNumber((isAdd ? Tbx_AddCharge : Tbx_Charge).Text),
+            boxes.Select(b => ACStringUtil.GetFormatNumber(b.Text)).ToArray(),
+            PayToggles(isAdd).Select(t => t.IsChecked == true).ToArray(), edited);
+        for (var i = 0; i < boxes.Length; i++)
+            boxes[i].Text = amounts[i].ToString("#");
     }
 
     #endregion
@@ -912,21 +985,21 @@ public partial class ChargeDialog
         }
 
         //취소 로직
-        if (Btn_Card_BillPay.Content.Equals(BillPayType.취소.ToString()))
+        if (Btn_Card_BillPay.Content.Equals(BillPayType.승인취소.ToString()))
         {
-            var dialog = new ShowPayCancel(this, "알림", "[" + PayCardType.결제 + "]카드정보로 결제를 취소하시겠습니까?", "확인",
+            var dialog = new ShowPayCancel(this, "알림", "[" + PayCardType.기본요금 + "]카드정보로 결제를 취소하시겠습니까?", "확인",
                 true)
             {
                 ResultCallback = async (result, s) =>
                 {
                     if (result == true)
                     {
-                        Order.pay_card_type = PayCardType.결제;
-                        var response = await new RestAPI().PostAsync(ApiType.REFUND_CANCEL, new BillKeyCancelRequest
+                        Order.pay_card_type = PayCardType.기본요금;
+                        var response = await new RestAPI().PostAsync(ApiType.BillPayCancel, new BillKeyCancelRequest
                         {
-                            CoID = mGuest.GuestId,
+                            CoID = mGuest.CoId,
                             GuestID = mGuest.GuestId,
-                            UserID = SessionManager.GetSession("LoginSession").login_id,
+                            UserID = SessionManager.GetSession("userSession").login_id,
                             TID = Order.pay_card_tid,
                             Moid = Order.order_id,
                             AmtType = Order.pay_card_type.ToString(),
@@ -952,7 +1025,7 @@ public partial class ChargeDialog
                                 };
         
                                 info.Show();
-                                Btn_Card_BillPay.Content = BillPayType.결제.ToString();
+                                Btn_Card_BillPay.Content = BillPayType.결제승인.ToString();
                             }
                             else
                             {
@@ -1002,7 +1075,7 @@ public partial class ChargeDialog
             Order.pay_transfer = ACStringUtil.GetFormatNumber(Tbx_Transfer.Text);
             Order.pay_point = ACStringUtil.GetFormatNumber(Tbx_Point.Text);
             Order.pay_card = ACStringUtil.GetFormatNumber(Tbx_Card.Text);
-            Order.pay_card_type = PayCardType.결제;
+            Order.pay_card_type = PayCardType.기본요금;
             BillKeyManager billKeyManager = new BillKeyManager(this, mGuest, Order, Order.pay_card)
             {
                 ResultCallback = resault =>
@@ -1057,21 +1130,21 @@ public partial class ChargeDialog
             return;
         }
 
-        if (Btn_AddCard_BillPay.Content.Equals(BillPayType.취소.ToString()))
+        if (Btn_AddCard_BillPay.Content.Equals(BillPayType.승인취소.ToString()))
         {
-            var dialog = new ShowPayCancel(this, "알림", "[" + PayCardType.결제 + "]카드정보로 결제를 취소하시겠습니까?", "확인",
+            var dialog = new ShowPayCancel(this, "알림", "[" + PayCardType.추가요금 + "]카드정보로 결제를 취소하시겠습니까?", "확인",
                 true)
             {
                 ResultCallback = async (result, s) =>
                 {
                     if (result == true)
                     {
-                        Order.pay_card_type = PayCardType.결제;
-                        var response = await new RestAPI().PostAsync(ApiType.REFUND_CANCEL, new BillKeyCancelRequest
+                        Order.pay_card_type = PayCardType.추가요금;
+                        var response = await new RestAPI().PostAsync(ApiType.BillPayCancel, new BillKeyCancelRequest
                         {
-                            CoID = mGuest.GuestId,
+                            CoID = mGuest.CoId,
                             GuestID = mGuest.GuestId,
-                            UserID = SessionManager.GetSession("LoginSession").login_id,
+                            UserID = SessionManager.GetSession("userSession").login_id,
                             TID = Order.add_pay_card_tid,
                             Moid = Order.order_id,
                             AmtType = Order.pay_card_type.ToString(),
@@ -1097,7 +1170,7 @@ public partial class ChargeDialog
                                 info.Show();
                                 // Order's added result fields are updated only for the two
                                 // cancelled codes, and SetPayInfo below redraws from them.
-                                Btn_Card_BillPay.Content = BillPayType.결제.ToString();
+                                Btn_AddCard_BillPay.Content = BillPayType.결제승인.ToString();
                             }
                             else
                             {
@@ -1130,7 +1203,7 @@ public partial class ChargeDialog
             Order.add_pay_transfer = ACStringUtil.GetFormatNumber(Tbx_AddTransfer.Text);
             Order.add_pay_point = ACStringUtil.GetFormatNumber(Tbx_AddPoint.Text);
             Order.add_pay_card = ACStringUtil.GetFormatNumber(Tbx_AddCard.Text);
-            Order.pay_card_type = PayCardType.결제;
+            Order.pay_card_type = PayCardType.추가요금;
             var billKeyManager = new BillKeyManager(this, mGuest, Order, Order.add_pay_card)
             {
                 ResultCallback = resault =>

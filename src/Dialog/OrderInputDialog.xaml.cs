@@ -624,10 +624,10 @@ namespace AccompanyPC.Dialog
                     // switches to its edit-mode title and buttons.
                     SetOrderInfo(order);
 
-                    // Any pay_card_result other than "O" counts as a failed card charge.
+                    // Any pay_card_result other than "0000" counts as a failed card charge.
                     // Confirming the prompt restarts billing in the charge window, and the dialog
                     // stays open.
-                    if (!order.pay_card_result.Equals("O"))
+                    if (!order.pay_card_result.Equals("0000"))
                     {
                         new ShowInfoDialog(this, "알림", $"결제에 실패 하였습니다. {data.CardAmt}", "결제등록")
                         {

@@ -10,6 +10,7 @@ namespace AccompanyPC.Models
 
         public string Name { get; set; }
         public string Code { get; set; }
+        public int _id { get; set; }
 
         /// <summary>
         /// Controls without a display template show ToString, so lists show Name.

@@ -862,6 +862,16 @@ namespace AccompanyPC.Sql {
             return iDB.RunQueryEx(sql);
         }
 
+        /// <summary>
+        /// 요금 설정을 읽는 지점: 로그인한 사용자의 소속 회사.
+        /// </summary>
+        public Branch CBranchInfo {
+            get {
+                ACCoUser user = SessionManager.GetSession("userSession");
+                return new Branch(user.co_id.ToString(), "") { _id = user.co_id };
+            }
+        }
+
         public ChargeCalcValue set_charge_info(int co_id, string start, string end) {
             string sql = string.Format("ACCo_Order_Charge_Info_Select {0}, '{1}', '{2}'", co_id, SqlEscape(start), SqlEscape(end));
             try {
