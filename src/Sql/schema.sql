@@ -958,6 +958,90 @@ INSERT INTO ACCo_Bank (code, name) VALUES
 -- Charges and card payments
 -- ==========================================================================================
 
+-- The charge settings come from the company's row (ACCo_Company, issue "Companies"): base_charge for the first
+-- base_time minutes, then over_charge for every started over_time minutes; commission and with_holding_tex are
+-- the company's manager_commission_rate and with_holding_tex as fractions (0.2, 0.033). start/end are 'HH:mm'.
+-- result is false when the company has no base time set.
+DELIMITER //
+
+CREATE PROCEDURE ACCo_Order_Charge_Info_Select(IN co_id INT, IN `start` VARCHAR(10), IN `end` VARCHAR(10))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT FALSE;
+    DECLARE v_total_min, v_over_min, v_over_cnt, v_base_time, v_base_charge, v_over_time, v_over_charge,
+            v_total_pay INT DEFAULT 0;
+    DECLARE v_rate, v_tex_rate DECIMAL(10,4) DEFAULT 0;
+
+    SELECT IFNULL(MAX(c.base_time), 0), IFNULL(MAX(c.base_charge), 0), IFNULL(MAX(c.over_time), 0),
+           IFNULL(MAX(c.over_charge), 0), IFNULL(MAX(CAST(c.manager_commission_rate AS DECIMAL(10,4))), 0),
+           IFNULL(MAX(CAST(c.with_holding_tex AS DECIMAL(10,4))), 0)
+      INTO v_base_time, v_base_charge, v_over_time, v_over_charge, v_rate, v_tex_rate
+      FROM ACCo_Company c WHERE c.co_id = co_id;
+
+    SET ok = v_base_time > 0;
+    SET v_total_min = GREATEST(0, IFNULL((TIME_TO_SEC(CAST(`end` AS TIME)) - TIME_TO_SEC(CAST(`start` AS TIME))) DIV 60, 0));
+    SET v_over_min = GREATEST(0, v_total_min - v_base_time);
+    SET v_over_cnt = IF(v_over_time > 0, CEIL(v_over_min / v_over_time), 0);
+    SET v_total_pay = v_base_charge + v_over_cnt * v_over_charge;
+
+    SELECT ok AS result, IF(ok, '', '요금 설정이 없습니다.') AS msg,
+           v_total_min AS TotalMinutes, v_over_min AS OverMinute, v_over_cnt AS OverMinuteCont,
+           v_total_pay AS TotalPay, v_base_charge AS BasePay, v_over_cnt * v_over_charge AS AddPay,
+           FLOOR(v_total_pay * v_rate) AS CommssionPay, FLOOR(v_total_pay * v_tex_rate) AS WithHoldingTex,
+           v_base_time AS BaseTime, v_base_charge AS BaseCharge, v_over_time AS OverTime, v_over_charge AS OverCharge,
+           v_rate AS commission, v_tex_rate AS with_holding_tex;
+END //
+
+-- "완료": the added payment split is stored and the order ends (state 5 종료), with a step row.
+CREATE PROCEDURE ACCo_Order_Complete(IN co_id INT, IN order_id INT, IN add_pay_cash INT, IN add_pay_transfer INT,
+                                     IN add_pay_card INT, IN add_pay_point INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT FALSE;
+    DECLARE v_state INT DEFAULT -1;
+    SELECT IFNULL(MAX(o.state), -1) INTO v_state FROM ACCo_Order o WHERE o.order_id = order_id AND o.co_id = co_id;
+
+    IF v_state = -1 THEN
+        SELECT ok AS result, '주문 정보가 없습니다.' AS msg;
+    ELSEIF v_state = 5 THEN
+        SELECT ok AS result, '이미 완료된 건입니다.' AS msg;
+    ELSE
+        UPDATE ACCo_Order o
+           SET o.add_pay_cash = IFNULL(add_pay_cash, 0), o.add_pay_transfer = IFNULL(add_pay_transfer, 0),
+               o.add_pay_card = IFNULL(add_pay_card, 0), o.add_pay_point = IFNULL(add_pay_point, 0), o.state = 5
+         WHERE o.order_id = order_id;
+        INSERT INTO ACCo_Order_Step (order_id, state, step, manager_id, manager_name, user_id, user_name)
+        SELECT o.order_id, o.state, '완료', o.manager_id, o.manager_name, IFNULL(user_id, 0), IFNULL(user_name, '')
+          FROM ACCo_Order o WHERE o.order_id = order_id;
+        SET ok = TRUE;
+        SELECT ok AS result, '완료되었습니다.' AS msg;
+    END IF;
+END //
+
+-- The payment split after a card approval: plus_minus true (the default) for the base amounts (pay_*), false for
+-- the added ones (add_pay_*); each call is logged as '결제등록'.
+CREATE PROCEDURE ACCo_Order_Payment_Reg(IN order_id INT, IN pay_cash INT, IN pay_transfer INT, IN pay_point INT,
+                                        IN pay_card INT, IN user_id INT, IN user_name VARCHAR(50), IN plus_minus BOOLEAN)
+BEGIN
+    IF IFNULL(plus_minus, TRUE) THEN
+        UPDATE ACCo_Order o
+           SET o.pay_cash = IFNULL(pay_cash, 0), o.pay_transfer = IFNULL(pay_transfer, 0),
+               o.pay_point = IFNULL(pay_point, 0), o.pay_card = IFNULL(pay_card, 0)
+         WHERE o.order_id = order_id;
+    ELSE
+        UPDATE ACCo_Order o
+           SET o.add_pay_cash = IFNULL(pay_cash, 0), o.add_pay_transfer = IFNULL(pay_transfer, 0),
+               o.add_pay_point = IFNULL(pay_point, 0), o.add_pay_card = IFNULL(pay_card, 0)
+         WHERE o.order_id = order_id;
+    END IF;
+    INSERT INTO ACCo_Order_Payment_Log (co_id, guest_id, order_id, log_type, payment_method, cash, transfer, point,
+                                        card, result, user_id, user_name)
+    SELECT o.co_id, o.guest_id, o.order_id, '결제등록', IF(IFNULL(plus_minus, TRUE), '기본요금', '추가요금'),
+           IFNULL(pay_cash, 0), IFNULL(pay_transfer, 0), IFNULL(pay_point, 0), IFNULL(pay_card, 0), TRUE,
+           IFNULL(user_id, 0), IFNULL(user_name, '')
+      FROM ACCo_Order o WHERE o.order_id = order_id;
+END //
+
+DELIMITER ;
+
 
 -- ==========================================================================================
 -- Care managers: list, registration, deposits, locations
