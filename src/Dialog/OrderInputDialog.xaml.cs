@@ -153,7 +153,7 @@ namespace AccompanyPC.Dialog
             _CenterList = MainWindow.dbManager.SQL.selectCenterList();
             foreach (dynamic center in _CenterList)
             {
-                CmbHospital.Items.Add(center.co_name.ToString());
+                CmbHospital.Items.Add(center.name.ToString());
             }
 
             // The first center is preselected so that a search always has a valid index to use.
@@ -162,7 +162,7 @@ namespace AccompanyPC.Dialog
                 CmbHospital.SelectedIndex = 0;
             }
 
-            var session = SessionManager.GetSession("AccompanyPCSession");
+            var session = SessionManager.GetSession("userSession");
 
             if (session != null)
             {
@@ -220,8 +220,8 @@ namespace AccompanyPC.Dialog
             ReturnLocation.lat = order.return_lat;
             ReturnLocation.lng = order.return_lng;
             TbxReturn.CText = order.return_detail;
-            ToggleButton_Fall_Yes.IsChecked = order.patient_fall_3month == "Y"; // 낙상
-            PatientPastHistoryYes.IsChecked = order.patient_past_history == "Y";
+            ToggleButton_Fall_Yes.IsChecked = order.patient_fall_3month == "True"; // 낙상
+            PatientPastHistoryYes.IsChecked = order.patient_past_history == "True";
             // The item is selected only if the stored text equals one of the four entries.
             CmbSignificant.SelectedItem = order.patient_assistive_device;
             TreatmentCheckbox.IsChecked = order.treatment_room;
@@ -251,10 +251,10 @@ namespace AccompanyPC.Dialog
                 // center and locked.
                 foreach (dynamic center in _CenterList)
                 {
-                    if (center.co_id == _GuestInfo.CoId)
+                    if (center.id == _GuestInfo.CoId)
                     {
-                        guestId = center.co_name;
-                        CmbHospital.Text = center.co_name;
+                        guestId = center.name;
+                        CmbHospital.Text = center.name;
                         CmbHospital.IsEnabled = false;
                         break;
                     }
@@ -389,7 +389,7 @@ namespace AccompanyPC.Dialog
 
             if (TbxPatientName.CText.Trim().Length == 0)
             {
-                new ShowInfoDialog(this, "알림", "보호자명을 입력해 주세요", "확인").Show();
+                new ShowInfoDialog(this, "알림", "환자명을 입력해 주세요", "확인").Show();
                 return;
             }
 
@@ -467,9 +467,9 @@ namespace AccompanyPC.Dialog
             }
 
             // Registration requires the charge window to be open and its data to pass. Payment
-            // (302) is sent even when the charge window is closed, and in that case no cost fields
+            // (정산) is sent even when the charge window is closed, and in that case no cost fields
             // are filled.
-            this.orderInfoSave(Order.order_id, 301, _cargeData);
+            this.orderInfoSave(Order.order_id, (int)ACCoOrder.OrderState.접수, _cargeData);
         }
 
 
@@ -490,12 +490,12 @@ namespace AccompanyPC.Dialog
                 _addcargeData = _ChargeInfo.GetAddChargeData();
             }
 
-            this.orderInfoSave(Order.order_id, 302, _cargeData, _addcargeData);
+            this.orderInfoSave(Order.order_id, (int)ACCoOrder.OrderState.정산, _cargeData, _addcargeData);
         }
 
         private void orderInfoSave(int orderId, int state, ChargeData cargeData=null , ChargeData addCargeData=null)
         {
-            var session = SessionManager.GetSession("AccompanyPCSession");
+            var session = SessionManager.GetSession("userSession");
             ACCompanyInfo data = new ACCompanyInfo();
             data.coId = _GuestInfo.CoId;
             data.orderId = orderId;
@@ -520,9 +520,9 @@ namespace AccompanyPC.Dialog
            
             try
             {
-                // Only text that is all digits after spaces are removed will parse. Anything else,
-                // including a unit suffix, stores a weight of 0.
-                string weight = TbxPatientWeight.CText.Replace(" ", "");
+                // Spaces and a "kg" unit (as setOrderInfo adds and the default "60 Kg" shows) are
+                // removed first. Any other text stores a weight of 0.
+                string weight = TbxPatientWeight.CText.Replace(" ", "").ToLower().Replace("kg", "");
                 data.aCCoPatient.Weight = Int32.Parse(weight);
             }
             catch (Exception ex)
@@ -612,9 +612,9 @@ namespace AccompanyPC.Dialog
             // res is treated as the id of the saved order. It is only used on the card path below.
             int res = MainWindow.dbManager.SQL.OrderRegister(data);
 
-            // The card-result check runs only when a card amount was sent and state is below 303.
+            // The card-result check runs only when a card amount was sent and state is below 종료.
             // Every other save goes straight to the success message.
-            if (data.CardAmt > 0 && data.state < 303)
+            if (data.CardAmt > 0 && data.state < (int)ACCoOrder.OrderState.종료)
             {
                 if (res > 0)
                 {
@@ -624,10 +624,10 @@ namespace AccompanyPC.Dialog
                     // switches to its edit-mode title and buttons.
                     SetOrderInfo(order);
 
-                    // Any pay_card_result other than "O" counts as a failed card charge.
+                    // Any pay_card_result other than "0000" counts as a failed card charge.
                     // Confirming the prompt restarts billing in the charge window, and the dialog
                     // stays open.
-                    if (!order.pay_card_result.Equals("O"))
+                    if (!order.pay_card_result.Equals("0000"))
                     {
                         new ShowInfoDialog(this, "알림", $"결제에 실패 하였습니다. {data.CardAmt}", "결제등록")
                         {
@@ -663,9 +663,10 @@ namespace AccompanyPC.Dialog
                 {
                     if (result == true)
                     {
-                        // Success closes through the same path as the close button, so the owner's
-                        // callback receives false here too.
-                        BtClose_OnClick(null, null);
+                        // Success closes the previous-orders window as the close button does, and
+                        // the owner's callback receives true.
+                        _PreviousOrderWindow?.Close();
+                        Close(true);
                     }
                 }
             }.Show();
@@ -869,7 +870,7 @@ namespace AccompanyPC.Dialog
             // This relies on CmbHospital's items lining up one-to-one with _CenterList, since
             // InitPage adds them in the same order. A SelectedIndex of -1, with no centers or no
             // selection, would throw here.
-            int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).co_id;
+            int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).id;
 
             // A search runs only with 8 or more characters once dashes are removed. One match
             // loads that guest. Several matches go to the result list. No match falls through to
@@ -1157,7 +1158,7 @@ namespace AccompanyPC.Dialog
             if(_GuestInfo != null)
             {
                 // The combo's current center is used here, not the guest's own CoId.
-                int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).co_id;
+                int coId = ((dynamic)_CenterList[CmbHospital.SelectedIndex]).id;
                 ShowPreviousOrderList(coId, _GuestInfo.tel);
             }
         }

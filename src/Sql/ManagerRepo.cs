@@ -51,7 +51,7 @@ namespace AccompanyPC.Sql
                         manager_id = DataReaderEx.GetInt32(rd, "manager_id"),
                         state = DataReaderEx.GetInt32(rd, "state"),
                         name = DataReaderEx.GetString(rd, "name"),
-                        tel = DataReaderEx.GetString(rd, "tel"),
+                        tel = AES.DecryptText(DataReaderEx.GetString(rd, "tel")),
                         gender = DataReaderEx.GetString(rd, "gender"),
                         jumin_no = AES.DecryptText(DataReaderEx.GetString(rd, "jumin_no")),
                         address = DataReaderEx.GetString(rd, "address"),
@@ -184,7 +184,7 @@ namespace AccompanyPC.Sql
            ,manager_id = DataReaderEx.GetInt32(rd,"manager_id")
            ,state = DataReaderEx.GetInt32(rd, "state")
            ,name = DataReaderEx.GetString(rd, "name")
-           ,tel = DataReaderEx.GetString(rd, "tel")
+           ,tel = AES.DecryptText(DataReaderEx.GetString(rd, "tel"))
            ,gender = DataReaderEx.GetString(rd, "gender")
            ,jumin_no = AES.DecryptText(DataReaderEx.GetString(rd, "jumin_no"))
            ,address = DataReaderEx.GetString(rd, "address")
@@ -258,7 +258,9 @@ namespace AccompanyPC.Sql
                                 WITH (NOLOCK) WHERE MANAGER_ID = " + 
                                 string.Format(@"{0}", managerId);
 
-            return iDB.GetQueryToTable(strsql).Rows[0]["tel"].ToString();
+            // An order with no manager (manager_id 0) finds no row: "" tells OrderPage to make no call.
+            DataTable table = iDB.GetQueryToTable(strsql);
+            return table.Rows.Count == 0 ? "" : AES.DecryptText(table.Rows[0]["tel"].ToString());
         }
         #endregion
         #region ManagerRegisterest 매니저등록
@@ -270,8 +272,8 @@ namespace AccompanyPC.Sql
                 + string.Format(@"{0},", info.manager_id)
                 + string.Format(@"{0},", info.state)
                 + "'" + EscapeSql(info.name)
-                + "','" + EscapeSql(info.tel)
-                + "','" + EscapeSql(info.jumin_no)
+                + "','" + EscapeSql(info.Tel)
+                + "','" + EscapeSql(info.jumin_no.Encrypt())
                 + "','" + EscapeSql(info.gender)
                 + "','" + EscapeSql(info.address)
                 + "','" + EscapeSql(info.address_detail)
@@ -437,13 +439,13 @@ namespace AccompanyPC.Sql
         #endregion
         #region 리포트 개인 출결현황
 
-        public List<ManagerIndividualAccountBook> GetReportManagerIndividualAccountBook(int manager_id, string start_dt, string end_dt,  bool option_00, bool option_10, bool option_20, bool option_30,  bool option_01, bool option_11, bool option_21, bool option_31)
+        public List<ManagerIndividualAccountBook> GetReportManagerIndividualAccountBook(int manager_id, string start_dt, string end_dt,  bool option_00, bool option_10, bool option_20, bool option_30,  bool option_40, bool option_01, bool option_11, bool option_21)
         {
             List<ManagerIndividualAccountBook> list = new List<ManagerIndividualAccountBook>();
             string sql = string.Format(@"USP_REPORT_COMANAGER_ACCOUNT_BOOK @MANAGER_ID={0}, @START_DT='{1}', @END_DT='{2}', @CO_ID='{3}', @OPTION_00={4}, @OPTION_10={5}, @OPTION_20={6}, @OPTION_30={7}",
                                             manager_id, EscapeSql(start_dt), EscapeSql(end_dt), 0, option_00, option_10, option_20, option_30)
-                       + string.Format(@",@OPTION_01={0}, @OPTION_11={1}, @OPTION_21={2}, @OPTION_31={3}, @OPTION_41=0 ",
-                                            option_01, option_11, option_21, option_31);
+                       + string.Format(@",@OPTION_40={0}, @OPTION_01={1}, @OPTION_11={2}, @OPTION_21={3}, @OPTION_31=0, @OPTION_41=0 ",
+                                            option_40, option_01, option_11, option_21);
             using (SqlDataReader rd = iDB.GetQueryToDataReader(sql))
             {
                 while (rd.Read())
@@ -540,7 +542,7 @@ namespace AccompanyPC.Sql
                         manager_id = DataReaderEx.GetInt32(rd, "manager_id"),
                         name = DataReaderEx.GetString(rd, "name"),
                         gender = DataReaderEx.GetString(rd, "gender"),
-                        tel = DataReaderEx.GetString(rd, "tel"),
+                        tel = AES.DecryptText(DataReaderEx.GetString(rd, "tel")),
 
                         login_state = DataReaderEx.GetBoolean(rd, "login_state"),
                         lat = DataReaderEx.GetDouble(rd, "lat"),

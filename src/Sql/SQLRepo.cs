@@ -230,7 +230,7 @@ namespace AccompanyPC.Sql {
                 hospital_lng = float.Parse(reader["hospital_lng"].ToString()),
                 meeting_address = reader.GetString("meeting_address"),
                 meeting_detail = reader.GetString("meeting_detail"),
-                meeting_lat = float.Parse(reader["hospital_lat"].ToString()),
+                meeting_lat = float.Parse(reader["meeting_lat"].ToString()),
                 meeting_lng = float.Parse(reader["meeting_lng"].ToString()),
                 return_address = reader.GetString("return_address"),
                 return_detail = reader.GetString("return_detail"),
@@ -460,7 +460,7 @@ namespace AccompanyPC.Sql {
                     orderInfo.AccompanyHospital.lng = double.Parse(reader["hospital_lng"].ToString());
                     orderInfo.MeetingLocation.address = reader["meeting_address"].ToString();
                     orderInfo.MeetingLocation.address_detail = reader["meeting_detail"].ToString();
-                    orderInfo.MeetingLocation.lat = double.Parse(reader["hospital_lat"].ToString());
+                    orderInfo.MeetingLocation.lat = double.Parse(reader["meeting_lat"].ToString());
                     orderInfo.MeetingLocation.lng = double.Parse(reader["meeting_lng"].ToString());
                     orderInfo.ReturnLocation.address = reader["return_address"].ToString();
                     orderInfo.ReturnLocation.address_detail = reader["return_detail"].ToString();
@@ -646,10 +646,8 @@ namespace AccompanyPC.Sql {
                              + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name))
                              + "";
                 DataTable data = iDB.GetQueryToTable(sql);
-                // Success is reported whenever the call does not throw; the returned table is not
-                // inspected.
-                result.result = true;
-                result.msg = "저장완료";
+                result.result = bool.Parse(data.Rows[0]["result"].ToString());
+                result.msg = data.Rows[0]["msg"].ToString();
             } catch (Exception ex) { }
             return result;
         }
@@ -697,7 +695,7 @@ namespace AccompanyPC.Sql {
                 // 데이터가 있다면
                 while (reader.Read()) {
                     // guestCnt and managerCnt must be integers; a NULL in either throws.
-                    var graph = new GraphRegData(reader["date0"].ToString(), int.Parse(reader["guestCnt"].ToString()), int.Parse(reader["managerCnt"].ToString()));
+                    var graph = new GraphRegData(reader["date0"].ToString(), int.Parse(reader["managerCnt"].ToString()), int.Parse(reader["guestCnt"].ToString()));
                     ret.Add(graph);
                 }
                 return ret;
@@ -860,6 +858,16 @@ namespace AccompanyPC.Sql {
             string sql = string.Format("ACCo_Order_Payment_Reg {0},{1},{2},{3},{4},{5},'{6}', @plus_minus=false",
                 order.order_id, order.add_pay_cash, order.add_pay_transfer, order.add_pay_point, order.add_pay_card, user.user_id, SqlEscape(user.user_name));
             return iDB.RunQueryEx(sql);
+        }
+
+        /// <summary>
+        /// 요금 설정을 읽는 지점: 로그인한 사용자의 소속 회사.
+        /// </summary>
+        public Branch CBranchInfo {
+            get {
+                ACCoUser user = SessionManager.GetSession("userSession");
+                return new Branch(user.co_id.ToString(), "") { _id = user.co_id };
+            }
         }
 
         public ChargeCalcValue set_charge_info(int co_id, string start, string end) {

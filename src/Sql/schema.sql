@@ -1013,25 +1013,701 @@ DELIMITER ;
 -- Orders: board, registration, state steps, cancel, assignment, job log
 -- ==========================================================================================
 
+-- What was done to an order, by whom (SQLRepo.JobLogSelect); written by the order procedures below.
+CREATE TABLE ACCo_Job_Log (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    order_id INT NOT NULL,
+    job VARCHAR(50) NOT NULL DEFAULT '',
+    memo VARCHAR(500) NOT NULL DEFAULT '',
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    KEY ix_joblog_order (order_id)
+);
+
+DELIMITER //
+
+-- One step row (ACCo_Order_Step, with the order's manager) and one job log row for a change of an order.
+CREATE PROCEDURE ACCo_Order_Log(IN order_id INT, IN step VARCHAR(100), IN job VARCHAR(50), IN memo VARCHAR(500),
+    IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    INSERT INTO ACCo_Order_Step (order_id, state, step, manager_id, manager_name, user_id, user_name)
+    SELECT o.order_id, o.state, step, o.manager_id, o.manager_name, IFNULL(user_id, 0), IFNULL(user_name, '')
+    FROM ACCo_Order o WHERE o.order_id = order_id;
+    INSERT INTO ACCo_Job_Log (order_id, job, memo, user_id, user_name)
+    VALUES (order_id, job, IFNULL(memo, ''), IFNULL(user_id, 0), IFNULL(user_name, ''));
+END //
+
+-- The board: orders changed at or after update_dt, of the companies under the caller's center (all of them
+-- for a group-level company).
+CREATE PROCEDURE ACCo_Order_Select(IN co_id INT, IN update_dt VARCHAR(30))
+BEGIN
+    DECLARE center_id INT DEFAULT 0;
+    SELECT IFNULL(MAX(p.co_center_id), 0) INTO center_id FROM ACCo_Company_Path p WHERE p.co_id = co_id;
+    SELECT v.* FROM ACCo_Order_View v
+    JOIN ACCo_Company_Path op ON op.co_id = v.co_id
+    WHERE v.update_dt >= IFNULL(NULLIF(update_dt, ''), '1900-01-01')
+      AND (center_id = 0 OR op.co_center_id = center_id)
+    ORDER BY v.update_dt, v.order_id;
+END //
+
+-- One order (OrderInfo passes order_id only; SelectOrderInfo also the user).
+CREATE PROCEDURE ACCo_Order_Select_one(IN order_id INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v WHERE v.order_id = order_id;
+END //
+
+-- The earlier orders of a guest's phone number (co_id 0: of every company), newest first.
+CREATE PROCEDURE ACCo_Order_Previous_Select1(IN co_id INT, IN guest_tel VARCHAR(50))
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v
+    WHERE v.guest_tel = REPLACE(guest_tel, '-', '') AND (IFNULL(co_id, 0) = 0 OR v.co_id = co_id)
+    ORDER BY v.accompany_dt DESC, v.order_id DESC;
+END //
+
+-- New order (order_id 0) or edit of one. An edit never moves the state back and keeps the assigned manager
+-- when none is given (OrderInputDialog sends manager 0). Gives the order_id.
+CREATE PROCEDURE ACCo_order_Register(IN co_id INT, IN order_id INT, IN order_type INT, IN state INT,
+    IN guest_id INT, IN guest_name VARCHAR(50), IN guest_tel VARCHAR(200), IN patient_id INT,
+    IN patient_name VARCHAR(50), IN patient_gender VARCHAR(10), IN patient_weight INT, IN patient_birthyear INT,
+    IN patient_relationship VARCHAR(50), IN patient_tel VARCHAR(200), IN patient_fall_3month BOOLEAN,
+    IN patient_past_history BOOLEAN, IN patient_assistive_device VARCHAR(200), IN accompany_dt VARCHAR(10),
+    IN accompany_time_start VARCHAR(10), IN accompany_time_end VARCHAR(10),
+    IN hospital_address VARCHAR(200), IN hospital_detail VARCHAR(200), IN hospital_lat DOUBLE, IN hospital_lng DOUBLE,
+    IN meeting_address VARCHAR(200), IN meeting_detail VARCHAR(200), IN meeting_lat DOUBLE, IN meeting_lng DOUBLE,
+    IN return_address VARCHAR(200), IN return_detail VARCHAR(200), IN return_lat DOUBLE, IN return_lng DOUBLE,
+    IN treatment_room BOOLEAN, IN significant VARCHAR(1000), IN manager_gender VARCHAR(10), IN manager_id INT,
+    IN manager_name VARCHAR(50), IN one_way BOOLEAN,
+    IN cost INT, IN commission INT, IN withholding_tex INT, IN other_expense_type VARCHAR(50), IN other_expense INT,
+    IN final_deposit INT, IN pay_cash INT, IN pay_transfer INT, IN pay_point INT, IN pay_card INT,
+    IN add_cost INT, IN add_commission INT, IN add_withholding_tex INT, IN add_other_expense_type VARCHAR(50),
+    IN add_other_expense INT, IN add_final_deposit INT, IN add_pay_cash INT, IN add_pay_transfer INT,
+    IN add_pay_point INT, IN add_pay_card INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE id INT DEFAULT IFNULL(order_id, 0);
+    IF id = 0 THEN
+        INSERT INTO ACCo_Order (co_id, order_type, state, guest_id, guest_name, guest_tel, patient_id, patient_name,
+            patient_gender, patient_weight, patient_birthyear, patient_relationship, patient_tel, patient_fall_3month,
+            patient_past_history, patient_assistive_device, accompany_dt, accompany_time_start, accompany_time_end,
+            hospital_address, hospital_detail, hospital_lat, hospital_lng, meeting_address, meeting_detail,
+            meeting_lat, meeting_lng, return_address, return_detail, return_lat, return_lng, treatment_room,
+            significant, manager_gender, manager_id, manager_name, one_way, user_id, user_name)
+        VALUES (co_id, order_type, state, guest_id, IFNULL(guest_name, ''), IFNULL(guest_tel, ''), IFNULL(patient_id, 0),
+            IFNULL(patient_name, ''), IFNULL(patient_gender, ''), IFNULL(patient_weight, 0), IFNULL(patient_birthyear, 0),
+            IFNULL(patient_relationship, ''), IFNULL(patient_tel, ''), IFNULL(patient_fall_3month, FALSE),
+            IFNULL(patient_past_history, FALSE), IFNULL(patient_assistive_device, ''), IFNULL(accompany_dt, ''),
+            IFNULL(accompany_time_start, ''), IFNULL(accompany_time_end, ''), IFNULL(hospital_address, ''),
+            IFNULL(hospital_detail, ''), IFNULL(hospital_lat, 0), IFNULL(hospital_lng, 0), IFNULL(meeting_address, ''),
+            IFNULL(meeting_detail, ''), IFNULL(meeting_lat, 0), IFNULL(meeting_lng, 0), IFNULL(return_address, ''),
+            IFNULL(return_detail, ''), IFNULL(return_lat, 0), IFNULL(return_lng, 0), IFNULL(treatment_room, FALSE),
+            IFNULL(significant, ''), IFNULL(manager_gender, ''), IFNULL(manager_id, 0), IFNULL(manager_name, ''),
+            IFNULL(one_way, FALSE), IFNULL(user_id, 0), IFNULL(user_name, ''));
+        SET id = LAST_INSERT_ID();
+    ELSE
+        UPDATE ACCo_Order o SET o.co_id = co_id, o.order_type = order_type, o.state = GREATEST(o.state, state),
+            o.guest_id = guest_id, o.guest_name = IFNULL(guest_name, ''), o.guest_tel = IFNULL(guest_tel, ''),
+            o.patient_id = IFNULL(patient_id, 0), o.patient_name = IFNULL(patient_name, ''),
+            o.patient_gender = IFNULL(patient_gender, ''), o.patient_weight = IFNULL(patient_weight, 0),
+            o.patient_birthyear = IFNULL(patient_birthyear, 0), o.patient_relationship = IFNULL(patient_relationship, ''),
+            o.patient_tel = IFNULL(patient_tel, ''), o.patient_fall_3month = IFNULL(patient_fall_3month, FALSE),
+            o.patient_past_history = IFNULL(patient_past_history, FALSE),
+            o.patient_assistive_device = IFNULL(patient_assistive_device, ''), o.accompany_dt = IFNULL(accompany_dt, ''),
+            o.accompany_time_start = IFNULL(accompany_time_start, ''), o.accompany_time_end = IFNULL(accompany_time_end, ''),
+            o.hospital_address = IFNULL(hospital_address, ''), o.hospital_detail = IFNULL(hospital_detail, ''),
+            o.hospital_lat = IFNULL(hospital_lat, 0), o.hospital_lng = IFNULL(hospital_lng, 0),
+            o.meeting_address = IFNULL(meeting_address, ''), o.meeting_detail = IFNULL(meeting_detail, ''),
+            o.meeting_lat = IFNULL(meeting_lat, 0), o.meeting_lng = IFNULL(meeting_lng, 0),
+            o.return_address = IFNULL(return_address, ''), o.return_detail = IFNULL(return_detail, ''),
+            o.return_lat = IFNULL(return_lat, 0), o.return_lng = IFNULL(return_lng, 0),
+            o.treatment_room = IFNULL(treatment_room, FALSE), o.significant = IFNULL(significant, ''),
+            o.manager_gender = IFNULL(manager_gender, ''),
+            o.manager_name = IF(IFNULL(manager_id, 0) > 0, IFNULL(manager_name, ''), o.manager_name),
+            o.manager_id = IF(IFNULL(manager_id, 0) > 0, manager_id, o.manager_id), o.one_way = IFNULL(one_way, FALSE)
+        WHERE o.order_id = id;
+    END IF;
+    UPDATE ACCo_Order o SET o.cost = IFNULL(cost, 0), o.commission = IFNULL(commission, 0),
+        o.withholding_tex = IFNULL(withholding_tex, 0), o.other_expense_type = IFNULL(other_expense_type, ''),
+        o.other_expense = IFNULL(other_expense, 0), o.final_deposit = IFNULL(final_deposit, 0),
+        o.pay_cash = IFNULL(pay_cash, 0), o.pay_transfer = IFNULL(pay_transfer, 0), o.pay_point = IFNULL(pay_point, 0),
+        o.pay_card = IFNULL(pay_card, 0), o.add_cost = IFNULL(add_cost, 0), o.add_commission = IFNULL(add_commission, 0),
+        o.add_withholding_tex = IFNULL(add_withholding_tex, 0),
+        o.add_other_expense_type = IFNULL(add_other_expense_type, ''), o.add_other_expense = IFNULL(add_other_expense, 0),
+        o.add_final_deposit = IFNULL(add_final_deposit, 0), o.add_pay_cash = IFNULL(add_pay_cash, 0),
+        o.add_pay_transfer = IFNULL(add_pay_transfer, 0), o.add_pay_point = IFNULL(add_pay_point, 0),
+        o.add_pay_card = IFNULL(add_pay_card, 0)
+    WHERE o.order_id = id;
+    CALL ACCo_Order_Log(id, IF(IFNULL(order_id, 0) = 0, '등록', '수정'), IF(IFNULL(order_id, 0) = 0, '등록', '수정'),
+        '', user_id, user_name);
+    SELECT id AS order_id;
+END //
+
+-- Set an order's state (시작, 종료, 취소 from the board's menu).
+CREATE PROCEDURE ACCo_Order_State_Update(IN order_id INT, IN state INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.state = state WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id),
+            '상태변경', (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id), user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '변경되었습니다.', '주문이 없습니다.') AS msg;
+END //
+
+-- Record a dispatch step (an "OS" code name) of an order and set its state.
+CREATE PROCEDURE ACCo_Order_State_Step_Update(IN order_id INT, IN state INT, IN step VARCHAR(100), IN user_id INT,
+    IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.state = state, o.order_step = IFNULL(step, '') WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, step, '배차단계', step, user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '변경되었습니다.', '주문이 없습니다.') AS msg;
+END //
+
+-- Cancel an order with a reason (a "CL" code name).
+CREATE PROCEDURE ACCo_Order_Cancel(IN order_id INT, IN state INT, IN reason VARCHAR(100), IN user_id INT,
+    IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.state = state, o.cancel_type = IFNULL(reason, '') WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, reason, '취소', reason, user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '취소되었습니다.', '주문이 없습니다.') AS msg;
+END //
+
+-- Assign a manager to an order (state 배정).
+CREATE PROCEDURE ACCo_Order_Manager_Assignment(IN order_id INT, IN manager_id INT, IN name VARCHAR(50), IN user_id INT,
+    IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    IF ok THEN
+        UPDATE ACCo_Order o SET o.manager_id = manager_id, o.manager_name = IFNULL(name, ''), o.state = 2
+        WHERE o.order_id = order_id;
+        CALL ACCo_Order_Log(order_id, '배정', '매니저배정', name, user_id, user_name);
+    END IF;
+    SELECT ok AS result, IF(ok, '배정되었습니다.', '주문이 없습니다.') AS message, IFNULL(order_id, 0) AS order_id;
+END //
+
+-- The job log of an order after entry nid (0: all of it).
+CREATE PROCEDURE ACCo_Job_Log_Select(IN order_id INT, IN nid INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT j.nid, j.job, j.memo, j.user_name, DATE_FORMAT(j.reg_dt, '%Y-%m-%d %H:%i:%s') AS reg_dt
+    FROM ACCo_Job_Log j WHERE j.order_id = order_id AND j.nid > IFNULL(nid, 0) ORDER BY j.nid;
+END //
+
+DELIMITER ;
+
+DELIMITER //
+
+-- Manual assignment from the board (ManagerRepo.ManagerManualAssign): the order gets the manager and state 배정.
+CREATE PROCEDURE USP_COMANAGER_MANUAL_ASSIGN(IN MANAGER_ID INT, IN ORDER_ID INT)
+BEGIN
+    DECLARE v_result BOOLEAN;
+    DECLARE v_name VARCHAR(50);
+    SELECT m.name INTO v_name FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    SET v_result = v_name IS NOT NULL AND EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = ORDER_ID);
+    IF v_result THEN
+        UPDATE ACCo_Order o SET o.manager_id = MANAGER_ID, o.manager_name = v_name, o.state = 2
+        WHERE o.order_id = ORDER_ID;
+        CALL ACCo_Order_Log(ORDER_ID, '배정', '매니저배정', v_name, 0, '');
+    END IF;
+    SELECT v_result AS result, IF(v_result, '배정되었습니다.', '주문 또는 매니저 정보가 없습니다.') AS msg;
+END //
+
+DELIMITER ;
 
 -- ==========================================================================================
 -- Charges and card payments
 -- ==========================================================================================
+
+-- The charge settings come from the company's row (ACCo_Company, issue "Companies"): base_charge for the first
+-- base_time minutes, then over_charge for every started over_time minutes; commission and with_holding_tex are
+-- the company's manager_commission_rate and with_holding_tex as fractions (0.2, 0.033). start/end are 'HH:mm'.
+-- result is false when the company has no base time set.
+DELIMITER //
+
+CREATE PROCEDURE ACCo_Order_Charge_Info_Select(IN co_id INT, IN `start` VARCHAR(10), IN `end` VARCHAR(10))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT FALSE;
+    DECLARE v_total_min, v_over_min, v_over_cnt, v_base_time, v_base_charge, v_over_time, v_over_charge,
+            v_total_pay INT DEFAULT 0;
+    DECLARE v_rate, v_tex_rate DECIMAL(10,4) DEFAULT 0;
+
+    SELECT IFNULL(MAX(c.base_time), 0), IFNULL(MAX(c.base_charge), 0), IFNULL(MAX(c.over_time), 0),
+           IFNULL(MAX(c.over_charge), 0), IFNULL(MAX(CAST(c.manager_commission_rate AS DECIMAL(10,4))), 0),
+           IFNULL(MAX(CAST(c.with_holding_tex AS DECIMAL(10,4))), 0)
+      INTO v_base_time, v_base_charge, v_over_time, v_over_charge, v_rate, v_tex_rate
+      FROM ACCo_Company c WHERE c.co_id = co_id;
+
+    SET ok = v_base_time > 0;
+    SET v_total_min = GREATEST(0, IFNULL((TIME_TO_SEC(CAST(`end` AS TIME)) - TIME_TO_SEC(CAST(`start` AS TIME))) DIV 60, 0));
+    SET v_over_min = GREATEST(0, v_total_min - v_base_time);
+    SET v_over_cnt = IF(v_over_time > 0, CEIL(v_over_min / v_over_time), 0);
+    SET v_total_pay = v_base_charge + v_over_cnt * v_over_charge;
+
+    SELECT ok AS result, IF(ok, '', '요금 설정이 없습니다.') AS msg,
+           v_total_min AS TotalMinutes, v_over_min AS OverMinute, v_over_cnt AS OverMinuteCont,
+           v_total_pay AS TotalPay, v_base_charge AS BasePay, v_over_cnt * v_over_charge AS AddPay,
+           FLOOR(v_total_pay * v_rate) AS CommssionPay, FLOOR(v_total_pay * v_tex_rate) AS WithHoldingTex,
+           v_base_time AS BaseTime, v_base_charge AS BaseCharge, v_over_time AS OverTime, v_over_charge AS OverCharge,
+           v_rate AS commission, v_tex_rate AS with_holding_tex;
+END //
+
+-- "완료": the added payment split is stored and the order ends (state 5 종료), with a step row.
+CREATE PROCEDURE ACCo_Order_Complete(IN co_id INT, IN order_id INT, IN add_pay_cash INT, IN add_pay_transfer INT,
+                                     IN add_pay_card INT, IN add_pay_point INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE ok BOOLEAN DEFAULT FALSE;
+    DECLARE v_state INT DEFAULT -1;
+    SELECT IFNULL(MAX(o.state), -1) INTO v_state FROM ACCo_Order o WHERE o.order_id = order_id AND o.co_id = co_id;
+
+    IF v_state = -1 THEN
+        SELECT ok AS result, '주문 정보가 없습니다.' AS msg;
+    ELSEIF v_state = 5 THEN
+        SELECT ok AS result, '이미 완료된 건입니다.' AS msg;
+    ELSE
+        UPDATE ACCo_Order o
+           SET o.add_pay_cash = IFNULL(add_pay_cash, 0), o.add_pay_transfer = IFNULL(add_pay_transfer, 0),
+               o.add_pay_card = IFNULL(add_pay_card, 0), o.add_pay_point = IFNULL(add_pay_point, 0), o.state = 5
+         WHERE o.order_id = order_id;
+        INSERT INTO ACCo_Order_Step (order_id, state, step, manager_id, manager_name, user_id, user_name)
+        SELECT o.order_id, o.state, '완료', o.manager_id, o.manager_name, IFNULL(user_id, 0), IFNULL(user_name, '')
+          FROM ACCo_Order o WHERE o.order_id = order_id;
+        SET ok = TRUE;
+        SELECT ok AS result, '완료되었습니다.' AS msg;
+    END IF;
+END //
+
+-- The payment split after a card approval: plus_minus true (the default) for the base amounts (pay_*), false for
+-- the added ones (add_pay_*); each call is logged as '결제등록'.
+CREATE PROCEDURE ACCo_Order_Payment_Reg(IN order_id INT, IN pay_cash INT, IN pay_transfer INT, IN pay_point INT,
+                                        IN pay_card INT, IN user_id INT, IN user_name VARCHAR(50), IN plus_minus BOOLEAN)
+BEGIN
+    IF IFNULL(plus_minus, TRUE) THEN
+        UPDATE ACCo_Order o
+           SET o.pay_cash = IFNULL(pay_cash, 0), o.pay_transfer = IFNULL(pay_transfer, 0),
+               o.pay_point = IFNULL(pay_point, 0), o.pay_card = IFNULL(pay_card, 0)
+         WHERE o.order_id = order_id;
+    ELSE
+        UPDATE ACCo_Order o
+           SET o.add_pay_cash = IFNULL(pay_cash, 0), o.add_pay_transfer = IFNULL(pay_transfer, 0),
+               o.add_pay_point = IFNULL(pay_point, 0), o.add_pay_card = IFNULL(pay_card, 0)
+         WHERE o.order_id = order_id;
+    END IF;
+    INSERT INTO ACCo_Order_Payment_Log (co_id, guest_id, order_id, log_type, payment_method, cash, transfer, point,
+                                        card, result, user_id, user_name)
+    SELECT o.co_id, o.guest_id, o.order_id, '결제등록', IF(IFNULL(plus_minus, TRUE), '기본요금', '추가요금'),
+           IFNULL(pay_cash, 0), IFNULL(pay_transfer, 0), IFNULL(pay_point, 0), IFNULL(pay_card, 0), TRUE,
+           IFNULL(user_id, 0), IFNULL(user_name, '')
+      FROM ACCo_Order o WHERE o.order_id = order_id;
+END //
+
+DELIMITER ;
 
 
 -- ==========================================================================================
 -- Care managers: list, registration, deposits, locations
 -- ==========================================================================================
 
+-- One manager row as ManagerRepo reads it (GetManagerList, GetManagerCalcList, GetManagerAssignList):
+-- the company path of the manager's member company, no branch table (branch 0 / '') and no insurance
+-- names (insurance_type is the program's combo index).
+CREATE VIEW CO_MANAGER_View AS
+SELECT p.co_center_id AS center_id, p.co_center_name AS center_name, p.co_jisa_id AS jisa_id,
+       p.co_jisa_name AS jisa_name, p.co_member_id AS member_id, p.co_member_name AS member_name,
+       m.co_id, m.manager_id, m.state, m.name, m.tel, m.gender, m.jumin_no, m.address, m.address_detail, m.email,
+       m.license_self, m.license_nurse, m.license_nurse_assistant, m.license_social_worker, m.license_care_worker,
+       m.license_other, m.insurance_type, '' AS insurance_name, m.insurance_number, m.insurance_start,
+       m.insurance_end, m.introduce, m.photo_url, m.id_card_url, m.id_card_face_url, m.my_face_icon_url,
+       0 AS branch_id, '' AS branch_name, m.virtual_account_id, m.virtual_account_name,
+       m.withdrawal_account_bank, m.withdrawal_account_no, m.withdrawal_account_name, m.mileage, m.reg_dt
+FROM CO_MANAGER m
+JOIN ACCo_Company_Path p ON p.co_id = m.co_id;
+
+DELIMITER //
+
+-- CENTER_ID/JISA_ID: the manager's center/jisa; CO_ID: the member company (CO_MANAGER.co_id); MEMBER_ID: the
+-- manager (as GetManagerScheduleList uses member_id). 0 or 9999 = all (ManagersPage sends 9999 for every
+-- company and manager). FIND: part of the name.
+CREATE PROCEDURE USP_CO_MANAGER_LIST(IN CENTER_ID INT, IN JISA_ID INT, IN CO_ID INT, IN MEMBER_ID INT,
+                                     IN FIND_TYPE VARCHAR(20), IN FIND VARCHAR(100))
+BEGIN
+    SELECT v.* FROM CO_MANAGER_View v
+    WHERE (IFNULL(CENTER_ID, 0) IN (0, 9999) OR v.center_id = CENTER_ID)
+      AND (IFNULL(JISA_ID, 0) IN (0, 9999) OR v.jisa_id = JISA_ID)
+      AND (IFNULL(CO_ID, 0) IN (0, 9999) OR v.co_id = CO_ID)
+      AND (IFNULL(MEMBER_ID, 0) IN (0, 9999) OR v.manager_id = MEMBER_ID)
+      AND (IFNULL(FIND, '') = '' OR v.name LIKE CONCAT('%', FIND, '%'))
+    ORDER BY v.manager_id;
+END //
+
+-- The same list for the settlement screen (ids as in USP_CO_MANAGER_LIST).
+CREATE PROCEDURE USP_CO_MANAGER_CALC_LIST(IN CENTER_ID INT, IN JISA_ID INT, IN CO_ID INT, IN MEMBER_ID INT)
+BEGIN
+    CALL USP_CO_MANAGER_LIST(CENTER_ID, JISA_ID, CO_ID, MEMBER_ID, '', '');
+END //
+
+-- Register (MANAGER_ID 0) or update a manager. Empty photo names on an update keep the stored ones.
+CREATE PROCEDURE USP_COMANAGER_REG(IN CO_ID INT, IN MANAGER_ID INT, IN STATE INT, IN NAME VARCHAR(50),
+    IN TEL VARCHAR(200), IN JUMIN_NO VARCHAR(200), IN GENDER VARCHAR(10), IN ADDRESS VARCHAR(200),
+    IN ADDRESS_DETAIL VARCHAR(200), IN LICENSE_SELF BOOLEAN, IN LICENSE_NURSE BOOLEAN,
+    IN LICENSE_NURSE_ASSISTANT BOOLEAN, IN LICENSE_SOCIAL_WORKER BOOLEAN, IN LICENSE_CARE_WORKER BOOLEAN,
+    IN LICENSE_OTHER VARCHAR(200), IN INSURANCE_TYPE SMALLINT, IN INSURANCE_NUMBER VARCHAR(50),
+    IN INSURANCE_START VARCHAR(10), IN INSURANCE_END VARCHAR(10), IN INTRODUCE VARCHAR(2000),
+    IN ID_CARD_URL VARCHAR(500), IN ID_CARD_FACE_URL VARCHAR(500), IN MY_FACE_ICON_URL VARCHAR(500),
+    IN WD_ACCOUNT_BANK VARCHAR(50), IN WD_ACCOUNT_NO VARCHAR(50), IN WD_ACCOUNT_NAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT TRUE;
+    IF MANAGER_ID = 0 THEN
+        INSERT INTO CO_MANAGER (co_id, state, name, tel, jumin_no, gender, address, address_detail, license_self,
+            license_nurse, license_nurse_assistant, license_social_worker, license_care_worker, license_other,
+            insurance_type, insurance_number, insurance_start, insurance_end, introduce, id_card_url,
+            id_card_face_url, my_face_icon_url, withdrawal_account_bank, withdrawal_account_no, withdrawal_account_name)
+        VALUES (CO_ID, STATE, NAME, TEL, JUMIN_NO, GENDER, ADDRESS, ADDRESS_DETAIL, LICENSE_SELF, LICENSE_NURSE,
+            LICENSE_NURSE_ASSISTANT, LICENSE_SOCIAL_WORKER, LICENSE_CARE_WORKER, LICENSE_OTHER, INSURANCE_TYPE,
+            INSURANCE_NUMBER, INSURANCE_START, INSURANCE_END, INTRODUCE, ID_CARD_URL, ID_CARD_FACE_URL,
+            MY_FACE_ICON_URL, WD_ACCOUNT_BANK, WD_ACCOUNT_NO, WD_ACCOUNT_NAME);
+        SELECT v_result AS RESULT, '매니저가 등록되었습니다.' AS MESSAGE;
+    ELSEIF EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID) THEN
+        UPDATE CO_MANAGER m SET m.co_id = CO_ID, m.state = STATE, m.name = NAME, m.tel = TEL, m.jumin_no = JUMIN_NO,
+            m.gender = GENDER, m.address = ADDRESS, m.address_detail = ADDRESS_DETAIL, m.license_self = LICENSE_SELF,
+            m.license_nurse = LICENSE_NURSE, m.license_nurse_assistant = LICENSE_NURSE_ASSISTANT,
+            m.license_social_worker = LICENSE_SOCIAL_WORKER, m.license_care_worker = LICENSE_CARE_WORKER,
+            m.license_other = LICENSE_OTHER, m.insurance_type = INSURANCE_TYPE, m.insurance_number = INSURANCE_NUMBER,
+            m.insurance_start = INSURANCE_START, m.insurance_end = INSURANCE_END, m.introduce = INTRODUCE,
+            m.id_card_url = IF(ID_CARD_URL = '', m.id_card_url, ID_CARD_URL),
+            m.id_card_face_url = IF(ID_CARD_FACE_URL = '', m.id_card_face_url, ID_CARD_FACE_URL),
+            m.my_face_icon_url = IF(MY_FACE_ICON_URL = '', m.my_face_icon_url, MY_FACE_ICON_URL),
+            m.withdrawal_account_bank = WD_ACCOUNT_BANK, m.withdrawal_account_no = WD_ACCOUNT_NO,
+            m.withdrawal_account_name = WD_ACCOUNT_NAME
+        WHERE m.manager_id = MANAGER_ID;
+        SELECT v_result AS RESULT, '매니저 정보가 수정되었습니다.' AS MESSAGE;
+    ELSE
+        SET v_result = FALSE;
+        SELECT v_result AS RESULT, '매니저 정보가 없습니다.' AS MESSAGE;
+    END IF;
+END //
+
+CREATE PROCEDURE USP_COMANAGER_STATE_UPDATE(IN MANAGER_ID INT, IN STATE INT, IN CO_UID INT, IN CO_USERNAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID);
+    UPDATE CO_MANAGER m SET m.state = STATE WHERE m.manager_id = MANAGER_ID;
+    SELECT v_result AS result, IF(v_result, '상태가 변경되었습니다.', '매니저 정보가 없습니다.') AS msg;
+END //
+
+-- Issues the manager a virtual account (a local number) if it has none yet.
+CREATE PROCEDURE USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE(IN MANAGER_ID INT, IN CO_UID INT, IN CO_USERNAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN DEFAULT FALSE;
+    DECLARE v_issued INT;
+    SELECT m.virtual_account_id INTO v_issued FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    IF v_issued = 0 THEN
+        UPDATE CO_MANAGER m SET m.virtual_account_id = m.manager_id,
+            m.virtual_account_name = CONCAT('9100', LPAD(m.manager_id, 8, '0'))
+        WHERE m.manager_id = MANAGER_ID;
+        SET v_result = TRUE;
+        SELECT v_result AS result, CONCAT('가상계좌가 발급되었습니다. ', m.virtual_account_name) AS msg
+        FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    ELSE
+        SELECT v_result AS result, IF(v_issued IS NULL, '매니저 정보가 없습니다.', '이미 발급된 가상계좌가 있습니다.') AS msg;
+    END IF;
+END //
+
+CREATE PROCEDURE USP_COMANAGER_WITHDRAWAL_ACCOUNT(IN MANAGER_ID INT, IN WD_ACCOUNT_BANK VARCHAR(50),
+    IN WD_ACCOUNT_NO VARCHAR(50), IN WD_ACCOUNT_NAME VARCHAR(50), IN CO_UID INT, IN CO_USERNAME VARCHAR(50))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID);
+    UPDATE CO_MANAGER m SET m.withdrawal_account_bank = WD_ACCOUNT_BANK, m.withdrawal_account_no = WD_ACCOUNT_NO,
+        m.withdrawal_account_name = WD_ACCOUNT_NAME
+    WHERE m.manager_id = MANAGER_ID;
+    SELECT v_result AS result, IF(v_result, '출금계좌가 등록되었습니다.', '매니저 정보가 없습니다.') AS msg;
+END //
+
+-- Certified managers (state 1 인증) of a member company (MEMBER_ID, 0 = all) with their order counts:
+-- isaccompany = their orders on ACCOMPANY_DT that are not cancelled, stateN_count = their orders in state N.
+CREATE PROCEDURE USP_COMANAGER_ASSIGN_LIST(IN MEMBER_ID INT, IN ACCOMPANY_DT VARCHAR(10))
+BEGIN
+    SELECT v.*,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id) AS total_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id
+                AND o.accompany_dt = IFNULL(ACCOMPANY_DT, '') AND o.state <> 6) AS isaccompany,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 2) AS state2_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 3) AS state3_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 4) AS state4_count,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE o.manager_id = v.manager_id AND o.state = 5) AS state5_count
+    FROM CO_MANAGER_View v
+    WHERE v.state = 1 AND (IFNULL(MEMBER_ID, 0) = 0 OR v.co_id = MEMBER_ID)
+    ORDER BY v.manager_id;
+END //
+
+-- Deposit: TYPE 0 top-up (충전), 1 gift (증정); the amount goes onto mileage and into the money book.
+CREATE PROCEDURE USP_COMANAGER_SAVE_MONEY_HISTORY(IN MANAGER_ID INT, IN TYPE INT, IN AMOUNT INT, IN REMARK VARCHAR(500))
+BEGIN
+    DECLARE v_result BOOLEAN;
+    SET v_result = EXISTS (SELECT 1 FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID);
+    IF v_result THEN
+        UPDATE CO_MANAGER m SET m.mileage = m.mileage + AMOUNT WHERE m.manager_id = MANAGER_ID;
+        INSERT INTO CO_MANAGER_SAVE_MONEY (manager_id, type, sub_type, amount, balance, remark)
+        SELECT m.manager_id, 40, IF(TYPE = 1, '증정', '충전'), AMOUNT, m.mileage, IFNULL(REMARK, '')
+        FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+        SELECT v_result AS result, CONCAT(IF(TYPE = 1, '증정', '충전'), ' 완료, 잔액 ', m.mileage) AS msg
+        FROM CO_MANAGER m WHERE m.manager_id = MANAGER_ID;
+    ELSE
+        SELECT v_result AS result, '매니저 정보가 없습니다.' AS msg;
+    END IF;
+END //
+
+-- Every manager's last reported location (the program keeps those with login_state true).
+CREATE PROCEDURE USP_CO_MANAGER_LOCATION_LIST()
+BEGIN
+    SELECT m.co_id, p.co_center_name AS center_name, p.co_jisa_name AS jisa_name, m.manager_id, m.name, m.gender,
+           m.tel, m.login_state, m.lat, m.lng, IFNULL(m.location_dt, m.reg_dt) AS reg_dt
+    FROM CO_MANAGER m
+    JOIN ACCo_Company_Path p ON p.co_id = m.co_id
+    ORDER BY m.manager_id;
+END //
+
+DELIMITER ;
 
 -- ==========================================================================================
 -- Manager settlement reports
 -- ==========================================================================================
 
+-- The figures come from the shared tables: a manager's order counts when it is completed (state 5 종료),
+-- on its accompany_dt; per order cost = cost + add_cost (요금), income = final_deposit + add_final_deposit
+-- (송금액, what the manager is paid), commission = commission + add_commission, tax = withholding_tex +
+-- add_withholding_tex. Money-book entries (CO_MANAGER_SAVE_MONEY) count on their reg_dt.
+
+DELIMITER //
+
+-- A manager's orders in the period (ManagerOrderList). The tab passes its "진행" box as complete and its
+-- "완료" box as cancel: complete keeps the orders in progress (2 배정, 3 시작, 4 정산), cancel the completed
+-- ones (5 종료); with neither ticked every order of the manager is listed.
+CREATE PROCEDURE ACCo_Report_Select2(IN manager_id INT, IN start_dt VARCHAR(10), IN end_dt VARCHAR(10),
+                                     IN complete BOOLEAN, IN cancel BOOLEAN)
+BEGIN
+    SELECT v.* FROM ACCo_Order_View v
+    WHERE v.manager_id = manager_id AND v.accompany_dt BETWEEN start_dt AND end_dt
+      AND ((NOT IFNULL(complete, FALSE) AND NOT IFNULL(cancel, FALSE))
+           OR (complete AND v.state IN (2, 3, 4)) OR (cancel AND v.state = 5))
+    ORDER BY v.accompany_dt, v.accompany_time_start, v.order_id;
+END //
+
+-- A manager's income by day (ManagerIncomeList). MEMBER_ID carries the manager id, as the tab passes it.
+CREATE PROCEDURE USP_REPORT_INCOME_MANAGER(IN MEMBER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10))
+BEGIN
+    SELECT o.accompany_dt AS dt, COUNT(*) AS cnt, SUM(o.cost + o.add_cost) AS cost,
+           SUM(o.final_deposit + o.add_final_deposit) AS receipts
+    FROM ACCo_Order o
+    WHERE o.manager_id = MEMBER_ID AND o.state = 5 AND o.accompany_dt BETWEEN START_DT AND END_DT
+    GROUP BY o.accompany_dt ORDER BY o.accompany_dt;
+END //
+
+-- A manager's income by month (ManagerMonthAccount): month_dt 'yyyy-MM'.
+CREATE PROCEDURE USP_REPORT_INCOME_MANAGER_MONTH_SALES(IN MANAGER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10))
+BEGIN
+    SELECT LEFT(o.accompany_dt, 7) AS month_dt, COUNT(*) AS cnt, SUM(o.cost + o.add_cost) AS cost,
+           SUM(o.final_deposit + o.add_final_deposit) AS income, SUM(o.commission + o.add_commission) AS commission,
+           SUM(o.withholding_tex + o.add_withholding_tex) AS taxpay
+    FROM ACCo_Order o
+    WHERE o.manager_id = MANAGER_ID AND o.state = 5 AND o.accompany_dt BETWEEN START_DT AND END_DT
+    GROUP BY LEFT(o.accompany_dt, 7) ORDER BY month_dt;
+END //
+
+-- A manager's completed orders (ManagerCompleteCount), one row per day and order type, in the account-book
+-- columns: amount = the count, sub_type = the order type, remark = the order ids, sum_total = the running
+-- count over the period.
+CREATE PROCEDURE USP_REPORT_COMANAGER_COMPLETE_COUNT(IN MANAGER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10))
+BEGIN
+    SELECT c.manager_id, '완료' AS type_string, c.cnt AS amount, c.accompany_dt AS amount_dt, 0 AS co_uid,
+           c.remark, c.order_type_name AS sub_type,
+           SUM(c.cnt) OVER (ORDER BY c.accompany_dt, c.order_type) AS sum_total
+    FROM (SELECT v.manager_id, v.accompany_dt, v.order_type, v.order_type_name, COUNT(*) AS cnt,
+                 GROUP_CONCAT(CAST(v.order_id AS CHAR) ORDER BY v.order_id) AS remark
+          FROM ACCo_Order_View v
+          WHERE v.manager_id = MANAGER_ID AND v.state = 5 AND v.accompany_dt BETWEEN START_DT AND END_DT
+          GROUP BY v.manager_id, v.accompany_dt, v.order_type, v.order_type_name) c
+    ORDER BY c.accompany_dt, c.order_type;
+END //
+
+-- The account book (IndividualAccountBook with MANAGER_ID, ManagerAccountBookTab for every manager):
+-- every money-book entry, plus an 'Order revenue' (20) entry for each completed order the money book holds
+-- no type-20 entry for. OPTION_xx keeps the entries of kind xx (CO_MANAGER_SAVE_MONEY.type); no option
+-- set keeps every kind. sum_total = the manager's running total of amount over all his entries up to this
+-- one. CO_ID (0 = all) keeps the managers under that company.
+CREATE PROCEDURE USP_REPORT_COMANAGER_ACCOUNT_BOOK(IN MANAGER_ID INT, IN START_DT VARCHAR(10), IN END_DT VARCHAR(10),
+    IN CO_ID INT, IN OPTION_00 BOOLEAN, IN OPTION_10 BOOLEAN, IN OPTION_20 BOOLEAN, IN OPTION_30 BOOLEAN,
+    IN OPTION_40 BOOLEAN, IN OPTION_01 BOOLEAN, IN OPTION_11 BOOLEAN, IN OPTION_21 BOOLEAN, IN OPTION_31 BOOLEAN,
+    IN OPTION_41 BOOLEAN)
+BEGIN
+    DECLARE kinds VARCHAR(40) DEFAULT CONCAT_WS(',', IF(OPTION_00, '0', NULL), IF(OPTION_10, '10', NULL),
+        IF(OPTION_20, '20', NULL), IF(OPTION_30, '30', NULL), IF(OPTION_40, '40', NULL), IF(OPTION_01, '1', NULL),
+        IF(OPTION_11, '11', NULL), IF(OPTION_21, '21', NULL), IF(OPTION_31, '31', NULL), IF(OPTION_41, '41', NULL));
+    SELECT b.manager_id, m.name,
+           CASE b.kind WHEN 0 THEN 'Income' WHEN 10 THEN 'Expense' WHEN 20 THEN 'Order revenue'
+                WHEN 30 THEN 'Order refund' WHEN 40 THEN 'Top-up' WHEN 1 THEN 'Adjustment'
+                WHEN 11 THEN 'Settlement application' WHEN 21 THEN 'Settlement processed'
+                WHEN 31 THEN 'Goal revenue' WHEN 41 THEN 'Goal flow' ELSE '' END AS type_string,
+           b.amount, b.amount_dt, b.co_uid, b.remark, b.sub_type, b.sum_total,
+           IFNULL(o.meeting_address, '') AS meeting, IFNULL(o.meeting_detail, '') AS meeting_detail,
+           IFNULL(o.hospital_address, '') AS hospital, IFNULL(o.hospital_detail, '') AS hospital_detail,
+           IFNULL(o.cost + o.add_cost, 0) AS cost, IFNULL(o.commission + o.add_commission, 0) AS commission
+    FROM (SELECT r.*, SUM(r.amount) OVER (PARTITION BY r.manager_id ORDER BY r.amount_dt, r.nid) AS sum_total
+          FROM (SELECT s.manager_id, s.nid, s.type AS kind, s.sub_type, s.amount,
+                       DATE_FORMAT(s.reg_dt, '%Y-%m-%d %H:%i:%s') AS amount_dt, s.co_uid, s.remark, s.order_id
+                FROM CO_MANAGER_SAVE_MONEY s
+                UNION ALL
+                SELECT v.manager_id, 0, 20, v.order_type_name, v.final_deposit + v.add_final_deposit,
+                       TRIM(CONCAT(v.accompany_dt, ' ', v.accompany_time_end)), v.user_id,
+                       CONCAT('오더 ', v.order_id), v.order_id
+                FROM ACCo_Order_View v
+                WHERE v.state = 5 AND v.manager_id > 0
+                  AND NOT EXISTS (SELECT 1 FROM CO_MANAGER_SAVE_MONEY x WHERE x.order_id = v.order_id AND x.type = 20)) r
+          WHERE IFNULL(MANAGER_ID, 0) = 0 OR r.manager_id = MANAGER_ID) b
+    JOIN CO_MANAGER m ON m.manager_id = b.manager_id
+    JOIN ACCo_Company_Path p ON p.co_id = m.co_id
+    LEFT JOIN ACCo_Order o ON o.order_id = b.order_id
+    WHERE LEFT(b.amount_dt, 10) BETWEEN START_DT AND END_DT
+      AND (kinds = '' OR FIND_IN_SET(b.kind, kinds))
+      AND (IFNULL(CO_ID, 0) = 0 OR CO_ID IN (p.co_group_id, p.co_center_id, p.co_jisa_id, p.co_member_id))
+    ORDER BY b.manager_id, b.amount_dt, b.nid;
+END //
+
+DELIMITER ;
+
 
 -- ==========================================================================================
 -- Notices and dashboard counts
 -- ==========================================================================================
+
+-- Notices: token is the key the notice pages and NoticeSave/NoticeDelete use; is_delete hides a deleted one.
+CREATE TABLE ACCo_Notice (
+    nid INT AUTO_INCREMENT PRIMARY KEY,
+    token VARCHAR(40) NOT NULL UNIQUE,
+    co_id INT NOT NULL DEFAULT 0,
+    check_dt DATETIME NULL,
+    start_dt DATE NULL,
+    end_dt DATE NULL,
+    caption VARCHAR(200) NOT NULL DEFAULT '',
+    content TEXT NOT NULL,
+    user_id INT NOT NULL DEFAULT 0,
+    user_name VARCHAR(50) NOT NULL DEFAULT '',
+    reg_dt DATETIME NOT NULL DEFAULT NOW(),
+    upt_user_name VARCHAR(50) NULL,
+    upt_dt DATETIME NULL,
+    hit_count INT NOT NULL DEFAULT 0,
+    is_delete BOOLEAN NOT NULL DEFAULT FALSE
+);
+
+DELIMITER //
+
+-- Ten notices a page, newest first; row_num numbers the notices from the oldest (1), max_page_no is on every row.
+CREATE PROCEDURE ACCo_Notice_Select(IN page_no INT, IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE page_size INT DEFAULT 10;
+    DECLARE total INT;
+    DECLARE skip INT;
+    SELECT COUNT(*) INTO total FROM ACCo_Notice n WHERE n.is_delete = FALSE;
+    SET skip = (GREATEST(IFNULL(page_no, 1), 1) - 1) * page_size;
+    SELECT x.* FROM (
+        SELECT n.nid, n.token, n.co_id, IFNULL(DATE_FORMAT(n.check_dt, '%Y-%m-%d %H:%i'), '') AS check_dt,
+               IFNULL(DATE_FORMAT(n.start_dt, '%Y-%m-%d'), '') AS start_dt,
+               IFNULL(DATE_FORMAT(n.end_dt, '%Y-%m-%d'), '') AS end_dt,
+               n.caption, n.content, n.user_name, DATE_FORMAT(n.reg_dt, '%Y-%m-%d %H:%i') AS reg_dt,
+               IFNULL(n.upt_user_name, '') AS upt_user_name, IFNULL(DATE_FORMAT(n.upt_dt, '%Y-%m-%d %H:%i'), '') AS upt_dt,
+               n.hit_count, ROW_NUMBER() OVER (ORDER BY n.nid) AS row_num,
+               (total + page_size - 1) DIV page_size AS max_page_no
+        FROM ACCo_Notice n
+        WHERE n.is_delete = FALSE
+    ) x
+    ORDER BY x.nid DESC
+    LIMIT skip, page_size;
+END //
+
+-- Parameters in the order SQLRepo.NoticeSave sends them. An empty or NULL token registers a new notice;
+-- otherwise the notice with that token is changed (result false when there is none). is_checked sets the
+-- confirmation date (check_dt) to now, so readers are told again.
+CREATE PROCEDURE ACCo_Notice_Save(IN token VARCHAR(40), IN is_checked BOOLEAN, IN start_dt VARCHAR(20),
+                                  IN end_dt VARCHAR(20), IN caption VARCHAR(200), IN content TEXT,
+                                  IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE result BOOLEAN DEFAULT TRUE;
+    DECLARE msg VARCHAR(100) DEFAULT '저장완료';
+    IF IFNULL(token, '') = '' THEN
+        INSERT INTO ACCo_Notice (token, co_id, check_dt, start_dt, end_dt, caption, content, user_id, user_name)
+        VALUES (REPLACE(UUID(), '-', ''), IFNULL((SELECT u.co_id FROM AC_AppCo_User u WHERE u.user_id = user_id), 0),
+                IF(is_checked, NOW(), NULL), NULLIF(start_dt, ''), NULLIF(end_dt, ''),
+                IFNULL(caption, ''), IFNULL(content, ''), IFNULL(user_id, 0), IFNULL(user_name, ''));
+    ELSEIF NOT EXISTS (SELECT 1 FROM ACCo_Notice n WHERE n.token = token AND n.is_delete = FALSE) THEN
+        SET result = FALSE;
+        SET msg = '공지사항이 없습니다.';
+    ELSE
+        UPDATE ACCo_Notice n
+        SET n.check_dt = IF(is_checked, NOW(), n.check_dt),
+            n.start_dt = NULLIF(start_dt, ''), n.end_dt = NULLIF(end_dt, ''),
+            n.caption = IFNULL(caption, ''), n.content = IFNULL(content, ''),
+            n.upt_user_name = IFNULL(user_name, ''), n.upt_dt = NOW()
+        WHERE n.token = token;
+    END IF;
+    SELECT result AS result, msg AS msg;
+END //
+
+CREATE PROCEDURE ACCo_Notice_Delete(IN token VARCHAR(40), IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    DECLARE result BOOLEAN DEFAULT TRUE;
+    DECLARE msg VARCHAR(100) DEFAULT '삭제완료';
+    IF NOT EXISTS (SELECT 1 FROM ACCo_Notice n WHERE n.token = token AND n.is_delete = FALSE) THEN
+        SET result = FALSE;
+        SET msg = '공지사항이 없습니다.';
+    ELSE
+        UPDATE ACCo_Notice n SET n.is_delete = TRUE, n.upt_user_name = IFNULL(user_name, ''), n.upt_dt = NOW()
+        WHERE n.token = token;
+    END IF;
+    SELECT result AS result, msg AS msg;
+END //
+
+-- Dashboard: the seven days up to dt (text 'yyyy-MM-dd'; today when it is not a date), oldest first. date0 is the
+-- day; dateN counts the orders that entered state N (ACCo_Order.dateN) that day.
+CREATE PROCEDURE ACCo_Order_Select_State_Count(IN dt VARCHAR(20))
+BEGIN
+    DECLARE last_day DATE DEFAULT IFNULL(DATE(dt), CURDATE());
+    SELECT DATE_FORMAT(k.day, '%Y-%m-%d') AS date0,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date1) = k.day) AS date1,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date2) = k.day) AS date2,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date3) = k.day) AS date3,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date4) = k.day) AS date4,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date5) = k.day) AS date5,
+           (SELECT COUNT(*) FROM ACCo_Order o WHERE DATE(o.date6) = k.day) AS date6
+    FROM (SELECT last_day - INTERVAL w.n DAY AS day
+          FROM (SELECT 0 AS n UNION ALL SELECT 1 UNION ALL SELECT 2 UNION ALL SELECT 3
+                UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6) w) k
+    ORDER BY k.day;
+END //
+
+-- Dashboard: guests and managers registered on each of the seven days up to dt, oldest first.
+CREATE PROCEDURE ACCo_Order_Count_Reg(IN dt VARCHAR(20))
+BEGIN
+    DECLARE last_day DATE DEFAULT IFNULL(DATE(dt), CURDATE());
+    SELECT DATE_FORMAT(k.day, '%Y-%m-%d') AS date0,
+           (SELECT COUNT(*) FROM Guest g WHERE DATE(g.reg_dt) = k.day) AS guestCnt,
+           (SELECT COUNT(*) FROM CO_MANAGER m WHERE DATE(m.reg_dt) = k.day) AS managerCnt
+    FROM (SELECT last_day - INTERVAL w.n DAY AS day
+          FROM (SELECT 0 AS n UNION ALL SELECT 1 UNION ALL SELECT 2 UNION ALL SELECT 3
+                UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6) w) k
+    ORDER BY k.day;
+END //
+
+-- Dashboard totals: all guests and all managers.
+CREATE PROCEDURE ACCo_Guest_Count_Select(IN user_id INT, IN user_name VARCHAR(50))
+BEGIN
+    SELECT (SELECT COUNT(*) FROM Guest g) AS guestCount, (SELECT COUNT(*) FROM CO_MANAGER m) AS managerCount;
+END //
+
+DELIMITER ;
 
 
 -- ==========================================================================================
