@@ -183,8 +183,8 @@ namespace AccompanyPC.Tests
             var g = NewGuest(2, "윤이력");
             sql.RunQueryEx($"INSERT INTO ACCo_Order (co_id, guest_id, guest_name, guest_tel, state, accompany_dt) VALUES (2, {g.GuestId}, '윤이력', '{g.tel}', 1, '2025-05-01')");
 
-            var order = TestDb.Db.SQL.OrdersByGuestId(g.GuestId).Single();
-            Assert.Equal("윤이력", order.guest_name);
+            // Other tests' orders may name the same guest id (the Guest table does not hold their guests).
+            var order = TestDb.Db.SQL.OrdersByGuestId(g.GuestId).Single(o => o.guest_name == "윤이력");
             Assert.Equal("2025-05-01", order.accompany_dt);
 
             sql.RunQueryEx($"INSERT INTO ACCo_Order_Step (order_id, step, manager_id, manager_name) VALUES ({order.order_id}, '배차완료', 5, '강매니저'), ({order.order_id}, '출발', 5, '강매니저')");
