@@ -101,23 +101,19 @@ public sealed class SQLHelper
     /// </summary>
     public DataSet GetQueryToDataSet(string strSQL, params string[] tableNames)
     {
-        Set_SQLCMD(strSQL);
-        SQLADAP = new SqlDataAdapter(SQLCMD);
-        for (int i = 0; i < tableNames.Length; i++)
-            SQLADAP.TableMappings.Add(i == 0 ? "Table" : "Table" + i, tableNames[i]);
-        DATASET = new DataSet();
-        this.SQLADAP.Fill(DATASET);
-        return DATASET;
+        return GetQueryToDataSet(strSQL, new SqlParameter[0], tableNames);
     }
 
     /// <summary>
-    /// SQL문을 매개변수와 함께 실행해 DataSet을 반환 (결과 테이블 Table, Table1, ...).
+    /// SQL문을 매개변수와 함께 실행해 DataSet을 반환. 결과 테이블은 순서대로 tableNames의 이름(없으면 Table, Table1, ...)을 가진다.
     /// </summary>
-    public DataSet GetQueryToDataSet(string strSQL, SqlParameter[] parameters)
+    public DataSet GetQueryToDataSet(string strSQL, SqlParameter[] parameters, params string[] tableNames)
     {
         Set_SQLCMD(strSQL);
         SQLCMD.Parameters.AddRange(parameters);
         SQLADAP = new SqlDataAdapter(SQLCMD);
+        for (int i = 0; i < tableNames.Length; i++)
+            SQLADAP.TableMappings.Add(i == 0 ? "Table" : "Table" + i, tableNames[i]);
         DATASET = new DataSet();
         this.SQLADAP.Fill(DATASET);
         return DATASET;

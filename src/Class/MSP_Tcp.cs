@@ -28,9 +28,8 @@ namespace AccompanyPC
         /// </summary>
         public void Listen(SQLRepo sql, Action<CallReceiveData> onCall)
         {
-            using (var client = new TcpClient())
+            using (var client = Connect())
             {
-                client.Connect(ConfigurationManager.AppSettings["PhoneLinkHost"], int.Parse(ConfigurationManager.AppSettings["PhoneLinkPort"]));
                 using (var reader = new StreamReader(client.GetStream(), Encoding.UTF8))
                 using (var writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true, NewLine = "\n" })
                 {
@@ -46,6 +45,12 @@ namespace AccompanyPC
             }
         }
 
+        // App.config 의 PhoneLinkHost:PhoneLinkPort 에 연결한다.
+        private static TcpClient Connect()
+        {
+            return new TcpClient(ConfigurationManager.AppSettings["PhoneLinkHost"], int.Parse(ConfigurationManager.AppSettings["PhoneLinkPort"]));
+        }
+
         public bool Call(MSP_CallTarget target, string number)
         {
             return Call(target.ToString(), number);
@@ -58,9 +63,8 @@ namespace AccompanyPC
         {
             try
             {
-                using (var client = new TcpClient())
+                using (var client = Connect())
                 {
-                    client.Connect(ConfigurationManager.AppSettings["PhoneLinkHost"], int.Parse(ConfigurationManager.AppSettings["PhoneLinkPort"]));
                     client.ReceiveTimeout = 3000;
                     using (var stream = client.GetStream())
                     using (var reader = new StreamReader(stream, Encoding.UTF8))

@@ -18,16 +18,8 @@ namespace AccompanyPC.Dialog
 
         List<Object> groupList;
 
-        public NewCompanyDialog(MainWindow owner)
+        public NewCompanyDialog(MainWindow owner) : this(owner, null)
         {
-            InitializeComponent();
-            Owner = owner;
-            Topmost = MainWindow.developMode ? true : false;
-
-            // 그룹 리스트 로딩
-            LodingGroupList();
-
-            SetCompanyData(null);
         }
 
         public NewCompanyDialog(MainWindow owner, ACCoCompany companyInfo)

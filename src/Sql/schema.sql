@@ -1145,10 +1145,11 @@ END //
 CREATE PROCEDURE ACCo_Order_State_Update(IN order_id INT, IN state INT, IN user_id INT, IN user_name VARCHAR(50))
 BEGIN
     DECLARE ok BOOLEAN DEFAULT EXISTS (SELECT 1 FROM ACCo_Order o WHERE o.order_id = order_id);
+    DECLARE new_state_name VARCHAR(50);
     IF ok THEN
         UPDATE ACCo_Order o SET o.state = state WHERE o.order_id = order_id;
-        CALL ACCo_Order_Log(order_id, (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id),
-            '상태변경', (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id), user_id, user_name);
+        SET new_state_name = (SELECT v.state_name FROM ACCo_Order_View v WHERE v.order_id = order_id);
+        CALL ACCo_Order_Log(order_id, new_state_name, '상태변경', new_state_name, user_id, user_name);
     END IF;
     SELECT ok AS result, IF(ok, '변경되었습니다.', '주문이 없습니다.') AS msg;
 END //
