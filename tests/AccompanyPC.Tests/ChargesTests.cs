@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using AccompanyPC.Common;
 using AccompanyPC.Models;
@@ -142,12 +140,12 @@ namespace AccompanyPC.Tests
             JObject approved;
             try
             {
-                await Approve(true);
+                await TestDb.ApproveCardPayments(true);
                 approved = (await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay)).Data;
             }
             finally
             {
-                await Approve(false);
+                await TestDb.ApproveCardPayments(false);
             }
 
             Assert.Equal("E299", refused.Data["ResultCode"].ToString());
@@ -163,16 +161,6 @@ namespace AccompanyPC.Tests
                 AmtType = order.pay_card_type.ToString(), CancelAmt = order.pay_card, CancelMsg = "고객 요청",
             });
             Assert.Equal("CANCEL", cancel.Data["ResultCode"].ToString());
-        }
-
-        private static async Task Approve(bool approve)
-        {
-            using (var http = new HttpClient())
-            {
-                var res = await http.PostAsync("http://127.0.0.1:18080/billing/_test/approve",
-                    new StringContent("{\"approve\":" + (approve ? "true" : "false") + "}", Encoding.UTF8, "application/json"));
-                res.EnsureSuccessStatusCode();
-            }
         }
     }
 

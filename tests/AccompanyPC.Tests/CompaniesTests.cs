@@ -121,8 +121,8 @@ namespace AccompanyPC.Tests
             var sql = TestDb.Db.SQL;
 
             var centers = sql.selectCenterList();
-            Assert.Equal("전체(삭제포함)", Prop(centers[0], "name"));
-            Assert.Contains(centers, c => Prop(c, "id").Equals(2) && Prop(c, "name").Equals("서울센타") && Prop(c, "p_id").Equals(1));
+            Assert.Equal("전체(삭제포함)", TestDb.Prop(centers[0], "name"));
+            Assert.Contains(centers, c => TestDb.Prop(c, "id").Equals(2) && TestDb.Prop(c, "name").Equals("서울센타") && TestDb.Prop(c, "p_id").Equals(1));
 
             var branch = sql.GetBranchList().Single(b => b.Name == "강남지사");
             Assert.Equal("서울특별시 강남구 테헤란로 1", branch.Code);
@@ -149,6 +149,5 @@ namespace AccompanyPC.Tests
             Assert.Null(repo.GetRole("cojoin1", "pw2"));
         }
 
-        private static object Prop(object o, string name) => o.GetType().GetProperty(name).GetValue(o);
     }
 }

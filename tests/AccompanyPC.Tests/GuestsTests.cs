@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
 using System.Threading.Tasks;
 using AccompanyPC.Models;
 using Newtonsoft.Json.Linq;
@@ -32,8 +30,6 @@ namespace AccompanyPC.Tests
             g.CoId = coId;
             return g;
         }
-
-        static object Field(object row, string name) => row.GetType().GetProperty(name).GetValue(row);
 
         // The repos' internal methods (the tests are another assembly).
         static T Internal<T>(object repo, string name, params object[] args) =>
@@ -111,8 +107,8 @@ namespace AccompanyPC.Tests
             Assert.Null(TestDb.Db.Guest.selectGuest(2, "01000000009"));
 
             var byDigits = Internal<List<object>>(TestDb.Db.Guest, "selectGuest4", 2, g.tel.Substring(3));
-            Assert.Equal(g.tel, Field(byDigits.Single(), "tel"));
-            Assert.Equal(g.GuestId.ToString(), Field(byDigits.Single(), "guest_id"));
+            Assert.Equal(g.tel, TestDb.Prop(byDigits.Single(), "tel"));
+            Assert.Equal(g.GuestId.ToString(), TestDb.Prop(byDigits.Single(), "guest_id"));
         }
 
         [Fact]
@@ -132,11 +128,14 @@ namespace AccompanyPC.Tests
             var refused = await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay);
             Assert.Equal("E299", refused.Data["ResultCode"].ToString());
             JObject approved;
-            using (var http = new HttpClient())
+            try
             {
-                await http.PostAsync("http://127.0.0.1:18080/billing/_test/approve", new StringContent("{\"approve\":true}", Encoding.UTF8, "application/json"));
+                await TestDb.ApproveCardPayments(true);
                 approved = (await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay)).Data;
-                await http.PostAsync("http://127.0.0.1:18080/billing/_test/approve", new StringContent("{\"approve\":false}", Encoding.UTF8, "application/json"));
+            }
+            finally
+            {
+                await TestDb.ApproveCardPayments(false);
             }
             Assert.Equal("0000", approved["ResultCode"].ToString());
             Assert.False(string.IsNullOrEmpty(approved["TID"].ToString()));
@@ -194,9 +193,9 @@ namespace AccompanyPC.Tests
 
             sql.RunQueryEx($"INSERT INTO ACCo_Order_Payment_Log (co_id, guest_id, order_id, log_type, payment_method, card, card_result_cd, result) VALUES (2, {g.GuestId}, {order.order_id}, '결제승인', '기본요금', 30000, '0000', TRUE)");
             var log = Internal<List<object>>(TestDb.Db.SQL, "BillLogList", order.co_id, 0, order.order_id).Single();
-            Assert.Equal(order.order_id, Field(log, "order_id"));
-            Assert.Equal("결제승인", Field(log, "log_type"));
-            Assert.Equal(30000, Field(log, "card"));
+            Assert.Equal(order.order_id, TestDb.Prop(log, "order_id"));
+            Assert.Equal("결제승인", TestDb.Prop(log, "log_type"));
+            Assert.Equal(30000, TestDb.Prop(log, "card"));
         }
     }
 }

@@ -1,3 +1,6 @@
+using System.Net.Http;
+using System.Text;
+using System.Threading.Tasks;
 using AccompanyPC.Class;
 using AccompanyPC.Models;
 using AccompanyPC.Sql;
@@ -15,6 +18,24 @@ namespace AccompanyPC.Tests
         {
             Db.Users.GetLogin("admin", "admin1234");
             return SessionManager.GetSession("userSession");
+        }
+
+        /// <summary>
+        /// A property of an anonymous row (the lookup lists and logs give List&lt;object&gt;).
+        /// </summary>
+        public static object Prop(object row, string name) => row.GetType().GetProperty(name).GetValue(row);
+
+        /// <summary>
+        /// The billing stand-in's test-only switch: whether the payments after it are approved.
+        /// </summary>
+        public static async Task ApproveCardPayments(bool approve)
+        {
+            using (var http = new HttpClient())
+            {
+                var res = await http.PostAsync("http://127.0.0.1:18080/billing/_test/approve",
+                    new StringContent("{\"approve\":" + (approve ? "true" : "false") + "}", Encoding.UTF8, "application/json"));
+                res.EnsureSuccessStatusCode();
+            }
         }
     }
 }
