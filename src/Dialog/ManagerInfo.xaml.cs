@@ -89,17 +89,16 @@ namespace AccompanyPC.Dialog
             companyList = MainWindow.dbManager.SQL.selectCompanyList("");
             CbCenter.ItemsSource = companyList;
             CbCenter.DisplayMemberPath = LanguageInterpreter.Get(416);
-            // The handlers are attached before SelectedIndex is set, so picking index 1 here sets
+            // The handlers are attached before SelectedIndex is set, so picking the first group here sets
             // off the chain down to the team: CbCenter fills CbBranch, CbBranch fills CbJisa, and
             // CbJisa fills CbTeam, each picking its own index 1.
             CbCenter.SelectionChanged += CbCenter_SelectionChanged;
             CbBranch.SelectionChanged += CbBranch_SelectionChanged;
             CbJisa.SelectionChanged += CbJisa_SelectionChanged;
             CbTeam.SelectionChanged += CbTeam_SelectionChanged;
-            // Index 1 is chosen only when there are at least two items. Index 0 is passed over
-            // here and in each cascade handler, so the first entry of each list is treated as a
-            // non-selection.
-            if (CbCenter.Items.Count > 1) CbCenter.SelectedIndex = 1;
+            // The group list holds the real groups only. Index 0 is passed over in each cascade
+            // handler, so the first entry ('전체') of each child list is treated as a non-selection.
+            if (CbCenter.Items.Count > 0) CbCenter.SelectedIndex = 0;
 
             // Each organisation level the session user belongs to (co_id > 0) is written into its
             // combo by name and locked. Levels above the user's own stay editable.

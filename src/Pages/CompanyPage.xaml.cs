@@ -213,15 +213,19 @@ namespace AccompanyPC.Pages
         {
             if (item is ACCoCompany company)
             {
+                var groupSelectedItem = CbxGroup.SelectedItem;
                 var centerSelectedItem = CbxCenter.SelectedItem;
                 var JisaSelectedItem = CbxJisa.SelectedItem;
                 var MemberSelectedItem = CbxMember.SelectedItem;
 
                 // An empty selection becomes 0, which puts no limit on that level.
+                int selectGroupID = groupSelectedItem == null ? 0 : (groupSelectedItem as dynamic).co_id;
                 int selectCenterID = centerSelectedItem == null ? 0 : (centerSelectedItem as dynamic).co_id;
                 int selectJisaID = JisaSelectedItem == null ? 0 : (JisaSelectedItem as dynamic).co_id;
                 int selectMemberID = MemberSelectedItem == null ? 0 : (MemberSelectedItem as dynamic).co_id;
 
+                if (selectGroupID > 0 && company.coGroup.co_id != selectGroupID)
+                    return false;
                 if (selectCenterID > 0 && company.coCenter.co_id != selectCenterID)
                     return false;
                 if (selectJisaID > 0 && company.coJisa.co_id != selectJisaID)
@@ -230,7 +234,7 @@ namespace AccompanyPC.Pages
                     return false;
                 // Each toggle is tied to one active code: 0, 1, 2, 3, 10, 20 or 30. A company with
                 // any other code passes all the toggle checks.
-                if (TB_Near.IsChecked == true && company.active == 0)
+                if (TB_Near.IsChecked == false && company.active == 0)
                     return false;
                 if (TB_Polymerization.IsChecked == false && company.active == 1)
                     return false;

@@ -121,9 +121,9 @@ namespace AccompanyPC.Pages
                 }
             }
             
-            // This fires Group_SelectionChanged. It fills the centre box and picks its index 1,
-            // which cascades down through branch and member company the same way.
-            CboxGroup.SelectedIndex = 1;
+            // This fires Group_SelectionChanged for the first group (the group list has no '전체' entry).
+            // It fills the centre box and picks its index 1, which cascades down through branch and member company the same way.
+            CboxGroup.SelectedIndex = 0;
         }
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {

@@ -28,7 +28,7 @@ CREATE TABLE ACCo_Company (
     active INT NOT NULL DEFAULT 1,
     del CHAR(1) NOT NULL DEFAULT 'F',
     reg_dt DATETIME NOT NULL DEFAULT NOW(),
-    -- company details (issue "Companies"): contact, charges and times, commission rates, bill keys
+    -- company details: contact, charges and times, commission rates, bill keys
     call_group INT NOT NULL DEFAULT 0,
     business_number VARCHAR(20) NOT NULL DEFAULT '',
     ceo VARCHAR(50) NOT NULL DEFAULT '',
@@ -146,11 +146,11 @@ INSERT INTO ACCo_Company (co_id, p_id, level, co_name) VALUES
     (3, 2, 2, '강남지사'),
     (4, 3, 3, '강남회원사');
 
-INSERT INTO AC_AppCo_Role (role_id, role_name) VALUES (0, '선택'), (1, '관리자'), (2, '접수자'), (3, '상담원');
+INSERT INTO AC_AppCo_Role (role_id, role_name) VALUES (0, '선택'), (1, '상담원'), (2, '접수자'), (3, '관리자');
 INSERT INTO AC_AppCo_UserState (state, state_name) VALUES (0, '대기'), (1, '啟用'), (2, '정지'), (3, '탈퇴'), (4, '삭제');
 
 INSERT INTO AC_AppCo_User (co_id, login_id, login_pw, role_id, state, user_name, tel, email) VALUES
-    (4, 'admin', 'admin1234', 1, 1, '관리자', '01000000000', 'admin@localhost');
+    (4, 'admin@example.com', 'admin1234', 3, 1, '관리자', '01000000000', 'admin@example.com');
 
 INSERT INTO ACCo_CommonCode (type, seq, name) VALUES
     ('OS', 1, '배차완료'), ('OS', 2, '출발'), ('OS', 3, '도착'), ('OS', 4, '동행시작'), ('OS', 5, '동행종료'),
@@ -164,7 +164,7 @@ INSERT INTO ACCo_CommonCode (type, seq, name) VALUES
 --   ACCo_Order.state      = ACCoOrder.OrderState: 0 대기, 1 접수, 2 배정, 3 시작, 4 정산, 5 종료, 6 취소, 7 문의
 --   ACCo_Order.order_type = OrderType: 1 병원동행, 2 귀가동행, 3 팻케어, 4 기타
 --   CO_MANAGER.state      = ManagerState: 0 신청, 1 인증, 2 반려, 3 대기, 4 퇴사
---   card result codes: '0000' approved (PLAN 5); '' not yet paid.
+--   card result codes: '0000' approved; '' not yet paid.
 -- Texts the program sends as dates stay text: accompany_dt 'yyyy-MM-dd', times 'HH:mm' (24 h).
 -- Phone numbers are stored as the program sends them (guest/patient: digits without dashes, plain, since
 -- Guest.tel is matched with LIKE); columns the readers decrypt with AES.DecryptText (which gives plain text
@@ -863,13 +863,11 @@ BEGIN
     SELECT ok AS sql_result, IF(ok, '삭제되었습니다.', '없는 번호입니다.') AS sql_msg;
 END //
 
--- The company tree as one JSON array: group > centerList > jisaList > memberList. Every list starts
--- with an entry of co_id 0 ('전체': no limit at that level).
+-- The company tree as one JSON array: group > centerList > jisaList > memberList. The groups are the real ones;
+-- every child list starts with an entry of co_id 0 ('전체': no limit at that level).
 CREATE PROCEDURE ACCo_Company_Select_home()
 BEGIN
-    SELECT JSON_MERGE_PRESERVE(
-        JSON_ARRAY(JSON_OBJECT('co_id', 0, 'co_name', '전체', 'level', 0, 'centerList', JSON_ARRAY())),
-        IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', g.co_id, 'co_name', g.co_name, 'level', g.level,
+    SELECT IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', g.co_id, 'co_name', g.co_name, 'level', g.level,
             'centerList', JSON_MERGE_PRESERVE(
                 JSON_ARRAY(JSON_OBJECT('co_id', 0, 'co_name', '전체', 'level', 1, 'jisaList', JSON_ARRAY())),
                 IFNULL((SELECT JSON_ARRAYAGG(JSON_OBJECT('co_id', ce.co_id, 'co_name', ce.co_name, 'level', ce.level,
@@ -886,7 +884,7 @@ BEGIN
                 ) ORDER BY ce.co_id)
                 FROM ACCo_Company ce WHERE ce.p_id = g.co_id AND ce.level = 1 AND ce.del = 'F'), JSON_ARRAY()))
         ) ORDER BY g.co_id)
-        FROM ACCo_Company g WHERE g.level = 0 AND g.del = 'F'), JSON_ARRAY())) AS setting;
+        FROM ACCo_Company g WHERE g.level = 0 AND g.del = 'F'), JSON_ARRAY()) AS setting;
 END //
 
 -- Centers (level 1); all = 1 takes deleted and inactive ones too.
@@ -1223,7 +1221,7 @@ DELIMITER ;
 -- Charges and card payments
 -- ==========================================================================================
 
--- The charge settings come from the company's row (ACCo_Company, issue "Companies"): base_charge for the first
+-- The charge settings come from the company's row (ACCo_Company): base_charge for the first
 -- base_time minutes, then over_charge for every started over_time minutes; commission and with_holding_tex are
 -- the company's manager_commission_rate and with_holding_tex as fractions (0.2, 0.033). start/end are 'HH:mm'.
 -- result is false when the company has no base time set.
@@ -1671,8 +1669,8 @@ BEGIN
     SELECT result AS result, msg AS msg;
 END //
 
--- Dashboard: the seven days up to dt (text 'yyyy-MM-dd'; today when it is not a date), oldest first. date0 is the
--- day; dateN counts the orders that entered state N (ACCo_Order.dateN) that day.
+-- Dashboard: the seven days up to dt (text 'yyyy-MM-dd'; today when dt is NULL; other text raises an error), oldest
+-- first. date0 is the day; dateN counts the orders that entered state N (ACCo_Order.dateN) that day.
 CREATE PROCEDURE ACCo_Order_Select_State_Count(IN dt VARCHAR(20))
 BEGIN
     DECLARE last_day DATE DEFAULT IFNULL(DATE(dt), CURDATE());
@@ -1689,7 +1687,7 @@ BEGIN
     ORDER BY k.day;
 END //
 
--- Dashboard: guests and managers registered on each of the seven days up to dt, oldest first.
+-- Dashboard: guests and managers registered on each of the seven days up to dt (as above), oldest first.
 CREATE PROCEDURE ACCo_Order_Count_Reg(IN dt VARCHAR(20))
 BEGIN
     DECLARE last_day DATE DEFAULT IFNULL(DATE(dt), CURDATE());

@@ -5,7 +5,7 @@
 //       {"approve": true}; {"approve": false} switches it off again.
 //   /address/search?query=KEYWORD                      the place keyword search, over places.json.
 //   /app/notice/list, /app/notice/edit                  the notice list and editor pages NoticePage shows in WebView2
-//       (files in notice/; also served as /notice/list.html and /notice/edit.html). The editor fills in the notice
+//       (files in notice/). The editor fills in the notice
 //       it is asked for by reading it from MariaDB (--mysql / STANDIN_MYSQL, as the TDS stand-in) when it can.
 using System.Collections.Specialized;
 using System.Net;
@@ -166,10 +166,9 @@ public static class WebStandIns
 
     // ---------------------------------------------------------------- notice pages
 
-    /// <summary>/app/notice/list..., /notice/list.html (and likewise edit); NoticePage appends the user key to the list URL.</summary>
+    /// <summary>/app/notice/list... (and likewise edit); NoticePage appends the user key to the list URL.</summary>
     private static bool IsPage(string path, string name)
-        => path.StartsWith("/app/notice/" + name, StringComparison.OrdinalIgnoreCase)
-           || path.StartsWith("/notice/" + name, StringComparison.OrdinalIgnoreCase);
+        => path.StartsWith("/app/notice/" + name, StringComparison.OrdinalIgnoreCase);
 
     private static string ReadPage(string name)
         => File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "notice", name), Encoding.UTF8);

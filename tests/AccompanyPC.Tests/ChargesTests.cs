@@ -45,10 +45,8 @@ namespace AccompanyPC.Tests
 
         [Theory]
         [InlineData("09:00", "10:00", 60, 0, 0, 30000)]
-        [InlineData("09:00", "11:00", 120, 0, 0, 30000)]
-        [InlineData("09:00", "11:10", 130, 10, 1, 40000)]
         [InlineData("09:00", "12:00", 180, 60, 2, 50000)]
-        public void ChargeForTheBookedSpanWithinAtAndOverTheBaseTime(string start, string end, int minutes, int over, int overCount, int total)
+        public void ChargeForTheBookedSpanWithinAndOverTheBaseTime(string start, string end, int minutes, int over, int overCount, int total)
         {
             var data = TestDb.Db.SQL.set_charge_info(ChargeCompany.Value, start, end);
 

@@ -100,19 +100,39 @@ namespace AccompanyPC.Tests
         [Fact]
         public void CompanyTreeIsWalkedGroupCenterJisaMember()
         {
+            var user = TestDb.SignIn();
             List<object> tree = TestDb.Db.SQL.selectCompanyList("");
 
-            // as CompanyPage, UsersPage and NewUserDialog read it: dynamic nodes, first entry of a list = 전체 (co_id 0)
-            dynamic group = tree.Cast<dynamic>().Single(g => (int)g.co_id == 1);
-            dynamic center = ((IEnumerable<dynamic>)group.centerList).Single(c => (int)c.co_id == 2);
-            dynamic jisa = ((IEnumerable<dynamic>)center.jisaList).Single(j => (int)j.co_id == 3);
-            dynamic member = ((IEnumerable<dynamic>)jisa.memberList).Single(m => (int)m.co_id == 4);
+            // As NewUserDialog, CompanyPage and ManagersPage set their boxes: the group box ends on index 0, the boxes
+            // below on the session's units by name; the first entry of a child list is 전체 (co_id 0).
+            dynamic group = tree[0];
+            dynamic center = ((IEnumerable<dynamic>)group.centerList).Single(c => (string)c.co_name == user.coCenter.co_name);
+            dynamic jisa = ((IEnumerable<dynamic>)center.jisaList).Single(j => (string)j.co_name == user.coJisa.co_name);
+            dynamic member = ((IEnumerable<dynamic>)jisa.memberList).Single(m => (string)m.co_name == user.coMember.co_name);
 
-            Assert.Equal("동행본사", (string)group.co_name);
-            Assert.Equal("강남회원사", (string)member.co_name);
+            Assert.Equal(user.coGroup.co_id, (int)group.co_id);
+            Assert.All(tree.Cast<dynamic>(), g => Assert.NotEqual(0, (int)g.co_id));
+            Assert.Equal(user.co_id, (int)member.co_id);
             Assert.Equal(3, (int)member.level);
-            Assert.Equal(0, (int)((dynamic)tree[0]).co_id);
             Assert.Equal(0, (int)((IEnumerable<dynamic>)jisa.memberList).First().co_id);
+        }
+
+        [Fact]
+        public void CompaniesOfASecondGroupCarryThatGroup()
+        {
+            // CompanyPage.FilterCompany compares each row's coGroup with the chosen group.
+            var newGroup = NewMember("둘째그룹");
+            newGroup.coGroup.co_id = newGroup.coCenter.co_id = newGroup.coJisa.co_id = 0;
+            var group = TestDb.Db.Company.RegisterCompany(newGroup);
+            var newCenter = NewMember("둘째센타");
+            newCenter.coGroup.co_id = group.co_id;
+            newCenter.coCenter.co_id = newCenter.coJisa.co_id = 0;
+            var center = TestDb.Db.Company.RegisterCompany(newCenter);
+
+            var list = TestDb.Db.Company.GetCompanyList(0, 0, 0, 0, "", "");
+
+            Assert.Equal(group.co_id, list.Single(c => c.co_id == center.co_id).coGroup.co_id);
+            Assert.Equal(1, list.Single(c => c.co_id == 4).coGroup.co_id);
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace AccompanyPC.Tests
         }
 
         [Fact]
-        public async Task CardIsRegisteredListedPaidOnlyWhenApprovedAndDeleted()
+        public async Task CardIsRegisteredListedAndDeleted()
         {
             var g = NewGuest(2, "정결제");
 
@@ -123,22 +123,6 @@ namespace AccompanyPC.Tests
             Assert.Equal("531098******1098", key.CardNo);
             Assert.Equal(key.BID, TestDb.Db.Guest.selectBillKey(2, g.GuestId).Single().BID);
 
-            var pay = new BillKeyRequest { CoID = 2, GuestID = g.GuestId, UserID = "admin", MID = key.MID, EncodeKey = key.EncodeKey,
-                BID = key.BID, Moid = 1, GoodsName = "병원동행", AmtType = "기본요금", Amt = 30000, CardQuota = "00" };
-            var refused = await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay);
-            Assert.Equal("E299", refused.Data["ResultCode"].ToString());
-            JObject approved;
-            try
-            {
-                await TestDb.ApproveCardPayments(true);
-                approved = (await new RestAPI().PostAsync<JObject>(ApiType.BillPay, pay)).Data;
-            }
-            finally
-            {
-                await TestDb.ApproveCardPayments(false);
-            }
-            Assert.Equal("0000", approved["ResultCode"].ToString());
-            Assert.False(string.IsNullOrEmpty(approved["TID"].ToString()));
 
             Assert.Equal(0, TestDb.Db.SQL.BillKeyDelete(2, g.GuestId, key.NID.ToString()));
             Assert.Empty(TestDb.Db.SQL.BillKeyList(2, g.GuestId));

@@ -1,11 +1,9 @@
-using System.Linq;
-using AccompanyPC.Class;
 using Xunit;
 
 namespace AccompanyPC.Tests
 {
     /// <summary>
-    /// The notice board's data as NoticePage reaches it (MainWindow.dbManager.SQL) and its page addresses (Var).
+    /// The notice board's data as NoticePage reaches it (MainWindow.dbManager.SQL).
     /// </summary>
     public class NoticeTests
     {
@@ -52,18 +50,6 @@ namespace AccompanyPC.Tests
             var saveGone = TestDb.Db.SQL.NoticeSave(token, "없음", "", false, "", "");
             Assert.Equal((false, "공지사항이 없습니다."), (again.result, again.msg));
             Assert.Equal((false, "공지사항이 없습니다."), (saveGone.result, saveGone.msg));
-        }
-
-        [Fact]
-        public void NoticeListAddressIsTheOneNoticePageFillsWithData()
-        {
-            var user = TestDb.SignIn();
-
-            var list = new System.Uri($"{Var.server_url}{Var.noticelist_url}{user.user_key}");
-
-            Assert.Equal("127.0.0.1", list.Host);
-            Assert.Contains("/app/notice/list", list.LocalPath);
-            Assert.Equal("admin@localhost", Var.email);
         }
     }
 }

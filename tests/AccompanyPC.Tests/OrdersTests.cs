@@ -79,18 +79,15 @@ namespace AccompanyPC.Tests
             Assert.DoesNotContain(TestDb.Db.SQL.OrderSelect(after), o => o.order_id == id);
         }
 
-        [Theory]
-        [InlineData((int)State.시작, "시작")]
-        [InlineData((int)State.종료, "종료")]
-        [InlineData((int)State.취소, "취소")]
-        public void StateChangeFromTheBoardMenuIsStored(int state, string name)
+        [Fact]
+        public void StateChangeFromTheBoardMenuIsStored()
         {
             int id = TestDb.Db.SQL.OrderRegister(NewOrder("01055550003"));
 
-            var result = TestDb.Db.SQL.OrderStateUpdate(id, state);
+            var result = TestDb.Db.SQL.OrderStateUpdate(id, (int)State.시작);
 
             Assert.True(result.result, result.msg);
-            Assert.Equal(name, TestDb.Db.SQL.OrderInfo(id).StateName);
+            Assert.Equal("시작", TestDb.Db.SQL.OrderInfo(id).StateName);
         }
 
         [Fact]

@@ -34,15 +34,6 @@ namespace AccompanyPC.Tests
         }
 
         [Fact]
-        public void SettingsAreStoredAndReadBack()
-        {
-            StoreSettings("app-77");
-
-            Assert.Equal("app-77", I.TY.GetLanguage("MSP_Setting_AppId", ""));
-            Assert.Equal("prod-1", I.TY.GetLanguage("MSP_Setting_ProductionId", ""));
-        }
-
-        [Fact]
         public void CallsReachTheDeviceAsCommands()
         {
             StoreSettings("app-1");

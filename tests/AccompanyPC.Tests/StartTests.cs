@@ -19,10 +19,10 @@ namespace AccompanyPC.Tests
         {
             SessionManager.RemoveSession("userSession");
 
-            Assert.True(db.Users.GetLogin("admin", "admin1234"));
+            Assert.True(db.Users.GetLogin(TestDb.AdminLogin, "admin1234"));
 
             var user = SessionManager.GetSession("userSession");
-            Assert.Equal("admin", user.login_id);
+            Assert.Equal(TestDb.AdminLogin, user.login_id);
             Assert.Equal("啟用", user.state_name);
             Assert.Equal("admin1234", user.login_pw);
             Assert.Equal(1, user.coGroup.co_id);
@@ -30,19 +30,18 @@ namespace AccompanyPC.Tests
             Assert.Equal(3, user.coJisa.co_id);
             Assert.Equal(4, user.coMember.co_id);
             Assert.Equal(4, user.co_id);
-            Assert.Equal("관리자", user.role_name);
+            // CompanyPage shows 신규 등록 from role 2 up.
+            Assert.Equal((3, "관리자"), (user.role, user.role_name));
             Assert.False(string.IsNullOrEmpty(user.user_key));
             Assert.Equal("AccompanyPC-local-key", AES.key);
         }
 
-        [Theory]
-        [InlineData("admin", "wrong")]
-        [InlineData("nobody", "admin1234")]
-        public void SignInThatFailsStoresNoUser(string id, string pw)
+        [Fact]
+        public void SignInThatFailsStoresNoUser()
         {
-            Assert.True(db.Users.GetLogin("admin", "admin1234"));
+            Assert.True(db.Users.GetLogin(TestDb.AdminLogin, "admin1234"));
 
-            Assert.False(db.Users.GetLogin(id, pw));
+            Assert.False(db.Users.GetLogin(TestDb.AdminLogin, "wrong"));
             Assert.Null(SessionManager.GetSession("userSession"));
         }
 

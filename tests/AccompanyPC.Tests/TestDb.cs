@@ -14,9 +14,12 @@ namespace AccompanyPC.Tests
     {
         public static readonly DBManager Db = new DBManager();
 
+        /// <summary>The seeded administrator's login id (an e-mail address, as MyInfoDialog requires).</summary>
+        public const string AdminLogin = "admin@example.com";
+
         public static ACCoUser SignIn()
         {
-            Db.Users.GetLogin("admin", "admin1234");
+            Db.Users.GetLogin(AdminLogin, "admin1234");
             return SessionManager.GetSession("userSession");
         }
 

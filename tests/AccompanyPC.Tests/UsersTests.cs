@@ -26,7 +26,7 @@ namespace AccompanyPC.Tests
         {
             var roles = TestDb.Db.SQL.selectUsersRole().Cast<JObject>().Select(o => (string)o["name"]).ToList();
             var states = TestDb.Db.SQL.selectUsersState().Cast<JObject>().Select(o => (string)o["name"]).ToList();
-            Assert.Equal(new[] { "선택", "관리자", "접수자", "상담원" }, roles);
+            Assert.Equal(new[] { "선택", "상담원", "접수자", "관리자" }, roles);
             Assert.Equal("啟用", states[1]);
 
             var saved = NewUser("kimreg");
@@ -68,11 +68,10 @@ namespace AccompanyPC.Tests
         {
             NewUser("parkedit", "pw1234");
             var row = TestDb.Db.Users.GetUserList(0, 0, 0, 0, "회원명", "").Single(u => u.login_id == "parkedit");
-            Assert.Equal(0, (int)ConstantsList.USERS.USER_MODIFY);
 
             row.user_name = "박수정";
             row.state = 2;
-            row.role = 3;
+            row.role = 1;
             var saved = TestDb.Db.Users.RegisterUsers(row);
             var grid = new ACCoUser();
             grid.setValue(saved);
@@ -82,15 +81,14 @@ namespace AccompanyPC.Tests
             Assert.Equal("박수정", grid.user_name);
             Assert.Equal("정지", grid.state_name);
             Assert.Equal("상담원", grid.role_name);
-            Assert.Equal("3", TestDb.Db.Users.GetRole("parkedit", "pw1234"));
+            Assert.Equal("1", TestDb.Db.Users.GetRole("parkedit", "pw1234"));
         }
 
         [Fact]
         public void MyInfoSavesTheSignedInUsersOwnAccount()
         {
-            NewUser("choimy", "pw1234");
-            Assert.True(TestDb.Db.Users.GetLogin("choimy", "pw1234"));
-            var me = SessionManager.GetSession("userSession");
+            var me = TestDb.SignIn();
+            Assert.True(Order.Common.Validation.IsEmail(me.login_id));
 
             me.tel = "01099990000";
             me.address_detail = "202호";
@@ -98,7 +96,7 @@ namespace AccompanyPC.Tests
 
             Assert.True(saved.sql_result, saved.sql_msg);
             Assert.Equal("사용자 정보가 수정되었습니다.", saved.sql_msg);
-            Assert.True(TestDb.Db.Users.GetLogin("choimy", "pw1234"));
+            Assert.True(TestDb.Db.Users.GetLogin(TestDb.AdminLogin, "admin1234"));
             Assert.Equal("01099990000", SessionManager.GetSession("userSession").tel);
             Assert.Equal("202호", SessionManager.GetSession("userSession").address_detail);
         }
@@ -146,15 +144,15 @@ namespace AccompanyPC.Tests
         [Fact]
         public void DuplicateCheckAccountRegisterRoleAndDelete()
         {
-            Assert.False(TestDb.Db.Users.LoginID_Duplicate_Check("admin").result);
+            Assert.False(TestDb.Db.Users.LoginID_Duplicate_Check(TestDb.AdminLogin).result);
             Assert.True(TestDb.Db.Users.LoginID_Duplicate_Check("hanfree").result);
 
             var added = TestDb.Db.Users.UserRegister(0, "hanfree", "pw9", 1, "한계정", "서울", "1층", "0101", "h@test");
             Assert.True(added.result, added.message);
             Assert.False(TestDb.Db.Users.UserRegister(0, "hanfree", "pw9", 1, "한계정", "", "", "", "").result);
             Assert.Equal("0", TestDb.Db.Users.GetRole("hanfree", "pw9"));
-            Assert.Equal("1", TestDb.Db.Users.GetRole("admin", "admin1234"));
-            Assert.Null(TestDb.Db.Users.GetRole("admin", "wrong"));
+            Assert.Equal("3", TestDb.Db.Users.GetRole(TestDb.AdminLogin, "admin1234"));
+            Assert.Null(TestDb.Db.Users.GetRole(TestDb.AdminLogin, "wrong"));
 
             var user = NewUser("handel");
             Assert.True(TestDb.Db.Users.DeleteUser(user.user_id).result);

@@ -135,9 +135,9 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 }
             }
 
-            // This runs last, so index 1 wins over any group text set from the session above and
-            // starts the cascade.
-            CmBxGroup.SelectedIndex = 1;
+            // This runs last, so the first group (the group list has no '전체' entry) wins over any group
+            // text set from the session above and starts the cascade.
+            CmBxGroup.SelectedIndex = 0;
         }
 
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
