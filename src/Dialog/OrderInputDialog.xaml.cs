@@ -889,7 +889,7 @@ namespace AccompanyPC.Dialog
                 {
                     _KeywordSearchResults.ItemsSource = this._guestInfos;
 
-                    _KeywordSearchResults.Visibility = this._guestInfos.Count > 20 ? Visibility.Visible : Visibility.Collapsed;
+                    _KeywordSearchResults.Visibility = Visibility.Visible;
 
                     return;
                 }

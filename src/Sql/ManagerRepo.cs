@@ -459,6 +459,7 @@ namespace AccompanyPC.Sql
                         amount_dt = DataReaderEx.GetString(rd, "amount_dt"),
                         co_uid = DataReaderEx.GetInt32(rd, "co_uid"),
                         remark = DataReaderEx.GetString(rd, "remark"),
+                        sub_type = DataReaderEx.GetString(rd, "sub_type"),
                         sum_total = DataReaderEx.GetInt32(rd, "sum_total"),
                     };
                     list.Add(data);

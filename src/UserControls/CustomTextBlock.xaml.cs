@@ -11,7 +11,7 @@ namespace AccompanyPC.UserControls
     {
         // 텍스트 내용 의존 속성
         public static readonly DependencyProperty CTextProperty =
-            DependencyProperty.Register("CText", typeof(string), typeof(CustomTextBlock));
+            DependencyProperty.Register("CText", typeof(string), typeof(CustomTextBlock), new PropertyMetadata(""));
 
         // 텍스트 가로 정렬 의존 속성
         public static readonly DependencyProperty HorizontalCTextAlignmentProperty =

@@ -127,7 +127,9 @@ namespace AccompanyPC.Tests
             var mine = all.Where(r => r.manager_id == d.M1).ToList();
             Assert.Equal(12, mine.Count);
             Assert.Equal(new[] { 50000, 73010, 83010, 129030, 152040 }, mine.Take(5).Select(r => r.sum_total));
-            Assert.Equal(mine.Select(r => r.type_string + r.amount + "/" + r.sum_total), one.Select(r => r.type_string + r.amount + "/" + r.sum_total));
+            // The kind (충전, 증정) too, which IndividualAccountBook's SubType column shows.
+            Assert.Equal(mine.Select(r => r.type_string + r.sub_type + r.amount + "/" + r.sum_total), one.Select(r => r.type_string + r.sub_type + r.amount + "/" + r.sum_total));
+            Assert.Equal("충전", one[0].SubType);
             var order = mine[3];
             Assert.Equal(("Order revenue", 46020, "정산집", "정산병원", 60000, 12000), (order.type_string, order.amount, order.meeting, order.hospital, order.cost, order.commission));
             Assert.Equal(("정산이", 7000), all.Where(r => r.manager_id == d.M2 && r.type_string == "Top-up").Select(r => (r.name, r.amount)).Single());
