@@ -207,12 +207,15 @@ namespace AccompanyPC.Pages
         // 마지막으로 받은 주문의 변경시각: 다음 조회는 이 시각 이후에 바뀐 주문만 읽는다.
         private string _lastUpdateDt = "2000-01-01 00:00:00";
 
+        // The refresh runs on a pool thread, so it reads over a connection of its own, not the one the menu actions use.
+        private readonly SQLRepo _refreshRepo = new SQLRepo();
+
         private void UpdateCarOrders()
         {
             _isBusy = true;
             try
             {
-                var orders = MainWindow.dbManager.SQL.OrderSelect(_lastUpdateDt);
+                var orders = _refreshRepo.OrderSelect(_lastUpdateDt);
                 // _carOrders is bound to the grid, so it is changed on the UI thread only.
                 Dispatcher.Invoke(() =>
                 {

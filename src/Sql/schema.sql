@@ -932,6 +932,10 @@ INSERT INTO ACCo_Company_Active (active, active_name) VALUES
     (0, 'Near'), (1, 'Polymerization'), (2, 'Interim'), (3, 'Out'), (10, 'UA'), (20, 'UB'), (30, 'UC');
 
 UPDATE ACCo_Company c SET c.tel = '0212345678', c.address = '서울특별시 강남구 테헤란로 1' WHERE c.co_id = 3;
+-- The charge settings ChargeDialog looks up for the signed-in user's company: 30000 for 120 minutes, then 10000 per
+-- started 30 minutes; manager commission 10 %, withholding tax 3.3 %.
+UPDATE ACCo_Company c SET c.base_charge = 30000, c.base_time = 120, c.over_charge = 10000, c.over_time = 30,
+    c.manager_commission_rate = 0.1, c.with_holding_tex = 0.033 WHERE c.co_id IN (1, 2, 3, 4);
 
 INSERT INTO ACCo_Sigungu (sido, sigungu) VALUES
     ('서울특별시', '강남구'), ('서울특별시', '서초구'), ('서울특별시', '종로구'),

@@ -1,7 +1,8 @@
 // Stand-ins for the web services AccompanyPC calls, for running and testing the program on this machine. One
 // HttpListener on http://127.0.0.1:18080/ (--web-port N or env STANDIN_WEB_PORT) serves:
 //   /billing/billkey, /billing/pay, /billing/cancel   the card-billing REST API (JSON in, JSON out, state in memory).
-//       Payments are NOT approved unless a test has switched approval on with POST /billing/_test/approve
+//       Like the billing service, it writes an issued key to BillKey, and every pay and cancel result (refused ones
+//       included) to the order named by Moid and to the order's payment log. Payments are NOT approved unless a test has switched approval on with POST /billing/_test/approve
 //       {"approve": true}; {"approve": false} switches it off again.
 //   /address/search?query=KEYWORD                      the place keyword search, over places.json.
 //   /app/notice/list, /app/notice/edit                  the notice list and editor pages NoticePage shows in WebView2
@@ -84,8 +85,8 @@ public static class WebStandIns
                 JsonObject answer = path.ToLowerInvariant() switch
                 {
                     "/billing/billkey" => Billing.Register(body),
-                    "/billing/pay" => Billing.Pay(body),
-                    "/billing/cancel" => Billing.Cancel(body),
+                    "/billing/pay" => Billing.Record(body, Billing.Pay(body), "결제승인", "0000", "Amt"),
+                    "/billing/cancel" => Billing.Record(body, Billing.Cancel(body), "승인취소", "CANCEL", "CancelAmt"),
                     "/billing/_test/approve" => Billing.SetApprove(body),
                     _ => null,
                 };
@@ -187,14 +188,20 @@ public static class WebStandIns
             .Replace("/*LIST_URL*/'/app/notice/list'", JsonSerializer.Serialize(Prefix + "app/notice/list", Json));
     }
 
+    /// <summary>A connection to the program's MariaDB (--mysql / STANDIN_MYSQL); throws when there is none.</summary>
+    private static MySqlConnection OpenDb()
+    {
+        var conn = new MySqlConnection(new MySqlConnectionStringBuilder(_mysql) { ConnectionTimeout = 3 }.ConnectionString);
+        conn.Open();
+        return conn;
+    }
+
     /// <summary>Reads the notice with this token from the notice table in MariaDB; null when it cannot.</summary>
     private static JsonObject FindNotice(string token)
     {
         try
         {
-            var csb = new MySqlConnectionStringBuilder(_mysql) { ConnectionTimeout = 3 };
-            using var conn = new MySqlConnection(csb.ConnectionString);
-            conn.Open();
+            using var conn = OpenDb();
             string table;
             using (var find = new MySqlCommand(
                 "SELECT table_name FROM information_schema.columns WHERE table_schema = DATABASE() " +
@@ -315,8 +322,7 @@ public static class WebStandIns
         {
             try
             {
-                using var conn = new MySqlConnection(new MySqlConnectionStringBuilder(_mysql) { ConnectionTimeout = 3 }.ConnectionString);
-                conn.Open();
+                using var conn = OpenDb();
                 using var cmd = new MySqlCommand(
                     "INSERT INTO BillKey (co_id, guest_id, MID, BID, encodeKey, cardno, cardname, buyername, buyertel, buyeremail) " +
                     "VALUES (@co, @guest, @mid, @bid, @enc, @no, @name, @bn, @bt, @be)", conn);
@@ -336,6 +342,44 @@ public static class WebStandIns
             {
                 // no database here: the key lives in memory only
             }
+        }
+
+        /// <summary>
+        /// Writes a pay or cancel result, refused ones included, to the database as the billing service does: the
+        /// result code, message and TID on the order named by Moid (add_pay_card_* for AmtType 추가요금, else
+        /// pay_card_*) and a payment-log row of logType (결제승인 / 승인취소). Gives the answer back unchanged.
+        /// </summary>
+        public static JsonObject Record(JsonObject body, JsonObject answer, string logType, string okCode, string amtField)
+        {
+            string card = Str(body, "AmtType") == "추가요금" ? "add_pay_card" : "pay_card";
+            string code = Str(answer, "ResultCode");
+            try
+            {
+                using var conn = OpenDb();
+                using var cmd = new MySqlCommand(
+                    $"UPDATE ACCo_Order SET {card}_result = @code, {card}_result_msg = @msg, {card}_tid = @tid WHERE order_id = @moid; " +
+                    "INSERT INTO ACCo_Order_Payment_Log (co_id, guest_id, order_id, log_type, payment_method, card, card_tid, " +
+                    "card_result_cd, card_result_msg, result, user_id, user_name) " +
+                    "SELECT @co, @guest, @moid, @type, @method, @amt, @tid, @code, @msg, @ok, IFNULL(MAX(u.user_id), 0), " +
+                    "IFNULL(MAX(u.user_name), '') FROM AC_AppCo_User u WHERE u.login_id = @login", conn);
+                cmd.Parameters.AddWithValue("@code", code);
+                cmd.Parameters.AddWithValue("@msg", Str(answer, "ResultMsg"));
+                cmd.Parameters.AddWithValue("@tid", Str(answer, "TID"));
+                cmd.Parameters.AddWithValue("@moid", Int(body, "Moid"));
+                cmd.Parameters.AddWithValue("@co", Int(body, "CoID"));
+                cmd.Parameters.AddWithValue("@guest", Int(body, "GuestID"));
+                cmd.Parameters.AddWithValue("@type", logType);
+                cmd.Parameters.AddWithValue("@method", Str(body, "AmtType"));
+                cmd.Parameters.AddWithValue("@amt", answer.ContainsKey(amtField) ? Int(answer, amtField) : Int(body, amtField));
+                cmd.Parameters.AddWithValue("@ok", code == okCode);
+                cmd.Parameters.AddWithValue("@login", Str(body, "UserID"));
+                cmd.ExecuteNonQuery();
+            }
+            catch (Exception)
+            {
+                // no database here: the result is only answered
+            }
+            return answer;
         }
 
         private static JsonObject RegisterRefused(string code, string msg) => new()

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
+using System.Linq;
 using System.Threading.Tasks;
 using AccompanyPC.Common;
 using AccompanyPC.Models;
@@ -15,21 +17,6 @@ namespace AccompanyPC.Tests
     /// </summary>
     public class ChargesTests
     {
-        // A member company as NewCompanyDialog saves it: 30000 for 120 minutes, then 10000 per started 30 minutes.
-        private static readonly Lazy<int> ChargeCompany = new Lazy<int>(() =>
-        {
-            var user = TestDb.SignIn();
-            return TestDb.Db.Company.RegisterCompany(new ACCoCompany
-            {
-                coGroup = new CoInfo { co_id = 1 }, coCenter = new CoInfo { co_id = 2 },
-                coJisa = new CoInfo { co_id = 3 }, coMember = new CoInfo { co_id = 0 },
-                active = 1, co_name = "요금회원사", business_number = "", ceo = "", tel = "", fax = "", email = "",
-                address = "", address_detail = "", photo_url = "", bill_encodekey = "", bill_mid = "", bill_cancelpwd = "",
-                base_charge = 30000, base_time = 120, over_charge = 10000, over_time = 30,
-                manager_commission_rate = 0.1f, with_holding_tex = 0.033f, user_id = user.user_id, user_name = user.user_name,
-            }).co_id;
-        });
-
         private static readonly SQLHelper Sql = new SQLHelper();
 
         // An order as the board holds it after the visit: state 정산 (4).
@@ -48,7 +35,10 @@ namespace AccompanyPC.Tests
         [InlineData("09:00", "12:00", 180, 60, 2, 50000)]
         public void ChargeForTheBookedSpanWithinAndOverTheBaseTime(string start, string end, int minutes, int over, int overCount, int total)
         {
-            var data = TestDb.Db.SQL.set_charge_info(ChargeCompany.Value, start, end);
+            // As ChargeDialog's 차지 계산 looks it up, for the administrator's company (seeded: 30000 for 120 minutes,
+            // then 10000 per started 30 minutes).
+            TestDb.SignIn();
+            var data = TestDb.Db.SQL.set_charge_info((int)TestDb.Db.SQL.CBranchInfo._id, start, end);
 
             Assert.True(data.result, data.msg);
             Assert.Equal(new[] { minutes, over, overCount, total, 30000, total - 30000 },
@@ -65,7 +55,7 @@ namespace AccompanyPC.Tests
             var user = TestDb.SignIn();
 
             Assert.Equal(user.co_id, TestDb.Db.SQL.CBranchInfo._id);
-            var data = TestDb.Db.SQL.set_charge_info(3, "09:00", "11:00");
+            var data = TestDb.Db.SQL.set_charge_info(999999, "09:00", "11:00");
             Assert.False(data.result);
             Assert.Equal("요금 설정이 없습니다.", data.msg);
         }
@@ -103,6 +93,8 @@ namespace AccompanyPC.Tests
             order.add_pay_cash = 1000; order.add_pay_transfer = 2000; order.add_pay_point = 4000; order.add_pay_card = 3000;
 
             Assert.Equal(0, TestDb.Db.SQL.OrderAddPayChange(order));
+            // 추가 계산 opens 완료 when the charge lookup for the booked span succeeds.
+            Assert.True(TestDb.Db.SQL.set_charge_info((int)TestDb.Db.SQL.CBranchInfo._id, "09:00", "11:00").result);
             var done = TestDb.Db.SQL.OrderCompleteReg(order.co_id, order.order_id, 1000, 2000, 3000, 4000);
             var again = TestDb.Db.SQL.OrderCompleteReg(order.co_id, order.order_id, 1000, 2000, 3000, 4000);
 
@@ -151,6 +143,9 @@ namespace AccompanyPC.Tests
             Assert.Equal(0, TestDb.Db.SQL.OrderPayChange(order));
             var row = OrderRow(order.order_id);
             Assert.Equal(new[] { 5000, 55000 }, new[] { row["pay_cash"], row["pay_card"] }.AsInts());
+            // The billing service keeps the result on the order: a re-save or reopening reads it as approved.
+            var paid = TestDb.Db.SQL.OrderInfo(order.order_id);
+            Assert.Equal(("0000", approved["TID"].ToString()), (paid.pay_card_result, paid.pay_card_tid));
 
             // ChargeDialog's cancel of the approved base payment, with the reason ShowPayCancel asked for.
             var cancel = await new RestAPI().PostAsync(ApiType.BillPayCancel, new BillKeyCancelRequest
@@ -159,6 +154,10 @@ namespace AccompanyPC.Tests
                 AmtType = order.pay_card_type.ToString(), CancelAmt = order.pay_card, CancelMsg = "고객 요청",
             });
             Assert.Equal("CANCEL", cancel.Data["ResultCode"].ToString());
+            Assert.Equal("CANCEL", TestDb.Db.SQL.OrderInfo(order.order_id).pay_card_result);
+            var log = TestDb.Internal<List<object>>(TestDb.Db.SQL, "BillLogList", order.co_id, 0, order.order_id)
+                .Select(l => $"{TestDb.Prop(l, "log_type")} {TestDb.Prop(l, "card_result_cd")} {TestDb.Prop(l, "result")}");
+            Assert.Equal(new[] { "결제승인 E299 False", "결제승인 0000 True", "결제등록  True", "승인취소 CANCEL True" }, log);
         }
     }
 

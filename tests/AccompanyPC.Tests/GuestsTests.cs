@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading.Tasks;
 using AccompanyPC.Models;
 using Newtonsoft.Json.Linq;
@@ -31,15 +30,11 @@ namespace AccompanyPC.Tests
             return g;
         }
 
-        // The repos' internal methods (the tests are another assembly).
-        static T Internal<T>(object repo, string name, params object[] args) =>
-            (T)repo.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, args);
-
         static List<ACCoGuest> GuestList(int coId, string keyword) =>
-            Internal<List<ACCoGuest>>(TestDb.Db.Guest, "selectGuest2", coId, "", keyword);
+            TestDb.Internal<List<ACCoGuest>>(TestDb.Db.Guest, "selectGuest2", coId, "", keyword);
 
         static List<ACCoPatient> Patients(int nurseId, string isHomeCare) =>
-            Internal<List<ACCoPatient>>(TestDb.Db.Patient, "selectPatientListForNurse", nurseId, isHomeCare);
+            TestDb.Internal<List<ACCoPatient>>(TestDb.Db.Patient, "selectPatientListForNurse", nurseId, isHomeCare);
 
         static Task<ApiResponse<JObject>> RegisterCard(ACCoGuest g, string cardNo) =>
             new RestAPI().PostAsync<JObject>(ApiType.BillkeyRegister, new BillKeyRegisterRequest
@@ -106,7 +101,7 @@ namespace AccompanyPC.Tests
             Assert.Equal("1234", CommonValues.CBillInfo.CancelPwd);
             Assert.Null(TestDb.Db.Guest.selectGuest(2, "01000000009"));
 
-            var byDigits = Internal<List<object>>(TestDb.Db.Guest, "selectGuest4", 2, g.tel.Substring(3));
+            var byDigits = TestDb.Internal<List<object>>(TestDb.Db.Guest, "selectGuest4", 2, g.tel.Substring(3));
             Assert.Equal(g.tel, TestDb.Prop(byDigits.Single(), "tel"));
             Assert.Equal(g.GuestId.ToString(), TestDb.Prop(byDigits.Single(), "guest_id"));
         }
@@ -149,10 +144,10 @@ namespace AccompanyPC.Tests
             sql.RunQueryEx($"UPDATE ACCoPatient SET IsHomeCare = 'Y', NurseId = 7 WHERE PatientId = {p.PatientId}");
             var home = Patients(7, "Y").Single();
             var args = new object[] { home, null };
-            var login = Internal<ACCoPatient>(TestDb.Db.Patient, "selectLoginInfo", args);
+            var login = TestDb.Internal<ACCoPatient>(TestDb.Db.Patient, "selectLoginInfo", args);
             Assert.Equal(new object[] { true, p.PatientId, 1951 }, new object[] { args[1], login.PatientId, login.BirthYear });
             home.Name = "다른이름";
-            Internal<ACCoPatient>(TestDb.Db.Patient, "selectLoginInfo", args);
+            TestDb.Internal<ACCoPatient>(TestDb.Db.Patient, "selectLoginInfo", args);
             Assert.Equal(false, args[1]);
 
             Assert.True(TestDb.Db.Patient.deletePatient(p.PatientId).result);
@@ -176,7 +171,7 @@ namespace AccompanyPC.Tests
             Assert.Equal("강매니저", steps[0].manager_name);
 
             sql.RunQueryEx($"INSERT INTO ACCo_Order_Payment_Log (co_id, guest_id, order_id, log_type, payment_method, card, card_result_cd, result) VALUES (2, {g.GuestId}, {order.order_id}, '결제승인', '기본요금', 30000, '0000', TRUE)");
-            var log = Internal<List<object>>(TestDb.Db.SQL, "BillLogList", order.co_id, 0, order.order_id).Single();
+            var log = TestDb.Internal<List<object>>(TestDb.Db.SQL, "BillLogList", order.co_id, 0, order.order_id).Single();
             Assert.Equal(order.order_id, TestDb.Prop(log, "order_id"));
             Assert.Equal("결제승인", TestDb.Prop(log, "log_type"));
             Assert.Equal(30000, TestDb.Prop(log, "card"));

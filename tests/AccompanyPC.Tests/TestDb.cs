@@ -1,4 +1,5 @@
 using System.Net.Http;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using AccompanyPC.Class;
@@ -27,6 +28,10 @@ namespace AccompanyPC.Tests
         /// A property of an anonymous row (the lookup lists and logs give List&lt;object&gt;).
         /// </summary>
         public static object Prop(object row, string name) => row.GetType().GetProperty(name).GetValue(row);
+
+        /// <summary>A repo's internal method (the tests are another assembly).</summary>
+        public static T Internal<T>(object repo, string name, params object[] args) =>
+            (T)repo.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(repo, args);
 
         /// <summary>
         /// The billing stand-in's test-only switch: whether the payments after it are approved.
