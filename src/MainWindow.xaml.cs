@@ -94,7 +94,7 @@ namespace AccompanyPC
                 case "Users": return new Pages.UsersPage();
                 case "MyInfo": new Dialog.MyInfoDialog(this).Show(); return null;
                 case "PasswordChange": new Dialog.PasswordChangeDialog { Owner = this }.Show(); return null;
-                case "UserMemo": new Dialog.UserMemoDialog(this, DateTime.Today.ToString("yyyy-MM-dd")).Show(); return null;
+                case "UserMemo": new Dialog.UserMemoListDialog(this).Show(); return null;
                 case "Company": return new Pages.CompanyPage();
                 case "Managers": return new Pages.ManagersPage();
                 case "Notice": return new Pages.NoticePage();

@@ -28,6 +28,54 @@ namespace AccompanyPC.Dialog
             InitializeComponent();
 
             this.putCompanyInfo();
+            this.putInboundTelList();
+        }
+
+        /// <summary>
+        /// 회원사의 착신 번호(걸려온 전화의 회사를 찾는 DNIS 번호)를 runningTelList 에 채운다.
+        /// </summary>
+        private void putInboundTelList()
+        {
+            runningTelList = MainWindow.dbManager.Company.GetInbountTel(companySeeker.co_id);
+            lbInboundTel.ItemsSource = runningTelList;
+        }
+
+        private void BtInboundTelAdd_Click(object sender, RoutedEventArgs e)
+        {
+            string tel = tbInboundTel.Text.Trim();
+            if (tel.Length == 0)
+            {
+                new ShowInfoDialog(this, "알림", "착신 번호를 입력해 주세요.", "확인").Show();
+                return;
+            }
+            InboundTelItem result = MainWindow.dbManager.Company.RegisterInbountTel(0, companySeeker.co_id, tel);
+            if (result != null && result.sql_result)
+            {
+                runningTelList.Add(result);
+                tbInboundTel.Text = "";
+            }
+            else
+            {
+                new ShowInfoDialog(this, "알림", result?.sql_msg ?? "착신 번호를 등록하지 못했습니다.", "확인").Show();
+            }
+        }
+
+        private void BtInboundTelDelete_Click(object sender, RoutedEventArgs e)
+        {
+            if (!(lbInboundTel.SelectedItem is InboundTelItem item))
+            {
+                new ShowInfoDialog(this, "알림", "삭제할 착신 번호를 선택해 주세요.", "확인").Show();
+                return;
+            }
+            InboundTelItem result = MainWindow.dbManager.Company.DeleteInbountTel(companySeeker.co_id, item.nid);
+            if (result != null && result.sql_result)
+            {
+                runningTelList.Remove(item);
+            }
+            else
+            {
+                new ShowInfoDialog(this, "알림", result?.sql_msg ?? "착신 번호를 삭제하지 못했습니다.", "확인").Show();
+            }
         }
 
         private void Window_MouseDown(object sender, MouseButtonEventArgs e)

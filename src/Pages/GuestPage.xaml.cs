@@ -161,6 +161,7 @@ namespace AccompanyPC.Pages
             {
                 dgGuests.SelectedItem = null;
                 dgOrderHistory.ItemsSource = null;
+                dgCompanions.ItemsSource = null;
             }
             else
             {
@@ -199,6 +200,23 @@ namespace AccompanyPC.Pages
             // Steps belong to an order of the previous guest, so hide them when the guest changes.
             dgOrderStep.ItemsSource = null;
             ShowOrderStep(false);
+            SetCompanionList(GuestId);
+        }
+
+        private void SetCompanionList(int guestId)
+        {
+            dgCompanions.ItemsSource = MainWindow.dbManager.Patient.selectCompanionList(guestId);
+        }
+
+        private void DgCompanions_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            if (dgCompanions.SelectedItem is ACCoPatient companion)
+            {
+                new CompanionInputDialog(Window.GetWindow(this), companion)
+                {
+                    ResultCallback = (result) => SetCompanionList(companion.GuestId)
+                }.Show();
+            }
         }
         private void DgOrderHistory_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
@@ -327,7 +345,10 @@ namespace AccompanyPC.Pages
                     bool callResult = msp_tcp.Call("CALL", tel);
                     break;
                 case 3:
-                    new CompanionInputDialog(Window.GetWindow(this), SelectedGuest.GuestId, SelectedGuest.Tel).Show();
+                    new CompanionInputDialog(Window.GetWindow(this), SelectedGuest.GuestId, SelectedGuest.Tel)
+                    {
+                        ResultCallback = (result) => SetCompanionList(SelectedGuest.GuestId)
+                    }.Show();
                     break;
                 case 2:
                     new BillKeyManager(Window.GetWindow(this), SelectedGuest)

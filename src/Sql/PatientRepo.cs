@@ -87,6 +87,38 @@ namespace AccompanyPC.Sql
         }
 
         /// <summary>
+        /// 의뢰자의 보호자(동행 환자) 목록: GuestPage 가 보여주고, 고를 때 CompanionInputDialog 가 그 값을 보여준다.
+        /// </summary>
+        public List<ACCoPatient> selectCompanionList(int guestId)
+        {
+            List<ACCoPatient> resultData = new List<ACCoPatient>();
+            using (SqlConnection conn = iDB.GetConnection())
+            using (SqlCommand cmd = new SqlCommand("SELECT PatientId, GuestId, GuestTel, Relationship, Name, Tel, Gender, BirthYear, Weight FROM ACCoPatient WHERE GuestId = @GuestId ORDER BY PatientId", conn))
+            {
+                cmd.Parameters.AddWithValue("@GuestId", guestId);
+                using (SqlDataReader rw = cmd.ExecuteReader())
+                {
+                    while (rw.Read())
+                    {
+                        resultData.Add(new ACCoPatient
+                        {
+                            PatientId = rw.GetInt32("PatientId"),
+                            GuestId = rw.GetInt32("GuestId"),
+                            GuestTel = rw.GetString("GuestTel"),
+                            Relationship = rw.GetString("Relationship"),
+                            Name = rw.GetString("Name"),
+                            Tel = rw.GetString("Tel"),
+                            Gender = rw.GetString("Gender"),
+                            BirthYear = rw.GetInt32("BirthYear"),
+                            Weight = rw.GetInt32("Weight"),
+                        });
+                    }
+                }
+            }
+            return resultData;
+        }
+
+        /// <summary>
         /// 보호자 로그인 처리
         /// </summary>
         internal ACCoPatient selectLoginInfo(ACCoPatient user, out bool IsSuccess)

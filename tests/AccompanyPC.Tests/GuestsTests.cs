@@ -130,16 +130,18 @@ namespace AccompanyPC.Tests
             TestDb.Db.Patient.RegistCompanion(new ACCoPatient { GuestId = g.GuestId, GuestTel = g.tel, PatientId = 0, Name = "한환자",
                 Tel = "01011112222", Gender = "여", BirthYear = 1950, Weight = 55, Relationship = "부모" }, out bool saved);
             Assert.True(saved);
-            var p = Patients(0, "N").Single(x => x.GuestId == g.GuestId);
-            Assert.Equal(1950, p.BirthYear);
+            // GuestPage's list of the guest's companions, which opens the edit form with these values.
+            var p = TestDb.Db.Patient.selectCompanionList(g.GuestId).Single();
+            Assert.Equal(new object[] { "한환자", "01011112222", "여", 1950, 55, "부모" },
+                new object[] { p.Name, p.Tel, p.Gender, p.BirthYear, p.Weight, p.Relationship });
 
             // The edit form sends the patient's own id and the birth year typed in.
             TestDb.Db.Patient.RegistCompanion(new ACCoPatient { GuestId = 0, GuestTel = "", PatientId = p.PatientId, Name = "한수정",
                 Tel = "01011113333", Gender = "여", BirthYear = 1951, Weight = 56, Relationship = "형제" }, out saved);
             Assert.True(saved);
-            var edited = Patients(0, "N").Single(x => x.GuestId == g.GuestId);
-            Assert.Equal(new object[] { p.PatientId, "한수정", 1951, "형제", g.tel },
-                new object[] { edited.PatientId, edited.Name, edited.BirthYear, edited.Relationship, edited.GuestTel });
+            var edited = TestDb.Db.Patient.selectCompanionList(g.GuestId).Single();
+            Assert.Equal(new object[] { p.PatientId, "한수정", 1951, 56, "형제", g.tel },
+                new object[] { edited.PatientId, edited.Name, edited.BirthYear, edited.Weight, edited.Relationship, edited.GuestTel });
 
             sql.RunQueryEx($"UPDATE ACCoPatient SET IsHomeCare = 'Y', NurseId = 7 WHERE PatientId = {p.PatientId}");
             var home = Patients(7, "Y").Single();
