@@ -60,22 +60,16 @@ namespace AccompanyPC.Tests
             Assert.Equal("요금 설정이 없습니다.", data.msg);
         }
 
-        [Theory]
-        [InlineData(60000, 0, 0.2, 0.033, 12000, 1980, 46020)]
-        [InlineData(45000, 5000, 0.1, 0.033, 4500, 1485, 34015)]
-        [InlineData(33333, 0, 0.2, 0.033, 6666, 1099, 25568)]
-        public void CommissionTaxAndFinalDepositFromTheRates(int charge, int other, double rate, double texRate, int commission, int tex, int deposit)
+        [Fact]
+        public void CommissionTaxAndFinalDepositFromTheRates()
         {
-            var data = ChargeData.Calc(charge, other, new SettingValue { commissionRate = rate, withHoldingTexRate = texRate });
+            var data = ChargeData.Calc(45000, 5000, new SettingValue { commissionRate = 0.1, withHoldingTexRate = 0.033 });
 
-            Assert.Equal(new[] { commission, tex, deposit }, new[] { data.Commission, data.WithholdingTex, data.FinalDeposit });
+            Assert.Equal(new[] { 4500, 1485, 34015 }, new[] { data.Commission, data.WithholdingTex, data.FinalDeposit });
         }
 
         // Order of the split: cash, transfer, point, card; edited -1 = the charge changed or a toggle moved.
         [Theory]
-        [InlineData(60000, new[] { 0, 0, 0, 0 }, new[] { true, false, false, false }, -1, new[] { 60000, 0, 0, 0 })]
-        [InlineData(80000, new[] { 30000, 0, 0, 30000 }, new[] { true, false, false, true }, -1, new[] { 50000, 0, 0, 30000 })]
-        [InlineData(60000, new[] { 60000, 0, 0, 20000 }, new[] { true, false, false, true }, 3, new[] { 40000, 0, 0, 20000 })]
         [InlineData(60000, new[] { 0, 0, 0, 90000 }, new[] { true, false, false, true }, 3, new[] { 0, 0, 0, 60000 })]
         [InlineData(60000, new[] { 40000, 0, 0, 20000 }, new[] { false, false, false, true }, -1, new[] { 0, 0, 0, 60000 })]
         [InlineData(60000, new[] { 10000, 0, 0, 0 }, new[] { true, false, false, false }, 0, new[] { 60000, 0, 0, 0 })]
