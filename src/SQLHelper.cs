@@ -29,7 +29,7 @@ public sealed class SQLHelper
         }
         catch (System.Exception ex)
         {
-
+            throw;
         }
     }
 
@@ -217,7 +217,7 @@ public sealed class SQLHelper
         }
         catch
         {
-            return 0;
+            throw;
         }
     }
 
@@ -270,9 +270,9 @@ public sealed class SQLHelper
             }
 
         }
-        catch
+        catch (System.Exception ex)
         {
-           
+            _ret.msg = ex.Message;
         }
         finally
         {

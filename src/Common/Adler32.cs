@@ -10,18 +10,12 @@ namespace AccompanyPC.Common
     {
         private const uint ADLER_BASE = 65521;
 
-        /// <summary>
-        /// Static and shared: every call continues from the previous result. Starting at 65521
-        /// gives a = 65521, b = 0.
-        /// </summary>
-        static uint CurHash = ADLER_BASE;
-
-        // Continues from the last computed hash value.
+        // Each call checksums its own bytes: a starts at 1 and b at 0.
         public static uint ComputeHash(byte[] bytesArray, int byteStart, int bytesToRead)
         {
             {
-                uint adler_a = (CurHash & 0xffff);
-                uint adler_b = (CurHash >> 16);
+                uint adler_a = 1;
+                uint adler_b = 0;
 
                 while (bytesToRead > 0)
                 {
@@ -40,9 +34,8 @@ namespace AccompanyPC.Common
                 }
                 // b goes in the high 16 bits and a in the low 16 bits, e.g. b=2, a=5 gives
                 // 0x00020005.
-                CurHash = (adler_b << 16) | adler_a;
+                return (adler_b << 16) | adler_a;
             }
-            return CurHash;
 
         }
 

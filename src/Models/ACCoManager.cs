@@ -167,7 +167,7 @@ namespace AccompanyPC.Models
 
 		// 기타자격증
 		[Category("매니저정보"), Description("매니저의 기타자격증 정보 입니다."), DisplayName("기타자격증"), Browsable(true)]
-		public string license_other { get; set; }
+		public string license_other { get; set; } = "";
 
 		// 보험유형
 		[Browsable(true), Category("매니저정보"), Description("매니저의 보험유형코드 정보 입니다."), DisplayName("보험유형")]

@@ -125,6 +125,7 @@ namespace AccompanyPC.Models
             {
                 while (sdr.Read())
                 {
+                    aCCoGeust.CoId = sdr.GetInt32("co_id");
                     aCCoGeust.GuestId = sdr.GetInt32("guest_id");
                     aCCoGeust.Name = sdr.GetString("name");
                     aCCoGeust.tel = sdr.GetString("tel");

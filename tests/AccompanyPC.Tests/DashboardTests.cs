@@ -24,12 +24,11 @@ namespace AccompanyPC.Tests
         }
 
         [Fact]
-        public void Adler32ContinuesFromItsSeedAndThePreviousCall()
+        public void Adler32OfEachBufferIsTheStandardOne()
         {
-            // As written: the shared hash starts at 65521 (a = 65521, b = 0), not at 1 as zlib's Adler-32.
-            byte[] a = { (byte)'a' };
-            Assert.Equal(0x00610061u, Adler32.ComputeHash(a, 0, 1));
-            Assert.Equal((291u << 16) | 194u, Adler32.ComputeHash(a, 0, 1));
+            byte[] a = System.Text.Encoding.ASCII.GetBytes("Wikipedia");
+            Assert.Equal(0x11E60398u, Adler32.ComputeHash(a, 0, a.Length));
+            Assert.Equal(0x11E60398u, Adler32.ComputeHash(a, 0, a.Length));
         }
     }
 }

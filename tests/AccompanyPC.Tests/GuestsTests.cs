@@ -17,18 +17,13 @@ namespace AccompanyPC.Tests
         static int _serial;
         readonly SQLHelper sql = new SQLHelper();
 
-        // A guest saved as NewGuestDialog saves a new one (GuestId 0), with a phone number of its own; CoId as the
-        // guest list gives it (RegisterGuest does not read it back).
-        static ACCoGuest NewGuest(int coId, string name)
-        {
-            var g = TestDb.Db.Guest.RegisterGuest(new ACCoGuest
+        // A guest saved as NewGuestDialog saves a new one (GuestId 0), with a phone number of its own.
+        static ACCoGuest NewGuest(int coId, string name) =>
+            TestDb.Db.Guest.RegisterGuest(new ACCoGuest
             {
                 CoId = coId, GuestId = 0, Name = name, tel = "0107" + (++_serial).ToString("0000000"), Gender = "남",
                 Birth = "1960-01-02", Email = "guest@localhost", Address = "서울특별시 강남구 테헤란로 1", AddressDetail = "1층"
             });
-            g.CoId = coId;
-            return g;
-        }
 
         static List<ACCoGuest> GuestList(int coId, string keyword) =>
             TestDb.Internal<List<ACCoGuest>>(TestDb.Db.Guest, "selectGuest2", coId, "", keyword);
@@ -50,6 +45,7 @@ namespace AccompanyPC.Tests
             var first = NewGuest(2, "김보호");
             var second = NewGuest(2, "이보호");
             Assert.True(first.GuestId > 0);
+            Assert.Equal(2, first.CoId);
             Assert.Equal(first.GuestId + 1, second.GuestId);
             Assert.Equal("김보호", first.Name);
             Assert.Equal("1층", first.AddressDetail);

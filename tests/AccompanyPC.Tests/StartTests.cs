@@ -1,4 +1,6 @@
+using System;
 using System.Data.SqlClient;
+using System.IO;
 using AccompanyPC.Class;
 using AccompanyPC.Common;
 using AccompanyPC.Sql;
@@ -69,6 +71,29 @@ namespace AccompanyPC.Tests
             Assert.Contains("no_such_table", ex.Message);
             Assert.Equal(1, sql.RunQueryEx("UPDATE no_such_table SET x = 1"));
             Assert.Null(sql.GetQueryToDataReader("SELEC 1"));
+            Assert.Throws<SqlException>(() => sql.RunCountQuery("SELECT COUNT(*) FROM no_such_table"));
         }
+
+        [Fact]
+        public void UnreachableDatabaseFailsWhereLoginMakesItsHelper()
+        {
+            // Login's constructor makes its repo's helper inside the try that shows 無法連線.
+            var config = Path.GetTempFileName();
+            File.WriteAllText(config, "<configuration><connectionStrings><add name=\"AccompanyPC\" " +
+                "connectionString=\"Data Source=127.0.0.1,1;Initial Catalog=AccompanyPC;User ID=accompany;Password=accompany;Connect Timeout=1\" />" +
+                "</connectionStrings></configuration>");
+            var domain = AppDomain.CreateDomain("unreachable", null,
+                new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                Assert.Throws<SqlException>(() => domain.DoCallBack(MakeHelper));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void MakeHelper() => new SQLHelper();
     }
 }
