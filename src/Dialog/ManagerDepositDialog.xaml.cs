@@ -42,8 +42,7 @@ public partial class ManagerDepositDialog
 
     private void BtClose_OnClick(object sender, RoutedEventArgs e)
     {
-        // The close button reports true, not false like Cancel.
-        OnClosed(true);
+        OnClosed(false);
     }
 
     private void InitializeData(ACCoManager managerInfo)

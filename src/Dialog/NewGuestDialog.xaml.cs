@@ -221,7 +221,12 @@ namespace AccompanyPC.Dialog
         private void registGuest(int guestId)
         {
             // Reads the center from the current combo selection, overwriting any co_id given to
-            // the constructor; an index of -1 throws.
+            // the constructor; with no center selected nothing is saved.
+            if (cbDeGuest_Center.SelectedIndex < 0)
+            {
+                new ShowInfoDialog(this, "알림", "센터를 선택해 주세요.", "확인", true, "error").Show();
+                return;
+            }
             co_id = Convert.ToInt32(centerList[cbDeGuest_Center.SelectedIndex].GetType().GetProperty("id").GetValue(centerList[cbDeGuest_Center.SelectedIndex]));
             ACCoGuest aCCoGuest = new ACCoGuest
             {

@@ -167,7 +167,7 @@ namespace AccompanyPC.Dialog
             }
 
             // 가장 상위 리스트 그룹을 선택함
-            cb_Group.SelectedIndex = 0;
+            if (cb_Group.SelectedIndex < 0) cb_Group.SelectedIndex = 0;
         }
 
         private void SetUserData(ACCoUser userInfo)

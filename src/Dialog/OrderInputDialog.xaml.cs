@@ -609,8 +609,13 @@ namespace AccompanyPC.Dialog
                 }
             }
 
-            // res is treated as the id of the saved order. It is only used on the card path below.
+            // res is treated as the id of the saved order; 0 or less means the save failed.
             int res = MainWindow.dbManager.SQL.OrderRegister(data);
+            if (res <= 0)
+            {
+                new ShowInfoDialog(this, "알림", "저장에 실패 하였습니다.", "확인").Show();
+                return;
+            }
 
             // The card-result check runs only when a card amount was sent and state is below 종료.
             // Every other save goes straight to the success message.
@@ -728,7 +733,7 @@ namespace AccompanyPC.Dialog
                     // Check for yyyyMMdd or yyMMdd format
                     if (System.Text.RegularExpressions.Regex.IsMatch(input, @"^\d{8}$|^\d{6}$"))
                     {
-                        if (DateTime.TryParseExact(input, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
+                        if (DateTime.TryParseExact(input, new[] { "yyyyMMdd", "yyMMdd" }, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out parsedDate))
                         {
                             tb.Text = parsedDate.ToString("yyyy-MM-dd");
                             return;

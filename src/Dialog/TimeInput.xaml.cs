@@ -266,8 +266,6 @@ namespace AccompanyPC.Dialog
                 // It rewrites the 24-hour box and refreshes the span. The outer handler has
                 // already set isUpdating, so that write does not re-enter here.
                 ToggleAmPm_Click(ToggleAmPmStart, null);
-
-                TimeCorrect = true;
             }
             catch (FormatException)
             {
@@ -303,8 +301,6 @@ namespace AccompanyPC.Dialog
                 // 根据24小时制时间设置AM/PM
                 ToggleAmPmEnd.IsChecked = time24.Hour >= 12;
                 ToggleAmPm_Click(ToggleAmPmEnd, null);
-
-                TimeCorrect = true;
             }
             catch (FormatException)
             {
