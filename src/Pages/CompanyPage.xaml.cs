@@ -123,8 +123,9 @@ namespace AccompanyPC.Pages
                 }
             }
             // Selecting the first group raises Group_SelectionChanged, which fills the center box
-            // and cascades down through jisa and member.
-            CbxGroup.SelectedIndex = 0;
+            // and cascades down through jisa and member. A group already selected from the session
+            // above is kept.
+            if (CbxGroup.SelectedIndex < 0) CbxGroup.SelectedIndex = 0;
         }
 
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -286,8 +287,9 @@ namespace AccompanyPC.Pages
             {
                 _collectionView.Refresh();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                new ShowInfoDialog("資訊提示", ex.Message, "確定", false).Show();
             }
         }
 

@@ -126,9 +126,8 @@ namespace AccompanyPC.Pages
                 }
             }
             // Selecting the first group cascades down: each level fills the next and selects its
-            // first entry. If the index is already 0, no SelectionChanged fires and no cascade
-            // runs.
-            goGroup.SelectedIndex = 0;
+            // first entry. A group already selected from the session above is kept.
+            if (goGroup.SelectedIndex < 0) goGroup.SelectedIndex = 0;
         }
         
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -233,6 +232,7 @@ namespace AccompanyPC.Pages
             ACCoManager mgr = dataitem as ACCoManager;
             if (mgr != null)
             {
+                dynamic group = goGroup.SelectedItem;
                 dynamic center = goCenter.SelectedItem;
                 dynamic jisa = goJisa.SelectedItem;
                 dynamic member = goMember.SelectedItem;
@@ -241,8 +241,17 @@ namespace AccompanyPC.Pages
                 int jisaNum = (jisa == null ? 0 : jisa.co_id);
                 int memberNum = (member == null ? 0 : member.co_id);
 
-                // A level with no selection or co_id 0 imposes no constraint. The group level is
-                // never checked here, only center, jisa and member.
+                // A level with no selection or co_id 0 imposes no constraint. With no center, the
+                // manager's center must be one of the selected group's centers.
+                if (centerNum == 0 && group != null)
+                {
+                    bool inGroup = false;
+                    foreach (dynamic c in group.centerList)
+                    {
+                        if (c.co_id != 0 && c.co_id == mgr.center_id) inGroup = true;
+                    }
+                    if (!inGroup) return false;
+                }
                 if (centerNum != 0)
                 {
                     if (mgr.center_id != centerNum)
@@ -358,9 +367,9 @@ namespace AccompanyPC.Pages
             {
                 this.collectionView.Refresh();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                new Dialog.ShowInfoDialog("알림", ex.Message, "확인", false, null).Show();
             }
         }
 

@@ -121,9 +121,10 @@ namespace AccompanyPC.Pages
                 }
             }
             
-            // This fires Group_SelectionChanged for the first group (the group list has no '전체' entry).
+            // This fires Group_SelectionChanged for the first group (the group list has no '전체' entry),
+            // unless the session above has selected one.
             // It fills the centre box and picks its index 1, which cascades down through branch and member company the same way.
-            CboxGroup.SelectedIndex = 0;
+            if (CboxGroup.SelectedIndex < 0) CboxGroup.SelectedIndex = 0;
         }
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
@@ -213,15 +214,21 @@ namespace AccompanyPC.Pages
             if (a is ACCoUser u)
             {
                 // CBox 선택한 그룹
+                dynamic g = CboxGroup.SelectedItem;
                 dynamic c = CboxCenter.SelectedItem;
                 dynamic d = CboxJisa.SelectedItem;
                 dynamic e = CboxMember.SelectedItem;
                 
-                // A missing selection or co_id 0 means that level is not filtered. The group box
-                // is not read here; it narrows only through the centres it offers.
+                // A missing selection or co_id 0 means that level is not filtered.
+                int gi2 = g == null ? 0 : g.co_id;
                 int ci2 = c == null ? 0 : c.co_id;
                 int ji2 = d == null ? 0 : d.co_id;
                 int mi2 = e == null ? 0 : e.co_id;
+
+                if (gi2 != 0)
+                {
+                    if (u.coGroup.co_id != gi2) return false;
+                }
 
                 if (ci2 != 0)
                 {
@@ -308,8 +315,9 @@ namespace AccompanyPC.Pages
             {
                 _CollectionView.Refresh();
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                new ShowInfoDialog("확인", ex.Message, "확인", true, "Err").Show();
             }
         }
 

@@ -135,9 +135,9 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 }
             }
 
-            // This runs last, so the first group (the group list has no '전체' entry) wins over any group
-            // text set from the session above and starts the cascade.
-            CmBxGroup.SelectedIndex = 0;
+            // The first group (the group list has no '전체' entry) is selected and starts the cascade,
+            // unless the session above has selected one.
+            if (CmBxGroup.SelectedIndex < 0) CmBxGroup.SelectedIndex = 0;
         }
 
         private void Group_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -300,14 +300,15 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
 
         /// <summary>
         /// A hierarchy id of 0 (nothing selected) means no constraint at that level. For example,
-        /// centerId 5 with no jisa selected keeps every manager whose center_id is 5. The group
-        /// level itself is never compared.
+        /// centerId 5 with no jisa selected keeps every manager whose center_id is 5. With no center,
+        /// the manager's center must be one of the selected group's centers.
         /// </summary>
         private bool CollectionViewSourceFilter(object obj)
         {
             ACCoManager manager = obj as ACCoManager;
             if (manager != null)
             {
+                object selectedGroup = CmBxGroup.SelectedItem;
                 object selectedCenter = CmBxCenter.SelectedItem;
                 object selectedJisa = CmBxJisa.SelectedItem;
                 object selectedMember = CmBxMember.SelectedItem;
@@ -315,6 +316,15 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 int jisaId = ((selectedJisa == null) ? 0 : (selectedJisa as dynamic).co_id);
                 int memberId = ((selectedMember == null) ? 0 : (selectedMember as dynamic).co_id);
                 int state;
+                if (centerId == 0 && selectedGroup != null)
+                {
+                    bool inGroup = false;
+                    foreach (dynamic c in (selectedGroup as dynamic).centerList)
+                    {
+                        if (c.co_id != 0 && c.co_id == manager.center_id) inGroup = true;
+                    }
+                    if (!inGroup) return false;
+                }
                 if (centerId != 0 && manager.center_id != centerId)
                 {
                     return false;
