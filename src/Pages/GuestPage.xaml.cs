@@ -162,6 +162,8 @@ namespace AccompanyPC.Pages
                 dgGuests.SelectedItem = null;
                 dgOrderHistory.ItemsSource = null;
                 dgCompanions.ItemsSource = null;
+                dgOrderStep.ItemsSource = null;
+                ShowOrderStep(false);
             }
             else
             {
@@ -337,9 +339,9 @@ namespace AccompanyPC.Pages
                     }.Show();
                     break;
                 case 1:
-                    // Only '-' and '(' are removed. For example, "02-1234" becomes "021234", which
-                    // has 6 characters and is not dialed.
-                    string tel = SelectedGuest.Tel.Replace("-", "").Replace("(", "");
+                    // '-', '(', ')' and spaces are removed. For example, "02-1234" becomes "021234",
+                    // which has 6 characters and is not dialed.
+                    string tel = SelectedGuest.Tel.Replace("-", "").Replace("(", "").Replace(")", "").Replace(" ", "");
                     if (string.IsNullOrEmpty(tel) || tel.Length < 8) return;
                     MSP_Tcp msp_tcp = new MSP_Tcp();
                     bool callResult = msp_tcp.Call("CALL", tel);

@@ -439,6 +439,7 @@ namespace AccompanyPC.Pages
         private void AssignManager()
         {
             var owner = Window.GetWindow(this);
+            var invokedOrder = DgOrders.SelectedItem;
             var dialogSearch = new AssignManagerList(owner);
             dialogSearch.ResultCallback = result =>
             {
@@ -447,10 +448,9 @@ namespace AccompanyPC.Pages
                     var selectedManager = dialogSearch.SelectedManager;
                     if (selectedManager != null)
                     {
-                        // The order is read again when the manager dialog closes, so it is
-                        // whatever row is selected at that moment, not necessarily the one
-                        // right-clicked.
-                        if (DgOrders.SelectedItem is ACCoOrder selectedOrder)
+                        // The order is the row selected when the assign action was invoked, not
+                        // whatever row is selected when the manager dialog closes.
+                        if (invokedOrder is ACCoOrder selectedOrder)
                         {
                             int manager_id = selectedManager.manager_id;
                             int order_id = selectedOrder.order_id;
