@@ -52,7 +52,7 @@ namespace AccompanyPC {
                                             // Start the file
                                             System.Diagnostics.Process.Start(concatenatedString);
                                         } catch (Exception ex) {
-                                            new ShowInfoDialog("檢測到你目前的版本", $"無法下載最新版本: {ex.Message}", "確定", true, "Information").Show();
+                                            new ShowInfoDialog("檢測到你目前的版本", $"無法下載最新版本: {ex.Message}", "確定", true, "Information").ShowDialog();
                                         }
                                     }
                                     // 結束目前應用程式

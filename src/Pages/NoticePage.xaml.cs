@@ -62,6 +62,7 @@ namespace AccompanyPC.Pages
             }
             catch (COMException ex)
             {
+                new ShowInfoDialog(I18n.Instance.info, ex.Message).Show();
             }
         }
 
@@ -108,13 +109,14 @@ namespace AccompanyPC.Pages
                     {
                         client.Encoding = Encoding.UTF8;
                         // Posts the fields as a UTF-8 form and shows the returned HTML in place of
-                        // the list. On a WebException the current page stays.
+                        // the list. On a WebException the current page stays and the error is shown.
                         var response = client.UploadValues(url, values);
                         var html = Encoding.UTF8.GetString(response);
                         cs.WebView_notice.NavigateToString(html);
                     }
                     catch (WebException ex)
                     {
+                        new ShowInfoDialog(I18n.Instance.info, ex.Message).Show();
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -154,6 +155,7 @@ namespace AccompanyPC.UserControls
             // 이벤트 핸들러 등록
             this.GotFocus += CustomTextBox_GotFocus;
             TbxInput.PreviewTextInput += OnPreviewTextInput;
+            DataObject.AddPastingHandler(TbxInput, OnPasting);
             TbxInput.TextChanged += TbxInput_OnTextChanged;
             TbxInput.KeyDown += TbxInput_OnKeyDown;
         }
@@ -175,14 +177,14 @@ namespace AccompanyPC.UserControls
                 // 한글 등 입력 메서드 비활성화
                 InputMethod.SetIsInputMethodEnabled(TbxInput, false);
                 InputMethod.SetPreferredImeState(TbxInput, InputMethodState.Off);
-                InputMethod.SetPreferredImeConversionMode(TbxInput, ImeConversionModeValues.Native);
+                InputMethod.SetPreferredImeConversionMode(TbxInput, ImeConversionModeValues.Alphanumeric);
             }
             else
             {
                 // 한글 등 입력 메서드 활성화
                 InputMethod.SetIsInputMethodEnabled(TbxInput, true);
                 InputMethod.SetPreferredImeState(TbxInput, InputMethodState.On);
-                InputMethod.SetPreferredImeConversionMode(TbxInput, ImeConversionModeValues.Alphanumeric);
+                InputMethod.SetPreferredImeConversionMode(TbxInput, ImeConversionModeValues.Native);
             }
         }
 
@@ -217,6 +219,13 @@ namespace AccompanyPC.UserControls
             {
                 e.Handled = true; // 이벤트 처리 완료 표시 (유효하지 않은 입력 무시)
             }
+        }
+
+        private void OnPasting(object sender, DataObjectPastingEventArgs e)
+        {
+            // 붙여넣기도 입력처럼 한 글자씩 필터링 처리 (유효하지 않은 글자는 빠진다)
+            string text = e.DataObject.GetData(DataFormats.UnicodeText) as string ?? "";
+            e.DataObject = new DataObject(DataFormats.UnicodeText, new string(text.Where(ch => IsValidInput(ch.ToString())).ToArray()));
         }
 
         private bool IsValidInput(string input)
