@@ -22,15 +22,8 @@ public sealed class SQLHelper
     /// </summary>
     public SQLHelper()
     {
-        try
-        {
-            _conn = new SqlConnection(ConnectionString);
-            _conn.Open();
-        }
-        catch (System.Exception ex)
-        {
-            throw;
-        }
+        _conn = new SqlConnection(ConnectionString);
+        _conn.Open();
     }
 
     /// <summary>
@@ -209,16 +202,9 @@ public sealed class SQLHelper
     /// <returns></returns>
     public int RunCountQuery(string strSQL)
     {
-        try
-        {
-            SQLCMD = new SqlCommand(strSQL, this.SQLCONN);
-            int ret = System.Convert.ToInt32(SQLCMD.ExecuteScalar());
-            return ret;
-        }
-        catch
-        {
-            throw;
-        }
+        SQLCMD = new SqlCommand(strSQL, this.SQLCONN);
+        int ret = System.Convert.ToInt32(SQLCMD.ExecuteScalar());
+        return ret;
     }
 
     public string Query_GetString(string _sql, string  fieldName)
