@@ -15,7 +15,6 @@ namespace AccompanyPC.Dialog;
 
 public partial class ChargeDialog
 {
-    // 💡 (1) 외부에서 ResultCallback 접근 가능하도록 public으로 변경
     public Action<bool?> ResultCallback { get; set; }
 
     private OrderInputDialog mOrderInputDialog = null;
@@ -115,7 +114,7 @@ public partial class ChargeDialog
 
 
     /// <summary>
-    /// 💡 (4) Window가 닫힐 때 Owner 창 활성화 + callback 실행
+    /// Window가 닫힐 때 Owner 창 활성화 + callback 실행
     /// </summary>
     private void OnCloseEvent(bool? isSave)
     {
