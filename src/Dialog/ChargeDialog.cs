@@ -479,13 +479,13 @@ public partial class ChargeDialog
                 MainWindow.settingValue.OverMinute = data.overTime;
                 MainWindow.settingValue.commissionRate = data.commission;
                 MainWindow.settingValue.withHoldingTexRate = data.with_holding_tex;
-                var tmp = DateTime.Parse(start);
-                var starTime = DateTime.Parse(end);
-                var ts = starTime - tmp;
+                var startTime = DateTime.Parse(start);
+                var endTime = DateTime.Parse(end);
+                var ts = endTime - startTime;
 
-                DateTime tmp1 = DateTime.Parse(compareStart);
-                DateTime tmp2 = DateTime.Parse(compareEnd);
-                TimeSpan ts2 = tmp2 - tmp1;
+                DateTime compareStartTime = DateTime.Parse(compareStart);
+                DateTime compareEndTime = DateTime.Parse(compareEnd);
+                TimeSpan ts2 = compareEndTime - compareStartTime;
 
                 // Example: actual 100 minutes against a booked 90 gives plus = 10. The added
                 // charge box is then filled from the order. At zero or below, the box keeps its
