@@ -372,7 +372,7 @@ public partial class ChargeDialog
 
         // The fee shown is the totalPay returned for this branch and time range. The rates are
         // also written into the shared MainWindow.settingValue, where other readers see them.
-        var data = MainWindow.dbManager.SQL.set_charge_info((int)MainWindow.dbManager.SQL.CBranchInfo._id,
+        var data = MainWindow.dbManager.SQL.set_charge_info(MainWindow.dbManager.SQL.CBranchInfo._id,
             start, end);
         if (data != null)
         {
@@ -388,9 +388,7 @@ public partial class ChargeDialog
                 var endTime = DateTime.Parse(end);
                 var ts = endTime - startTime;
 
-                var ch = data.totalPay;
-
-                Tbx_Charge.Text = ch.ToString("#");
+                Tbx_Charge.Text = data.totalPay.ToString("#");
 
                 // Same recalculation as leaving the field, so commission, tax and deposit follow
                 // the new charge.
@@ -467,7 +465,7 @@ public partial class ChargeDialog
     {
         // Rates are looked up for the booked span (accompany_time_start/end), not the actual one.
         // The actual span only decides whether an added charge applies.
-        var data = MainWindow.dbManager.SQL.set_charge_info((int)MainWindow.dbManager.SQL.CBranchInfo._id,
+        var data = MainWindow.dbManager.SQL.set_charge_info(MainWindow.dbManager.SQL.CBranchInfo._id,
             compareStart, compareEnd);
         if (data != null)
         {
@@ -654,7 +652,7 @@ public partial class ChargeDialog
                 // Marking the click handled stops the mouse from placing the caret and undoing
                 // SelectAll. The first click into the box therefore selects all of it.
                 e.Handled = true;
-                var foo = tbx.Focus();
+                tbx.Focus();
                 tbx.SelectAll();
             }
         }
@@ -939,7 +937,7 @@ public partial class ChargeDialog
         {
             // With no amount, the card method is switched on and its box focused for input.
             Tb_Card.IsChecked = true;
-            var foo = Tbx_Card.Focus();
+            Tbx_Card.Focus();
             var info = new ShowInfoDialog(this, "알림", "결제 금액을 입력해 주세요.", "확인", true)
             {
                 Owner = this
@@ -980,7 +978,7 @@ public partial class ChargeDialog
 
         if (CommonValues.CBillInfo == null)
         {
-            ACCoGuest guest = MainWindow.dbManager.Guest.selectGuest(mGuest.CoId, mGuest.Tel);
+            MainWindow.dbManager.Guest.selectGuest(mGuest.CoId, mGuest.Tel);
         }
 
         //취소 로직
@@ -1086,7 +1084,7 @@ public partial class ChargeDialog
                         SetPayInfo(Order);
                         if (Order.pay_card_result.Equals("0000"))
                         {
-                            int ret = MainWindow.dbManager.SQL.OrderPayChange(Order);
+                            MainWindow.dbManager.SQL.OrderPayChange(Order);
                         }
 
                         // StartBillPay sets this flag. It is cleared after each successful
@@ -1214,7 +1212,7 @@ public partial class ChargeDialog
                         {
                             // The added payment is saved only when the stored added card result is
                             // "0000".
-                            int ret = MainWindow.dbManager.SQL.OrderAddPayChange(Order);
+                            MainWindow.dbManager.SQL.OrderAddPayChange(Order);
                         }
                     }
                 }
