@@ -193,9 +193,9 @@ namespace AccompanyPC.Dialog
             TgBtPatientGenderFemale.IsChecked = order.patient_gender == (string)TgBtPatientGenderFemale.Content;
             TbxPatientWeight.CText = order.patient_weight;
             OrderDataInitialize(order.patient_relationship);
-            ToggleButton_Reservation.IsChecked = order.order_type == 2;
-            ToggleButton_Consultation.IsChecked = order.order_type == 3;
-            ToggleButton_Details.IsChecked = order.order_type == 4;
+            ToggleButton_Reservation.IsChecked = order.order_type == (int)OrderType.귀가동행;
+            ToggleButton_Consultation.IsChecked = order.order_type == (int)OrderType.팻케어;
+            ToggleButton_Details.IsChecked = order.order_type == (int)OrderType.기타;
             TbxDay.Text = order.accompany_dt;
             // Without these, a save that skips the time picker would send null times.
             StartTime24 = order.accompany_time_start;
@@ -375,7 +375,7 @@ namespace AccompanyPC.Dialog
         private void BtOrderRegister_OnClick(object sender, RoutedEventArgs e) //접수 등록
         {
             // An order in state 7 cannot be saved from here.
-            if (Order.state == 7)
+            if (Order.state == (int)ACCoOrder.OrderState.문의)
             {
                 new ShowInfoDialog(this, "알림", "수정할 수 없는 상태 입니다.", "확인").Show();
                 return;
@@ -501,9 +501,8 @@ namespace AccompanyPC.Dialog
             data.orderId = orderId;
             // Order type mapping: Reservation gives 2, Consultation gives 3, and otherwise 4. This
             // is the same mapping SetOrderInfo reads back from order_type.
-            int orderType = ToggleButton_Reservation.IsChecked.GetValueOrDefault() ? 2 :
-                ToggleButton_Consultation.IsChecked.GetValueOrDefault() ? 3 : 4;
-            data.orderType = (OrderType)orderType;
+            data.orderType = ToggleButton_Reservation.IsChecked.GetValueOrDefault() ? OrderType.귀가동행 :
+                ToggleButton_Consultation.IsChecked.GetValueOrDefault() ? OrderType.팻케어 : OrderType.기타;
             data.state = state;
             // This assumes a session exists. InitPage tolerates a null session, but this line does
             // not.
