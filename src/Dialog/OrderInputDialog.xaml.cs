@@ -233,7 +233,7 @@ namespace AccompanyPC.Dialog
 
         private void GuestData(int coId, string guestPhoneNumber, bool isPreviousListShow = false)
         {
-            string guestId = "";
+            string centerName = "";
             _GuestInfo = MainWindow.dbManager.Guest.selectGuest(coId, guestPhoneNumber);
 
             if (_GuestInfo != null)
@@ -253,7 +253,7 @@ namespace AccompanyPC.Dialog
                 {
                     if (center.id == _GuestInfo.CoId)
                     {
-                        guestId = center.name;
+                        centerName = center.name;
                         CmbHospital.Text = center.name;
                         CmbHospital.IsEnabled = false;
                         break;
@@ -289,7 +289,7 @@ namespace AccompanyPC.Dialog
                 // prompt. Other lengths just leave the customer fields as they were.
                 if (guestPhoneNumber.Length == 11)
                 {
-                    this.NewGuestInfo(coId, guestId, guestPhoneNumber);
+                    this.NewGuestInfo(coId, centerName, guestPhoneNumber);
                 }
             }
 
@@ -297,7 +297,7 @@ namespace AccompanyPC.Dialog
             TbxGuestPhoneSearch.Text = "";
         }
 
-        private async void NewGuestInfo(int coId, string guestId, string guestPhone)
+        private async void NewGuestInfo(int coId, string centerName, string guestPhone)
         {
             try
             {
@@ -312,7 +312,7 @@ namespace AccompanyPC.Dialog
                     {
                         if (result == true)
                         {
-                            var newGuestDialog = new NewGuestDialog(this, coId, guestId, guestPhone);
+                            var newGuestDialog = new NewGuestDialog(this, coId, centerName, guestPhone);
 
                             newGuestDialog.ResultCallback = (newGuestResult) =>
                             {
