@@ -830,8 +830,8 @@ namespace AccompanyPC.Dialog
                             {
                                 if (!string.IsNullOrEmpty(EndTime24))
                                 {
-                                    // The charge is recalculated only once both the start and end
-                                    // times are set. The returned task is discarded.
+                                    // The charge window's duration label is refreshed only once both the
+                                    // start and end times are set. The returned minutes are discarded.
                                     _ = _ChargeInfo.TimeCalc(StartTime24, EndTime24);
                                 }
                             }                            
