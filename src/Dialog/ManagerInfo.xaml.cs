@@ -223,7 +223,7 @@ namespace AccompanyPC.Dialog
                     string path = !string.IsNullOrEmpty(managerInfo.photo_url) ? managerInfo.photo_url : "";
                     // The ID card images are loaded only for state 0. The profile image is loaded
                     // in every state.
-                    if (managerInfo.state == 0)
+                    if (managerInfo.state == (int)ManagerState.신청)
                     {
                         ImageUtils.SetImageBrush(IdCardFrontFace, path + managerInfo.id_card_url);
                         ImageUtils.SetImageBrush(IdCardBackFace, path + managerInfo.id_card_face_url);
