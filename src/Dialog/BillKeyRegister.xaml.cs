@@ -46,10 +46,10 @@ namespace AccompanyPC.Dialog
 
             // Two-digit years starting this year, e.g. 2025 gives 25 through 35 (11 entries),
             // padded so 2009 would show "09".
-            int nYear = ((int)DateTime.Now.Year % 100);
+            int nYear = DateTime.Now.Year % 100;
             for (int i = nYear; i <= nYear + 10; i = i + 1)
             {
-                int nIdx = cbEXPYear.Items.Add(i.ToString("00"));
+                cbEXPYear.Items.Add(i.ToString("00"));
             }
             cbEXPYear.SelectedIndex = 0;
         }

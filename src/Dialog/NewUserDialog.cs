@@ -374,8 +374,7 @@ namespace AccompanyPC.Dialog
 
         private void TbAddress_OnMouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
-            bool temp = false;
-            var addressSearch = new AddressSearch(this, temp);
+            var addressSearch = new AddressSearch(this, false);
             addressSearch.ResultCallback = (result) =>
             {
                 if (result.GetValueOrDefault())

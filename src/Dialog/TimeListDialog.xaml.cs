@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
@@ -65,7 +64,7 @@ namespace AccompanyPC.Dialog
                 // The delay keeps a deactivation during opening from closing the window at once.
                 await Task.Delay(100);
                 Deactivated += DeActiveEvent;
-                bool b = Activate();
+                Activate();
             }
             catch { }
         }
