@@ -11,9 +11,9 @@ namespace AccompanyPC.Dialog
     {
         public Action<bool?> ResultCallback { get; set; }
 
-        private ACCoCompany companySeeker = null;
+        private ACCoCompany companyInfo = null;
 
-        private ObservableCollection<InboundTelItem> runningTelList = null;
+        private ObservableCollection<InboundTelItem> inboundTelList = null;
 
         /// <summary>
         /// Company must be stored before putCompanyInfo, which runs after InitializeComponent
@@ -22,7 +22,7 @@ namespace AccompanyPC.Dialog
         /// </summary>
         public CompanyHappyCallDialog(ACCoCompany companyInfo)
         {
-            this.companySeeker = companyInfo;
+            this.companyInfo = companyInfo;
             this.Topmost = false;
             
             InitializeComponent();
@@ -32,12 +32,12 @@ namespace AccompanyPC.Dialog
         }
 
         /// <summary>
-        /// 회원사의 착신 번호(걸려온 전화의 회사를 찾는 DNIS 번호)를 runningTelList 에 채운다.
+        /// 회원사의 착신 번호(걸려온 전화의 회사를 찾는 DNIS 번호)를 inboundTelList 에 채운다.
         /// </summary>
         private void putInboundTelList()
         {
-            runningTelList = MainWindow.dbManager.Company.GetInbountTel(companySeeker.co_id);
-            lbInboundTel.ItemsSource = runningTelList;
+            inboundTelList = MainWindow.dbManager.Company.GetInbountTel(companyInfo.co_id);
+            lbInboundTel.ItemsSource = inboundTelList;
         }
 
         private void BtInboundTelAdd_Click(object sender, RoutedEventArgs e)
@@ -48,10 +48,10 @@ namespace AccompanyPC.Dialog
                 new ShowInfoDialog(this, "알림", "착신 번호를 입력해 주세요.", "확인").Show();
                 return;
             }
-            InboundTelItem result = MainWindow.dbManager.Company.RegisterInbountTel(0, companySeeker.co_id, tel);
+            InboundTelItem result = MainWindow.dbManager.Company.RegisterInbountTel(0, companyInfo.co_id, tel);
             if (result != null && result.sql_result)
             {
-                runningTelList.Add(result);
+                inboundTelList.Add(result);
                 tbInboundTel.Text = "";
             }
             else
@@ -67,10 +67,10 @@ namespace AccompanyPC.Dialog
                 new ShowInfoDialog(this, "알림", "삭제할 착신 번호를 선택해 주세요.", "확인").Show();
                 return;
             }
-            InboundTelItem result = MainWindow.dbManager.Company.DeleteInbountTel(companySeeker.co_id, item.nid);
+            InboundTelItem result = MainWindow.dbManager.Company.DeleteInbountTel(companyInfo.co_id, item.nid);
             if (result != null && result.sql_result)
             {
-                runningTelList.Remove(item);
+                inboundTelList.Remove(item);
             }
             else
             {
@@ -113,24 +113,24 @@ namespace AccompanyPC.Dialog
 
             // coGroup always appears; center, jisa and member appear only when their co_id > 0.
             // Example: group "A", center "B" with id 3 and the rest 0 gives "A. B. ".
-            string tempStr = companySeeker.coGroup.co_name + ". ";
+            string organization = companyInfo.coGroup.co_name + ". ";
 
-            if (companySeeker.coCenter.co_id > 0)
+            if (companyInfo.coCenter.co_id > 0)
             {
-                tempStr = tempStr + companySeeker.coCenter.co_name + ". ";
+                organization = organization + companyInfo.coCenter.co_name + ". ";
             }
 
-            if (companySeeker.coJisa.co_id > 0)
+            if (companyInfo.coJisa.co_id > 0)
             {
-                tempStr = tempStr + companySeeker.coJisa.co_name + ". ";
+                organization = organization + companyInfo.coJisa.co_name + ". ";
             }
 
-            if (companySeeker.coMember.co_id > 0)
+            if (companyInfo.coMember.co_id > 0)
             {
-                tempStr = tempStr + companySeeker.coMember.co_name + ". ";
+                organization = organization + companyInfo.coMember.co_name + ". ";
             }
 
-            tbOrganization.Text = tempStr;
+            tbOrganization.Text = organization;
         }
 
         private void BtClose_Click(object sender, RoutedEventArgs e)
