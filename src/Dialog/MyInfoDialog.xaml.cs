@@ -99,29 +99,29 @@ namespace AccompanyPC.Dialog
                 CbRegistration2Center.SelectedIndex = 0;
 
             //해당 회원정보 선택박스에 박스에 누구인지 바인딩
-            ACCoUser ss = SessionManager.GetSession("userSession");
-            if (ss != null) 
+            ACCoUser session = SessionManager.GetSession("userSession");
+            if (session != null) 
             {
                 // A positive co_id means the user already belongs to that unit, so its box is
                 // locked.
-                if (ss.coGroup.co_id > 0)
+                if (session.coGroup.co_id > 0)
                 {
-                    CbRegistration2Group.Text = ss.coGroup.co_name;
+                    CbRegistration2Group.Text = session.coGroup.co_name;
                     CbRegistration2Group.IsEnabled = false;
                 }
-                if (ss.coCenter.co_id > 0)
+                if (session.coCenter.co_id > 0)
                 {
-                    CbRegistration2Center.Text = ss.coCenter.co_name;
+                    CbRegistration2Center.Text = session.coCenter.co_name;
                     CbRegistration2Center.IsEnabled = false;
                 }
-                if (ss.coJisa.co_id > 0)
+                if (session.coJisa.co_id > 0)
                 {
-                    CbRegistration2Jisa.Text = ss.coJisa.co_name;
+                    CbRegistration2Jisa.Text = session.coJisa.co_name;
                     CbRegistration2Jisa.IsEnabled = false;
                 }
-                if (ss.coMember.co_id > 0)
+                if (session.coMember.co_id > 0)
                 {
-                    CbRegistration2Member.Text = ss.coMember.co_name;
+                    CbRegistration2Member.Text = session.coMember.co_name;
                     CbRegistration2Member.IsEnabled = false;
                 }
             }
@@ -275,29 +275,29 @@ namespace AccompanyPC.Dialog
             mDtAcCoUser.address = TbAddress.CText.Trim();
             mDtAcCoUser.address_detail = TbAddressDetail.CText.Trim();
 
-            var v1 = CbRegistration2Group.SelectedItem;
-            var v2 = CbRegistration2Center.SelectedItem;
-            var v3 = CbRegistration2Jisa.SelectedItem;
-            var v4 = CbRegistration2Member.SelectedItem;
+            var groupItem = CbRegistration2Group.SelectedItem;
+            var centerItem = CbRegistration2Center.SelectedItem;
+            var jisaItem = CbRegistration2Jisa.SelectedItem;
+            var memberItem = CbRegistration2Member.SelectedItem;
 
             // A box with no selection gives 0, which the checks below skip.
-            int v1_id = v1 != null ? ((dynamic)v1).co_id : 0;
-            int v2_id = v2 != null ? ((dynamic)v2).co_id : 0;
-            int v3_id = v3 != null ? ((dynamic)v3).co_id : 0;
-            int v4_id = v4 != null ? ((dynamic)v4).co_id : 0;
+            int groupId = groupItem != null ? ((dynamic)groupItem).co_id : 0;
+            int centerId = centerItem != null ? ((dynamic)centerItem).co_id : 0;
+            int jisaId = jisaItem != null ? ((dynamic)jisaItem).co_id : 0;
+            int memberId = memberItem != null ? ((dynamic)memberItem).co_id : 0;
 
             // 값 할당
-            if (v1_id > 0)
-                mDtAcCoUser.co_id = v1_id;
+            if (groupId > 0)
+                mDtAcCoUser.co_id = groupId;
             // A deeper level overwrites the one above, so the most specific selected unit is
             // stored. For example, group 3, center 7 and no branch or member gives co_id 7. When
             // all four are 0, co_id keeps its earlier value.
-            if (v2_id > 0)
-                mDtAcCoUser.co_id = v2_id;
-            if (v3_id > 0)
-                mDtAcCoUser.co_id = v3_id;
-            if (v4_id > 0)
-                mDtAcCoUser.co_id = v4_id;
+            if (centerId > 0)
+                mDtAcCoUser.co_id = centerId;
+            if (jisaId > 0)
+                mDtAcCoUser.co_id = jisaId;
+            if (memberId > 0)
+                mDtAcCoUser.co_id = memberId;
 
             // The field is replaced by the returned object, whose sql_result and sql_msg describe
             // the outcome.
@@ -325,18 +325,18 @@ namespace AccompanyPC.Dialog
         /// </summary>
         private void TbAddress_OnMouseLeftButtonDown(object sender, RoutedEventArgs e)
         {
-            var AddressSearch = new AddressSearch(this);
-            AddressSearch.ResultCallback += a =>
+            var addressSearch = new AddressSearch(this);
+            addressSearch.ResultCallback += a =>
             {
                 if (true == a)
                 {
                     // An empty road_address_name falls back to address_name. The detail address is
                     // left as it was.
-                    var as1 = AddressSearch.SelectedAddress.road_address_name != "" ? AddressSearch.SelectedAddress.road_address_name : AddressSearch.SelectedAddress.address_name;
-                    TbAddress.CText = as1;
+                    var address = addressSearch.SelectedAddress.road_address_name != "" ? addressSearch.SelectedAddress.road_address_name : addressSearch.SelectedAddress.address_name;
+                    TbAddress.CText = address;
                 }
             };
-            AddressSearch.Show();
+            addressSearch.Show();
         }
     }
 }
