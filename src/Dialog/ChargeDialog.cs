@@ -68,15 +68,15 @@ public partial class ChargeDialog
         if (Order == null || Order.order_id == 0)
             return;
 
-        string date1 = Order.date3;
-        string date2 = Order.date4;
+        string actualStart = Order.date3;
+        string actualEnd = Order.date4;
 
         // With a zero or unknown planned span, the added-time line is never filled and
         // BtAddChargeCalc stays hidden. Finishing then stays blocked, because only
         // SetAddChargeCalc sets IsEnableAddChargeCalc.
-        if (time != 0 && !string.IsNullOrEmpty(date1) && !string.IsNullOrEmpty(date2))
+        if (time != 0 && !string.IsNullOrEmpty(actualStart) && !string.IsNullOrEmpty(actualEnd))
         {
-            SetAddChargeTime(date1, date2, time);
+            SetAddChargeTime(actualStart, actualEnd, time);
         }
     }
 
@@ -443,9 +443,9 @@ public partial class ChargeDialog
         if (Order == null || Order.order_id == 0)
             return;
 
-        string date1 = Order.date3;
-        string date2 = Order.date4;
-        if (Order.state != (int)ACCoOrder.OrderState.배정 && string.IsNullOrEmpty(date1) || string.IsNullOrEmpty(date2))
+        string actualStart = Order.date3;
+        string actualEnd = Order.date4;
+        if (Order.state != (int)ACCoOrder.OrderState.배정 && string.IsNullOrEmpty(actualStart) || string.IsNullOrEmpty(actualEnd))
         {
             var info = new ShowInfoDialog("알림", "진행 시간이 없습니다.", "확인", true)
             {
@@ -455,7 +455,7 @@ public partial class ChargeDialog
             return;
         }
 
-        SetAddChargeCalc(date1, date2, Order.accompany_time_start, Order.accompany_time_end);
+        SetAddChargeCalc(actualStart, actualEnd, Order.accompany_time_start, Order.accompany_time_end);
     }
 
     /// <summary>
