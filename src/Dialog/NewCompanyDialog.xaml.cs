@@ -246,10 +246,10 @@ namespace AccompanyPC.Dialog
 
         private void cb_Group_SelectionChanged(object s, SelectionChangedEventArgs e)
         {
-            dynamic CBId = cb_Group.SelectedItem;
-            if (CBId != null)
+            dynamic selectedItem = cb_Group.SelectedItem;
+            if (selectedItem != null)
             {
-                cb_Center.ItemsSource = CBId.centerList;
+                cb_Center.ItemsSource = selectedItem.centerList;
                 cb_Center.DisplayMemberPath = "co_name";
                 cb_Jisa.ItemsSource = null;
                 cb_Member.ItemsSource = null;
@@ -262,10 +262,10 @@ namespace AccompanyPC.Dialog
 
         private void cb_Center_SelectionChanged(object s, SelectionChangedEventArgs e)
         {
-            dynamic CBId = cb_Center.SelectedItem;
-            if (CBId != null)
+            dynamic selectedItem = cb_Center.SelectedItem;
+            if (selectedItem != null)
             {
-                cb_Jisa.ItemsSource = CBId.jisaList;
+                cb_Jisa.ItemsSource = selectedItem.jisaList;
                 cb_Jisa.DisplayMemberPath = "co_name";
                 cb_Member.ItemsSource = null;
                 if (cb_Jisa.Items.Count > 0)
@@ -277,10 +277,10 @@ namespace AccompanyPC.Dialog
 
         private void cb_Jisa_SelectionChanged(object s, SelectionChangedEventArgs e)
         {
-            dynamic CBId = cb_Jisa.SelectedItem;
-            if (CBId != null)
+            dynamic selectedItem = cb_Jisa.SelectedItem;
+            if (selectedItem != null)
             {
-                cb_Member.ItemsSource = CBId.memberList;
+                cb_Member.ItemsSource = selectedItem.memberList;
                 cb_Member.DisplayMemberPath = "co_name";
                 if (cb_Member.Items.Count > 0)
                 {

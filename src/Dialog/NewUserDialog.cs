@@ -390,10 +390,10 @@ namespace AccompanyPC.Dialog
 
         private void cb_Group_SelectionChanged(object s, SelectionChangedEventArgs e)
         {
-            dynamic CBId = cb_Group.SelectedItem;
-            if (CBId != null)
+            dynamic selectedItem = cb_Group.SelectedItem;
+            if (selectedItem != null)
             {
-                cb_Center.ItemsSource = CBId.centerList;
+                cb_Center.ItemsSource = selectedItem.centerList;
                 cb_Center.DisplayMemberPath = "co_name";
 
                 // Lower levels are cleared so they never keep entries from the previous parent.
@@ -411,10 +411,10 @@ namespace AccompanyPC.Dialog
 
         private void cb_Center_SelectionChanged(object s, SelectionChangedEventArgs e)
         {
-            dynamic CBId = cb_Center.SelectedItem;
-            if (CBId != null)
+            dynamic selectedItem = cb_Center.SelectedItem;
+            if (selectedItem != null)
             {
-                cb_Work.ItemsSource = CBId.jisaList;
+                cb_Work.ItemsSource = selectedItem.jisaList;
                 cb_Work.DisplayMemberPath = "co_name";
 
                 cb_Member.ItemsSource = null;
@@ -428,10 +428,10 @@ namespace AccompanyPC.Dialog
 
         private void cb_Work_SelectionChanged(object s, SelectionChangedEventArgs e)
         {
-            dynamic CBId = cb_Work.SelectedItem;
-            if (CBId != null)
+            dynamic selectedItem = cb_Work.SelectedItem;
+            if (selectedItem != null)
             {
-                cb_Member.ItemsSource = CBId.memberList;
+                cb_Member.ItemsSource = selectedItem.memberList;
                 cb_Member.DisplayMemberPath = "co_name";
                 if (cb_Member.Items.Count > 0)
                 {
