@@ -149,7 +149,7 @@ namespace AccompanyPC.Dialog
             {
                 if (yesno == true)
                 {
-                    RestAPI RestAPI = new RestAPI();
+                    RestAPI restApi = new RestAPI();
 
 
                     // CardNo joins the four fields with no separators, e.g.
@@ -173,7 +173,7 @@ namespace AccompanyPC.Dialog
 
                     };
 
-                    var apiResponse = await RestAPI.PostAsync<JObject>(ApiType.BillkeyRegister, param);
+                    var apiResponse = await restApi.PostAsync<JObject>(ApiType.BillkeyRegister, param);
 
                     if (apiResponse.IsSuccess)
                     {
