@@ -15,7 +15,6 @@ namespace AccompanyPC.Dialog;
 
 public partial class ChargeDialog
 {
-    // 💡 (1) 외부에서 ResultCallback 접근 가능하도록 public으로 변경
     public Action<bool?> ResultCallback { get; set; }
 
     private OrderInputDialog mOrderInputDialog = null;
@@ -69,15 +68,15 @@ public partial class ChargeDialog
         if (Order == null || Order.order_id == 0)
             return;
 
-        string date1 = Order.date3;
-        string date2 = Order.date4;
+        string actualStart = Order.date3;
+        string actualEnd = Order.date4;
 
         // With a zero or unknown planned span, the added-time line is never filled and
         // BtAddChargeCalc stays hidden. Finishing then stays blocked, because only
         // SetAddChargeCalc sets IsEnableAddChargeCalc.
-        if (time != 0 && !string.IsNullOrEmpty(date1) && !string.IsNullOrEmpty(date2))
+        if (time != 0 && !string.IsNullOrEmpty(actualStart) && !string.IsNullOrEmpty(actualEnd))
         {
-            SetAddChargeTime(date1, date2, time);
+            SetAddChargeTime(actualStart, actualEnd, time);
         }
     }
 
@@ -115,7 +114,7 @@ public partial class ChargeDialog
 
 
     /// <summary>
-    /// 💡 (4) Window가 닫힐 때 Owner 창 활성화 + callback 실행
+    /// Window가 닫힐 때 Owner 창 활성화 + callback 실행
     /// </summary>
     private void OnCloseEvent(bool? isSave)
     {
@@ -373,7 +372,7 @@ public partial class ChargeDialog
 
         // The fee shown is the totalPay returned for this branch and time range. The rates are
         // also written into the shared MainWindow.settingValue, where other readers see them.
-        var data = MainWindow.dbManager.SQL.set_charge_info((int)MainWindow.dbManager.SQL.CBranchInfo._id,
+        var data = MainWindow.dbManager.SQL.set_charge_info(MainWindow.dbManager.SQL.CBranchInfo._id,
             start, end);
         if (data != null)
         {
@@ -389,9 +388,7 @@ public partial class ChargeDialog
                 var endTime = DateTime.Parse(end);
                 var ts = endTime - startTime;
 
-                var ch = data.totalPay;
-
-                Tbx_Charge.Text = ch.ToString("#");
+                Tbx_Charge.Text = data.totalPay.ToString("#");
 
                 // Same recalculation as leaving the field, so commission, tax and deposit follow
                 // the new charge.
@@ -446,9 +443,9 @@ public partial class ChargeDialog
         if (Order == null || Order.order_id == 0)
             return;
 
-        string date1 = Order.date3;
-        string date2 = Order.date4;
-        if (Order.state != (int)ACCoOrder.OrderState.배정 && string.IsNullOrEmpty(date1) || string.IsNullOrEmpty(date2))
+        string actualStart = Order.date3;
+        string actualEnd = Order.date4;
+        if (Order.state != (int)ACCoOrder.OrderState.배정 && string.IsNullOrEmpty(actualStart) || string.IsNullOrEmpty(actualEnd))
         {
             var info = new ShowInfoDialog("알림", "진행 시간이 없습니다.", "확인", true)
             {
@@ -458,7 +455,7 @@ public partial class ChargeDialog
             return;
         }
 
-        SetAddChargeCalc(date1, date2, Order.accompany_time_start, Order.accompany_time_end);
+        SetAddChargeCalc(actualStart, actualEnd, Order.accompany_time_start, Order.accompany_time_end);
     }
 
     /// <summary>
@@ -468,7 +465,7 @@ public partial class ChargeDialog
     {
         // Rates are looked up for the booked span (accompany_time_start/end), not the actual one.
         // The actual span only decides whether an added charge applies.
-        var data = MainWindow.dbManager.SQL.set_charge_info((int)MainWindow.dbManager.SQL.CBranchInfo._id,
+        var data = MainWindow.dbManager.SQL.set_charge_info(MainWindow.dbManager.SQL.CBranchInfo._id,
             compareStart, compareEnd);
         if (data != null)
         {
@@ -480,13 +477,13 @@ public partial class ChargeDialog
                 MainWindow.settingValue.OverMinute = data.overTime;
                 MainWindow.settingValue.commissionRate = data.commission;
                 MainWindow.settingValue.withHoldingTexRate = data.with_holding_tex;
-                var tmp = DateTime.Parse(start);
-                var starTime = DateTime.Parse(end);
-                var ts = starTime - tmp;
+                var startTime = DateTime.Parse(start);
+                var endTime = DateTime.Parse(end);
+                var ts = endTime - startTime;
 
-                DateTime tmp1 = DateTime.Parse(compareStart);
-                DateTime tmp2 = DateTime.Parse(compareEnd);
-                TimeSpan ts2 = tmp2 - tmp1;
+                DateTime compareStartTime = DateTime.Parse(compareStart);
+                DateTime compareEndTime = DateTime.Parse(compareEnd);
+                TimeSpan ts2 = compareEndTime - compareStartTime;
 
                 // Example: actual 100 minutes against a booked 90 gives plus = 10. The added
                 // charge box is then filled from the order. At zero or below, the box keeps its
@@ -655,7 +652,7 @@ public partial class ChargeDialog
                 // Marking the click handled stops the mouse from placing the caret and undoing
                 // SelectAll. The first click into the box therefore selects all of it.
                 e.Handled = true;
-                var foo = tbx.Focus();
+                tbx.Focus();
                 tbx.SelectAll();
             }
         }
@@ -940,7 +937,7 @@ public partial class ChargeDialog
         {
             // With no amount, the card method is switched on and its box focused for input.
             Tb_Card.IsChecked = true;
-            var foo = Tbx_Card.Focus();
+            Tbx_Card.Focus();
             var info = new ShowInfoDialog(this, "알림", "결제 금액을 입력해 주세요.", "확인", true)
             {
                 Owner = this
@@ -981,7 +978,7 @@ public partial class ChargeDialog
 
         if (CommonValues.CBillInfo == null)
         {
-            ACCoGuest guest = MainWindow.dbManager.Guest.selectGuest(mGuest.CoId, mGuest.Tel);
+            MainWindow.dbManager.Guest.selectGuest(mGuest.CoId, mGuest.Tel);
         }
 
         //취소 로직
@@ -1087,7 +1084,7 @@ public partial class ChargeDialog
                         SetPayInfo(Order);
                         if (Order.pay_card_result.Equals("0000"))
                         {
-                            int ret = MainWindow.dbManager.SQL.OrderPayChange(Order);
+                            MainWindow.dbManager.SQL.OrderPayChange(Order);
                         }
 
                         // StartBillPay sets this flag. It is cleared after each successful
@@ -1215,7 +1212,7 @@ public partial class ChargeDialog
                         {
                             // The added payment is saved only when the stored added card result is
                             // "0000".
-                            int ret = MainWindow.dbManager.SQL.OrderAddPayChange(Order);
+                            MainWindow.dbManager.SQL.OrderAddPayChange(Order);
                         }
                     }
                 }
