@@ -145,7 +145,7 @@ namespace AccompanyPC.Pages
                 if (FilterOrderTypeCall.IsChecked == true && carOrder.order_type == (int)OrderType.팻케어) return true;
                 if (FilterOrderTypeReservation.IsChecked == true && carOrder.order_type == (int)OrderType.귀가동행) return true;
                 // The app-call and queue boxes test state, not order_type.
-                if (FilterOrderTypeAppCall.IsChecked == true && carOrder.state == 0) return true;
+                if (FilterOrderTypeAppCall.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.대기) return true;
                 if (FilterOrderTypeQueue.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.접수) return true;
                 
                 if (FilterStateWait.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.대기) return true;
@@ -191,7 +191,7 @@ namespace AccompanyPC.Pages
             _autoUpdateTimer.Start();
             // The tick handler runs once by hand so the first refresh starts at once instead of
             // after the first one-second interval.
-            Timer_Tick(null, null); // (1) 최초 로드 시 즉시 실행
+            Timer_Tick(null, null); // 최초 로드 시 즉시 실행
         }
 
         private async void Timer_Tick(object sender, EventArgs e)
