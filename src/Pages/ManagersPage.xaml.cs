@@ -277,35 +277,35 @@ namespace AccompanyPC.Pages
                 // outside 0 to 4 are never hidden by these buttons.
                 if (BtnStateNull.IsChecked == false)
                 {
-                    if (mgr.state == 0)
+                    if (mgr.state == (int)ManagerState.신청)
                     {
                         return false;
                     }
                 }
                 if (BtnStateWork.IsChecked == false)
                 {
-                    if (mgr.state == 1)
+                    if (mgr.state == (int)ManagerState.인증)
                     {
                         return false;
                     }
                 }
                 if (BtnStateVacation.IsChecked == false)
                 {
-                    if (mgr.state == 2)
+                    if (mgr.state == (int)ManagerState.반려)
                     {
                         return false;
                     }
                 }
                 if (BtnStateRest.IsChecked == false)
                 {
-                    if (mgr.state == 3)
+                    if (mgr.state == (int)ManagerState.대기)
                     {
                         return false;
                     }
                 }
                 if (BtnStateFired.IsChecked == false)
                 {
-                    if (mgr.state == 4)
+                    if (mgr.state == (int)ManagerState.퇴사)
                     {
                         return false;
                     }
