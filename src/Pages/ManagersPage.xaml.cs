@@ -213,12 +213,12 @@ namespace AccompanyPC.Pages
 
         #region - Stuff List Refresh
 
-        private void TempFilterList(List<ACCoManager> managerList)
+        private void ApplyFilter(List<ACCoManager> managerList)
         {
             // Each refresh passes a new list, so GetDefaultView returns a new view. The filter
             // must be attached again every time, and assigning it applies it at once.
             this.collectionView = CollectionViewSource.GetDefaultView(managerList);
-            this.collectionView.Filter = InstubtFilter;
+            this.collectionView.Filter = ManagerFilter;
             this.dgManagers.ItemsSource = this.collectionView;
         }
 
@@ -227,7 +227,7 @@ namespace AccompanyPC.Pages
         /// </summary>
         /// <param name="dataitem"></param>
         /// <returns></returns>
-        private bool InstubtFilter(object dataitem)
+        private bool ManagerFilter(object dataitem)
         {
             ACCoManager mgr = dataitem as ACCoManager;
             if (mgr != null)
@@ -349,7 +349,7 @@ namespace AccompanyPC.Pages
             string value = "";
 
             var getManagerList = MainWindow.dbManager.Manager.GetManagerList(center_id: centerNum, jisa_id: jisaNum, co_id: companyNum, member_id: managerNum, findType: selection, find: value);
-            TempFilterList(getManagerList);
+            ApplyFilter(getManagerList);
 
             Loading = false;
         }
