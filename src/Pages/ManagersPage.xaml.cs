@@ -566,11 +566,9 @@ namespace AccompanyPC.Pages
         /// </summary>
         private static A Find<A>(DependencyObject original) where A : DependencyObject
         {
-            DependencyObject parent;
             while (original != null && !(original is A))
             {
-                parent = VisualTreeHelper.GetParent(original);
-                original = parent;
+                original = VisualTreeHelper.GetParent(original);
             }
 
             return original as A;
