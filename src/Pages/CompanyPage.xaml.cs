@@ -370,13 +370,13 @@ namespace AccompanyPC.Pages
                     // match the column header in the XAML.
                     if (!(column.Header.ToString() == "選擇"))
                     {
-                        MessageBox(ACCoCompany);
+                        OpenCompanyDialog(ACCoCompany);
                     }
                 }
             }
         }
 
-        private void MessageBox(ACCoCompany model)
+        private void OpenCompanyDialog(ACCoCompany model)
         {
             var mainWindow = (MainWindow)System.Windows.Window.GetWindow(this);
             // The page and the main menu stay disabled until the dialog's callback runs. They are
@@ -481,7 +481,7 @@ namespace AccompanyPC.Pages
             // Tag 2 opens the editor. A Tag that is not a number makes int.Parse throw.
             if (int.Parse(menu.Tag.ToString()) == 2)
             {
-                MessageBox(model);
+                OpenCompanyDialog(model);
             }
             else
             {
