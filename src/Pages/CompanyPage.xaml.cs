@@ -199,9 +199,9 @@ namespace AccompanyPC.Pages
         #endregion
 
         #region -- 事件 --
-        private void LoadCompany(List<ACCoCompany> userList)
+        private void LoadCompany(List<ACCoCompany> companyList)
         {
-            ObservableCollection<ACCoCompany> oc = new ObservableCollection<ACCoCompany>(userList);
+            ObservableCollection<ACCoCompany> oc = new ObservableCollection<ACCoCompany>(companyList);
             // A new collection gets a new default view, so the filter has to be attached again on
             // every load.
             _collectionView = CollectionViewSource.GetDefaultView(oc);
@@ -339,11 +339,11 @@ namespace AccompanyPC.Pages
             _IsReloadingCompany = true;
 
             // A level with nothing selected is passed as 0. The query has no group parameter.
-            int groupSelectedItem = CbxGroup.SelectedItem == null ? 0 : (CbxGroup.SelectedItem as dynamic).co_id;
-            int centerSelectedItem = CbxCenter.SelectedItem == null ? 0 : (CbxCenter.SelectedItem as dynamic).co_id;
-            int JisaSelectedItem = CbxJisa.SelectedItem == null ? 0 : (CbxJisa.SelectedItem as dynamic).co_id;
-            int MemberSelectedItem = CbxMember.SelectedItem == null ? 0 : (CbxMember.SelectedItem as dynamic).co_id;
-            List<ACCoCompany> companyList = MainWindow.dbManager.Company.GetCompanyList(centerSelectedItem, JisaSelectedItem, MemberSelectedItem, 0, "", "");
+            int groupId = CbxGroup.SelectedItem == null ? 0 : (CbxGroup.SelectedItem as dynamic).co_id;
+            int centerId = CbxCenter.SelectedItem == null ? 0 : (CbxCenter.SelectedItem as dynamic).co_id;
+            int jisaId = CbxJisa.SelectedItem == null ? 0 : (CbxJisa.SelectedItem as dynamic).co_id;
+            int memberId = CbxMember.SelectedItem == null ? 0 : (CbxMember.SelectedItem as dynamic).co_id;
+            List<ACCoCompany> companyList = MainWindow.dbManager.Company.GetCompanyList(centerId, jisaId, memberId, 0, "", "");
             LoadCompany(companyList);
 
             _IsReloadingCompany = false;
@@ -525,11 +525,11 @@ namespace AccompanyPC.Pages
                                 // On success, a new company is appended, selected and scrolled
                                 // into view. The list is then reloaded from the database with the
                                 // current hierarchy ids.
-                                var _userCollection = _collectionView.SourceCollection as ObservableCollection<ACCoCompany>;
-                                if (_userCollection != null)
+                                var companyCollection = _collectionView.SourceCollection as ObservableCollection<ACCoCompany>;
+                                if (companyCollection != null)
                                 {
-                                    _userCollection.Add(result);
-                                    DgCompany.SelectedItem = _userCollection.Last();
+                                    companyCollection.Add(result);
+                                    DgCompany.SelectedItem = companyCollection.Last();
                                     DgCompany.ScrollIntoView(DgCompany.SelectedItem);
                                     _collectionView.Refresh();
                                 }
