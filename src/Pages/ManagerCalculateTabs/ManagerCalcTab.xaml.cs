@@ -344,7 +344,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 // applies no check. Renaming the XAML items silently disables the match.
                 if (CmBxManagerType.Text == "재직")
                 {
-                    state = 1;
+                    state = (int)ManagerState.인증;
                     if (manager.state != state)
                     {
                         return false;
@@ -353,7 +353,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
 
                 if (CmBxManagerType.Text == "승인중")
                 {
-                    state = 0;
+                    state = (int)ManagerState.신청;
                     if (manager.state != state)
                     {
                         return false;
