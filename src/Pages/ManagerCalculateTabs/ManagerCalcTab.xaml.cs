@@ -479,15 +479,15 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
             // DataGridRow를 찾았다면
             if (clickedItem is DataGridRow row)
             {
-                // 클릭된 항목의 member_id 가져오기
+                // 클릭된 항목의 manager_id 가져오기
                 var selectedData = row.Item as ACCoManager;
-                int member_id = selectedData.manager_id;
+                int managerId = selectedData.manager_id;
 
                 // Re-clicking the same manager raises OnDataChanged again.
-                if (member_id == 0) // member_id가 0일 경우 아무 작업도 하지 않고 종료
+                if (managerId == 0) // managerId가 0일 경우 아무 작업도 하지 않고 종료
                     return;
 
-                mgSelectData.ManagerId = member_id;
+                mgSelectData.ManagerId = managerId;
 
                 DataGridDataSelectManager();
             }
