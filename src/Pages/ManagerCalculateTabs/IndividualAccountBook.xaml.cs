@@ -13,7 +13,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
         /// </summary>
         public IndividualAccountBook(ManagerCalcTab parentTab)
         {
-            parentTab.OnDataChanged += Mg_DataContextChanged;
+            parentTab.OnDataChanged += ParentTab_OnDataChanged;
             tab = parentTab;
             InitializeComponent();
             Loaded += Mg_Loaded;
@@ -63,7 +63,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
             DgManagerCalculateIndividualAccountBook.ItemsSource = data;
         }
 
-        private void Mg_DataContextChanged(MgSelectData data)
+        private void ParentTab_OnDataChanged(MgSelectData data)
         {
             LoadData(Config.DevMode);
         }
