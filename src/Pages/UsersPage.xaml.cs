@@ -214,35 +214,35 @@ namespace AccompanyPC.Pages
             if (a is ACCoUser u)
             {
                 // CBox 선택한 그룹
-                dynamic g = CboxGroup.SelectedItem;
-                dynamic c = CboxCenter.SelectedItem;
-                dynamic d = CboxJisa.SelectedItem;
-                dynamic e = CboxMember.SelectedItem;
+                dynamic group = CboxGroup.SelectedItem;
+                dynamic center = CboxCenter.SelectedItem;
+                dynamic jisa = CboxJisa.SelectedItem;
+                dynamic member = CboxMember.SelectedItem;
                 
                 // A missing selection or co_id 0 means that level is not filtered.
-                int gi2 = g == null ? 0 : g.co_id;
-                int ci2 = c == null ? 0 : c.co_id;
-                int ji2 = d == null ? 0 : d.co_id;
-                int mi2 = e == null ? 0 : e.co_id;
+                int groupId = group == null ? 0 : group.co_id;
+                int centerId = center == null ? 0 : center.co_id;
+                int jisaId = jisa == null ? 0 : jisa.co_id;
+                int memberId = member == null ? 0 : member.co_id;
 
-                if (gi2 != 0)
+                if (groupId != 0)
                 {
-                    if (u.coGroup.co_id != gi2) return false;
+                    if (u.coGroup.co_id != groupId) return false;
                 }
 
-                if (ci2 != 0)
+                if (centerId != 0)
                 {
-                    if (u.coCenter.co_id != ci2) return false;
+                    if (u.coCenter.co_id != centerId) return false;
                 }
 
-                if (ji2 != 0)
+                if (jisaId != 0)
                 {
-                    if (u.coJisa.co_id != ji2) return false;
+                    if (u.coJisa.co_id != jisaId) return false;
                 }
 
-                if (mi2 != 0)
+                if (memberId != 0)
                 {
-                    if (u.coMember.co_id != mi2) return false;
+                    if (u.coMember.co_id != memberId) return false;
                 }
                 // 상태
                 if (TbgGroup.IsChecked == true)
