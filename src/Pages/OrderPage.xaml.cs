@@ -38,7 +38,7 @@ namespace AccompanyPC.Pages
             _carOrderView = CollectionViewSource.GetDefaultView(_carOrders);
             _carOrderView.Filter = FilterCarOrders;
 
-            DgOrders.ItemsSource = _carOrderView; // ✅ 바인딩 연결
+            DgOrders.ItemsSource = _carOrderView; // 바인딩 연결
 
             UpdateCarOrders();
             SetupAutoUpdateTimer();
@@ -321,11 +321,11 @@ namespace AccompanyPC.Pages
             // grid, such as right-hand padding or empty space, clears it.
             var visualHit = hitTestResult.VisualHit as DependencyObject;
 
-            // 🔹 ScrollBar 클릭 시 선택 유지
+            // ScrollBar 클릭 시 선택 유지
             if (IsDescendantOf<System.Windows.Controls.Primitives.ScrollBar>(visualHit))
                 return;
 
-            // 🔹 DataGridRow 또는 Cell 정상 클릭이면 유지
+            // DataGridRow 또는 Cell 정상 클릭이면 유지
             if (IsDescendantOf<DataGridRow>(visualHit) || IsDescendantOf<DataGridCell>(visualHit))
                 return;
 

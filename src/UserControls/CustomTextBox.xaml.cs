@@ -20,7 +20,7 @@ namespace AccompanyPC.UserControls
             DependencyProperty.Register("CTitle", typeof(string), typeof(CustomTextBox));
         
         // 안내 문구 의존 속성
-        public static readonly DependencyProperty PlaceholderProperty =
+        public static readonly DependencyProperty CPlaceholderProperty =
             DependencyProperty.Register("CPlaceholder", typeof(string), typeof(CustomTextBox));
         
         // 텍스트 내용 의존 속성
@@ -91,8 +91,8 @@ namespace AccompanyPC.UserControls
 
         public string CPlaceholder
         {
-            set { SetValue(PlaceholderProperty, value); }
-            get { return (string)GetValue(PlaceholderProperty); }
+            set { SetValue(CPlaceholderProperty, value); }
+            get { return (string)GetValue(CPlaceholderProperty); }
         }
 
         public bool CIsReadOnly
