@@ -213,12 +213,12 @@ namespace AccompanyPC.Pages
 
         #region - Stuff List Refresh
 
-        private void TempFilterList(List<ACCoManager> managerList)
+        private void ApplyFilter(List<ACCoManager> managerList)
         {
             // Each refresh passes a new list, so GetDefaultView returns a new view. The filter
             // must be attached again every time, and assigning it applies it at once.
             this.collectionView = CollectionViewSource.GetDefaultView(managerList);
-            this.collectionView.Filter = InstubtFilter;
+            this.collectionView.Filter = ManagerFilter;
             this.dgManagers.ItemsSource = this.collectionView;
         }
 
@@ -227,7 +227,7 @@ namespace AccompanyPC.Pages
         /// </summary>
         /// <param name="dataitem"></param>
         /// <returns></returns>
-        private bool InstubtFilter(object dataitem)
+        private bool ManagerFilter(object dataitem)
         {
             ACCoManager mgr = dataitem as ACCoManager;
             if (mgr != null)
@@ -277,35 +277,35 @@ namespace AccompanyPC.Pages
                 // outside 0 to 4 are never hidden by these buttons.
                 if (BtnStateNull.IsChecked == false)
                 {
-                    if (mgr.state == 0)
+                    if (mgr.state == (int)ManagerState.신청)
                     {
                         return false;
                     }
                 }
                 if (BtnStateWork.IsChecked == false)
                 {
-                    if (mgr.state == 1)
+                    if (mgr.state == (int)ManagerState.인증)
                     {
                         return false;
                     }
                 }
                 if (BtnStateVacation.IsChecked == false)
                 {
-                    if (mgr.state == 2)
+                    if (mgr.state == (int)ManagerState.반려)
                     {
                         return false;
                     }
                 }
                 if (BtnStateRest.IsChecked == false)
                 {
-                    if (mgr.state == 3)
+                    if (mgr.state == (int)ManagerState.대기)
                     {
                         return false;
                     }
                 }
                 if (BtnStateFired.IsChecked == false)
                 {
-                    if (mgr.state == 4)
+                    if (mgr.state == (int)ManagerState.퇴사)
                     {
                         return false;
                     }
@@ -349,7 +349,7 @@ namespace AccompanyPC.Pages
             string value = "";
 
             var getManagerList = MainWindow.dbManager.Manager.GetManagerList(center_id: centerNum, jisa_id: jisaNum, co_id: companyNum, member_id: managerNum, findType: selection, find: value);
-            TempFilterList(getManagerList);
+            ApplyFilter(getManagerList);
 
             Loading = false;
         }
@@ -566,11 +566,9 @@ namespace AccompanyPC.Pages
         /// </summary>
         private static A Find<A>(DependencyObject original) where A : DependencyObject
         {
-            DependencyObject parent;
             while (original != null && !(original is A))
             {
-                parent = VisualTreeHelper.GetParent(original);
-                original = parent;
+                original = VisualTreeHelper.GetParent(original);
             }
 
             return original as A;

@@ -38,7 +38,7 @@ namespace AccompanyPC.Pages
             _carOrderView = CollectionViewSource.GetDefaultView(_carOrders);
             _carOrderView.Filter = FilterCarOrders;
 
-            DgOrders.ItemsSource = _carOrderView; // ✅ 바인딩 연결
+            DgOrders.ItemsSource = _carOrderView; // 바인딩 연결
 
             UpdateCarOrders();
             SetupAutoUpdateTimer();
@@ -145,7 +145,7 @@ namespace AccompanyPC.Pages
                 if (FilterOrderTypeCall.IsChecked == true && carOrder.order_type == (int)OrderType.팻케어) return true;
                 if (FilterOrderTypeReservation.IsChecked == true && carOrder.order_type == (int)OrderType.귀가동행) return true;
                 // The app-call and queue boxes test state, not order_type.
-                if (FilterOrderTypeAppCall.IsChecked == true && carOrder.state == 0) return true;
+                if (FilterOrderTypeAppCall.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.대기) return true;
                 if (FilterOrderTypeQueue.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.접수) return true;
                 
                 if (FilterStateWait.IsChecked == true && carOrder.state == (int)ACCoOrder.OrderState.대기) return true;
@@ -191,7 +191,7 @@ namespace AccompanyPC.Pages
             _autoUpdateTimer.Start();
             // The tick handler runs once by hand so the first refresh starts at once instead of
             // after the first one-second interval.
-            Timer_Tick(null, null); // (1) 최초 로드 시 즉시 실행
+            Timer_Tick(null, null); // 최초 로드 시 즉시 실행
         }
 
         private async void Timer_Tick(object sender, EventArgs e)
@@ -321,11 +321,11 @@ namespace AccompanyPC.Pages
             // grid, such as right-hand padding or empty space, clears it.
             var visualHit = hitTestResult.VisualHit as DependencyObject;
 
-            // 🔹 ScrollBar 클릭 시 선택 유지
+            // ScrollBar 클릭 시 선택 유지
             if (IsDescendantOf<System.Windows.Controls.Primitives.ScrollBar>(visualHit))
                 return;
 
-            // 🔹 DataGridRow 또는 Cell 정상 클릭이면 유지
+            // DataGridRow 또는 Cell 정상 클릭이면 유지
             if (IsDescendantOf<DataGridRow>(visualHit) || IsDescendantOf<DataGridCell>(visualHit))
                 return;
 
