@@ -26,8 +26,8 @@ namespace AccompanyPC.Sql
 
     public class SqlResult
     {
-        bool nol_result;
-        string mstr_msg;
+        bool _result;
+        string _msg;
 
         public SqlResult()
         {
@@ -41,8 +41,8 @@ namespace AccompanyPC.Sql
             this.msg = msg;
         }
 
-        public bool result { get => nol_result; set => nol_result = value; }
-        public string msg { get => mstr_msg; set => mstr_msg = value; }
+        public bool result { get => _result; set => _result = value; }
+        public string msg { get => _msg; set => _msg = value; }
 
     }
 
