@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using AccompanyPC.Common;
-using AccompanyPC.Models;
 
 namespace AccompanyPC.Models
 {

@@ -1,5 +1,4 @@
 using AccompanyPC.Models;
-using AccompanyPC.Sql;
 
 
 namespace AccompanyPC.Sql

@@ -1,7 +1,6 @@
 using AccompanyPC.Class;
 using AccompanyPC.Common;
 using AccompanyPC.Models;
-using AccompanyPC.Sql;
 using System;
 using System.Collections.Generic;
 using System.Data;
