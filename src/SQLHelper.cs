@@ -218,7 +218,7 @@ public sealed class SQLHelper
             reader = cmd.ExecuteReader();
             if (reader.Read())
             {
-                str = (string)reader[fieldName].ToString();
+                str = reader[fieldName].ToString();
             }
 
         }

@@ -132,8 +132,8 @@ namespace AccompanyPC.Sql
                               @"Name, Tel, Gender, "+
                               @"IIF(BirthYear<1, '10', BirthYear) AS BirthYear, "+
                               @"IIF(Age<1, '10', Age) AS Age, RegDt, IIF(IsHomeCare = 'Y',1,0) as IsHomeCare FROM [dbo].[ACCoPatient] WHERE ";
-            queryarrStr[1] = string.Format(@"[PatientId] = {0} ", (int)user.PatientId);
-            queryarrStr[2] = string.Format(@"AND [GuestId] = {0} ", (int)user.GuestId);
+            queryarrStr[1] = string.Format(@"[PatientId] = {0} ", user.PatientId);
+            queryarrStr[2] = string.Format(@"AND [GuestId] = {0} ", user.GuestId);
             queryarrStr[3] = @"AND [GuestTel] = ";
             queryarrStr[4] = string.Format(@"'{0}' ", Escape(user.GuestTel));
             queryarrStr[5] = @"AND [Relationship] = ";

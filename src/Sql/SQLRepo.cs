@@ -912,7 +912,7 @@ namespace AccompanyPC.Sql {
             // The synthetic entry with id 0 is always first. Later entries carry the raw DataRow
             // values as object, so id, level and p_id are not guaranteed to be int there.
             resultList.Add(new {
-                id = (int) 0,
+                id = 0,
                 level = 0,
                 p_id = 0,
                 name = "전체(삭제포함)"
