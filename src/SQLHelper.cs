@@ -203,8 +203,7 @@ public sealed class SQLHelper
     public int RunCountQuery(string strSQL)
     {
         SQLCMD = new SqlCommand(strSQL, this.SQLCONN);
-        int ret = System.Convert.ToInt32(SQLCMD.ExecuteScalar());
-        return ret;
+        return System.Convert.ToInt32(SQLCMD.ExecuteScalar());
     }
 
     public string Query_GetString(string _sql, string  fieldName)

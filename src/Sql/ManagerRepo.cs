@@ -136,11 +136,9 @@ namespace AccompanyPC.Sql
         {
             ACCoUser userData = SessionManager.GetSession("userSession");
 
-            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_STATE_UPDATE @MANAGER_ID={0},@STATE={1},@CO_UID={2},@CO_USERNAME='{3}'",
+            return iDB.RunProcedure(String.Format(@"USP_COMANAGER_STATE_UPDATE @MANAGER_ID={0},@STATE={1},@CO_UID={2},@CO_USERNAME='{3}'",
                                                                     manager_id, state, userData.user_id, EscapeSql(userData.user_name)
                                                              ));
-
-            return myResult;
         }
         #endregion
         #region VirtualAccountIssuance 가상계좌 발급
@@ -148,21 +146,17 @@ namespace AccompanyPC.Sql
         { 
             ACCoUser userData = SessionManager.GetSession("userSession");
 
-            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE @MANAGER_ID={0},@CO_UID={1},@CO_USERNAME='{2}'",
+            return iDB.RunProcedure(String.Format(@"USP_COMANAGER_VIRTAUL_ACCOUNT_UPDATE @MANAGER_ID={0},@CO_UID={1},@CO_USERNAME='{2}'",
                                                                     manager_id, userData.user_id, EscapeSql(userData.user_name)
                                                              ));
-
-            return myResult;
         }
         public SqlResult WithdrawalAccountRegister(int manager_id, string withdrawal_account_bank, string withdrawal_account_no, string withdrawal_account_name)
         {
             ACCoUser userData = SessionManager.GetSession("userSession");
 
-            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_WITHDRAWAL_ACCOUNT @MANAGER_ID={0},@WD_ACCOUNT_BANK='{1}',@WD_ACCOUNT_NO='{2}',@WD_ACCOUNT_NAME='{3}',@CO_UID={4},@CO_USERNAME='{5}'",
+            return iDB.RunProcedure(String.Format(@"USP_COMANAGER_WITHDRAWAL_ACCOUNT @MANAGER_ID={0},@WD_ACCOUNT_BANK='{1}',@WD_ACCOUNT_NO='{2}',@WD_ACCOUNT_NAME='{3}',@CO_UID={4},@CO_USERNAME='{5}'",
                                                                     manager_id, EscapeSql(withdrawal_account_bank), EscapeSql(withdrawal_account_no), EscapeSql(withdrawal_account_name), userData.user_id, EscapeSql(userData.user_name)
                                                              ));
-
-            return myResult;
 
         }
         #endregion
@@ -234,20 +228,17 @@ namespace AccompanyPC.Sql
         public SqlResult ManagerManualAssign( int manager_id, int order_id)
         {
             
-            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_MANUAL_ASSIGN @MANAGER_ID={0}, @ORDER_ID={1}",
+            return iDB.RunProcedure(String.Format(@"USP_COMANAGER_MANUAL_ASSIGN @MANAGER_ID={0}, @ORDER_ID={1}",
                                                                     manager_id, order_id
                                                              ));
-
-            return myResult;
         }
         #endregion
         #region ManagerSaveMoney 매니저 적립금 이력
         public SqlResult ManagerSaveMoney(int manager_id, int type, int amount, string remark)
         {
-            SqlResult myResult = iDB.RunProcedure(String.Format(@"USP_COMANAGER_SAVE_MONEY_HISTORY  @MANAGER_ID={0}, @TYPE={1}, @AMOUNT={2},@REMARK='{3}'",
+            return iDB.RunProcedure(String.Format(@"USP_COMANAGER_SAVE_MONEY_HISTORY  @MANAGER_ID={0}, @TYPE={1}, @AMOUNT={2},@REMARK='{3}'",
                                                                     manager_id, type, amount, EscapeSql(remark)
                                                              ));
-            return myResult;
         }
         #endregion
         #region ManagerTelSerch 매니저전화

@@ -197,7 +197,7 @@ namespace AccompanyPC.Sql {
         /// Each caller then decides whether to stop, skip or fall back.
         /// </summary>
         private ACCoOrder setOrderInfo(SqlDataReader reader) {
-            ACCoOrder newOrder = new ACCoOrder {
+            return new ACCoOrder {
 
                 co_id = int.Parse(reader["co_id"].ToString()),
                 co_name = reader.GetString("co_name"),
@@ -279,7 +279,6 @@ namespace AccompanyPC.Sql {
                 user_name = reader.GetString("user_name"),
                 update_dt = reader.GetDateTime("update_dt").ToString("yyyy-MM-dd HH:mm:ss"),
             };
-            return newOrder;
         }
 
         public List<ACCoOrder> PreviousOrders(int coId, string guest_tel) {
