@@ -43,14 +43,14 @@ namespace AccompanyPC {
                                     string fileName;
                                     DateTime dateTime = DateTime.Now;
                                     fileName = dateTime.ToString("yyyyMMddHHmmss");
-                                    string concatenatedString = "Updater_"+fileName+ ".exe";
+                                    string updaterFileName = "Updater_"+fileName+ ".exe";
 
                                     using (var client = new System.Net.WebClient()) {
                                         // Download the file
                                         try {
-                                            client.DownloadFile(url, concatenatedString);
+                                            client.DownloadFile(url, updaterFileName);
                                             // Start the file
-                                            System.Diagnostics.Process.Start(concatenatedString);
+                                            System.Diagnostics.Process.Start(updaterFileName);
                                         } catch (Exception ex) {
                                             new ShowInfoDialog("檢測到你目前的版本", $"無法下載最新版本: {ex.Message}", "確定", true, "Information").ShowDialog();
                                         }

@@ -243,13 +243,13 @@ namespace AccompanyPC.Sql
 
             // The four ids go in as bare integers. find_type and find are escaped and quoted.
             string sql = "exec AC_COUserList {0}, {1}, {2}, {3}, '{4}', '{5}'";
-            string result = string.Format(sql, center_id.ToString(), jisa_id.ToString(), member_id.ToString(), user_id.ToString(), EscapeSql(find_type), EscapeSql(find));
+            string query = string.Format(sql, center_id.ToString(), jisa_id.ToString(), member_id.ToString(), user_id.ToString(), EscapeSql(find_type), EscapeSql(find));
 
             // no starts at 1 and follows the order the procedure returns rows.
             int i = 0;
             // There is no catch in this method, so a connection or read error reaches the caller
             // instead of giving an empty list.
-            using (SqlDataReader dataReader = iDB.GetQueryToDataReader(result))
+            using (SqlDataReader dataReader = iDB.GetQueryToDataReader(query))
             {
                 while (dataReader.Read())
                 {
