@@ -100,8 +100,8 @@ namespace AccompanyPC.Models
                 CoLevel ret;
                 
                 // Checked deepest tier first: the first tier with co_id above zero wins. For
-                // example, member 0, jisa 12, center 3 gives JISA. Zero or negative ids count as
-                // unset, and coGroup is never read, so all unset gives GROUP.
+                // example, member 0, jisa 12, center 3 gives 지사. Zero or negative ids count as
+                // unset, and coGroup is never read, so all unset gives 본사.
                 if (this.coMember.co_id > 0)
                     ret = CoLevel.회원사;
                 else if (this.coJisa.co_id > 0)
