@@ -882,7 +882,7 @@ namespace AccompanyPC.Dialog
             // GuestData, which offers new-guest entry only for an 11-character number.
             if (tel.Length > 7)
             {
-                this._guestInfos = MainWindow.dbManager.Guest.selectGuest4(coId, tel);
+                this._guestInfos = MainWindow.dbManager.Guest.selectGuestByTelEnd(coId, tel);
                 if (_guestInfos.Count == 1)
                 {
                     dynamic guest = _guestInfos[0];

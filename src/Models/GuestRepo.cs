@@ -148,7 +148,7 @@ namespace AccompanyPC.Models
         /// <param name="searchCondition"></param>
         /// <param name="searchKeyword"></param>
         /// <returns></returns>
-        internal List<ACCoGuest> selectGuest2(int co_id, string searchCondition, string searchKeyword)
+        internal List<ACCoGuest> searchGuest(int co_id, string searchCondition, string searchKeyword)
         {
             List<ACCoGuest> list = new List<ACCoGuest>();
 
@@ -235,7 +235,7 @@ namespace AccompanyPC.Models
         /// <param name="co_id"></param>
         /// <param name="tel4"></param>
         /// <returns></returns>
-        internal List<object> selectGuest4(int co_id, string tel4)
+        internal List<object> selectGuestByTelEnd(int co_id, string tel4)
         {
             List<object> gList = new List<object>();
             string strQuery = string.Format("select co_id,guest_id,name,tel from Guest where co_id = {0} and tel LIKE '%{1}'", co_id, EscapeSql(tel4));

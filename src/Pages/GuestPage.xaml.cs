@@ -69,7 +69,7 @@ namespace AccompanyPC.Pages
             // The refresh button checks this flag and does nothing while it is set.
             isLoading = true;
             // The signed-in user's center and the companies under it.
-            List<ACCoGuest> gl = MainWindow.dbManager.Guest.selectGuest2(SessionManager.GetSession("userSession").coCenter.co_id, "", "");
+            List<ACCoGuest> gl = MainWindow.dbManager.Guest.searchGuest(SessionManager.GetSession("userSession").coCenter.co_id, "", "");
             SetGuestListViewData(gl);
             isLoading = false;
         }

@@ -422,7 +422,7 @@ CREATE TABLE BillKey (
     KEY ix_billkey_guest (co_id, guest_id)
 );
 
--- The companies under the names GuestRepo.selectGuest2 uses: highMarkCorpoartionId [sic] is the parent
+-- The companies under the names GuestRepo.searchGuest uses: highMarkCorpoartionId [sic] is the parent
 -- (p_id), so "ACCo_ID = x OR highMarkCorpoartionId = x" is company x and its direct children.
 CREATE VIEW ACCo AS
 SELECT c.co_id AS ACCo_ID, c.co_name AS coName, c.p_id AS highMarkCorpoartionId
@@ -969,7 +969,7 @@ BEGIN
     WHERE g.co_id = co_id AND g.tel = tel ORDER BY b.NID;
 END //
 
--- A company's card merchant settings (GuestRepo.selectGuest's Table2, selectGuest2's Table1 → CommonValues.CBillInfo).
+-- A company's card merchant settings (GuestRepo.selectGuest's Table2, searchGuest's Table1 → CommonValues.CBillInfo).
 CREATE PROCEDURE ACCo_Co_BillInfo_Select(IN co_id INT)
 BEGIN
     SELECT c.co_id AS corporationId, c.bill_mid AS mid, c.bill_encodekey AS encodeKey, c.bill_cancelpwd AS cancelpwd

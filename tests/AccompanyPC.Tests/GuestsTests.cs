@@ -26,7 +26,7 @@ namespace AccompanyPC.Tests
             });
 
         static List<ACCoGuest> GuestList(int coId, string keyword) =>
-            TestDb.Internal<List<ACCoGuest>>(TestDb.Db.Guest, "selectGuest2", coId, "", keyword);
+            TestDb.Internal<List<ACCoGuest>>(TestDb.Db.Guest, "searchGuest", coId, "", keyword);
 
         static List<ACCoPatient> Patients(int nurseId, string isHomeCare) =>
             TestDb.Internal<List<ACCoPatient>>(TestDb.Db.Patient, "selectPatientListForNurse", nurseId, isHomeCare);
@@ -97,7 +97,7 @@ namespace AccompanyPC.Tests
             Assert.Equal("1234", CommonValues.CBillInfo.CancelPwd);
             Assert.Null(TestDb.Db.Guest.selectGuest(2, "01000000009"));
 
-            var byDigits = TestDb.Internal<List<object>>(TestDb.Db.Guest, "selectGuest4", 2, g.tel.Substring(3));
+            var byDigits = TestDb.Internal<List<object>>(TestDb.Db.Guest, "selectGuestByTelEnd", 2, g.tel.Substring(3));
             Assert.Equal(g.tel, TestDb.Prop(byDigits.Single(), "tel"));
             Assert.Equal(g.GuestId.ToString(), TestDb.Prop(byDigits.Single(), "guest_id"));
         }
