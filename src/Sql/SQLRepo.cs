@@ -418,7 +418,7 @@ namespace AccompanyPC.Sql {
 
         public ACCompanyInfo SelectOrderInfo(int order_id) {
             ACCompanyInfo orderInfo = null;
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             string sql = String.Format("ACCo_Order_Select_one {0},{1},'{2}'", order_id, user.user_id, SqlEscape(user.user_name));
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -559,7 +559,7 @@ namespace AccompanyPC.Sql {
 
         public List<OrderStep> GetOrderStepList(int order_id) {
             List<OrderStep> ret = new List<OrderStep>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             // T-SQL allows positional arguments before named ones but never after. Any parameter
             // added after @user_id must also be named.
@@ -582,7 +582,7 @@ namespace AccompanyPC.Sql {
 
         public List<JobLog> JobLogSelect(int order_id, int nid) {
             List<JobLog> ret = new List<JobLog>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             string sql = String.Format("ACCo_Job_Log_Select {0},{1}, @user_id = '{2}', @user_name = '{3}'", order_id, nid, user.user_id, SqlEscape(user.user_name));
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -602,7 +602,7 @@ namespace AccompanyPC.Sql {
 
         public List<Notice> GetNoticeList(int page_no) {
             List<Notice> ret = new List<Notice>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             // Every row carries max_page_no, so any element gives the page count. An empty page
             // gives none.
@@ -635,7 +635,7 @@ namespace AccompanyPC.Sql {
         public SqlResult NoticeSave(string token, string caption, string content, bool isChecked, string start_dt, string end_dt) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+                ACCoUser user = SessionManager.GetSession("userSession");
 
                 // Token goes through SqlStringLiteral, so a null token or the text "null" is sent
                 // as SQL NULL, not as a string.
@@ -654,7 +654,7 @@ namespace AccompanyPC.Sql {
         public SqlResult NoticeDelete(string token) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+                ACCoUser user = SessionManager.GetSession("userSession");
 
                 // A null token or the text "null" is sent as SQL NULL.
                 string sql = "ACCo_Notice_Delete " + SqlStringLiteral(token) +
@@ -670,7 +670,7 @@ namespace AccompanyPC.Sql {
 
         public List<GraphStateData> GraphStateCount(string date) {
             List<GraphStateData> ret = new List<GraphStateData>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             string sql = "ACCo_Order_Select_State_Count '" + SqlEscape(date) + "'";
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -687,7 +687,7 @@ namespace AccompanyPC.Sql {
 
         public List<GraphRegData> GraphRegCount(string date) {
             List<GraphRegData> ret = new List<GraphRegData>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             string sql = "ACCo_Order_Count_Reg '" + SqlEscape(date) + "'";
             using (var reader = iDB.GetQueryToDataReader(sql)) {
@@ -712,7 +712,7 @@ namespace AccompanyPC.Sql {
         public DataTotalCount DataInfoCount() {
             DataTotalCount ret = new DataTotalCount();
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 string sql = "ACCo_Guest_Count_Select " + string.Format("{0}, ", user.user_id)
                     + "'" + SqlEscape(user.user_name) + "'";
                 DataTable data = iDB.GetQueryToTable(sql);
@@ -728,7 +728,7 @@ namespace AccompanyPC.Sql {
         public SqlResult MemoReg(MemoData data) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 string sql = "ACCo_Memo_Reg " + string.Format("{0}", data.Id) + ", " + string.Format("{0}", data.CoId) + ", '" + SqlEscape(data.Date) + "', '" + SqlEscape(data.Title) + "', '" + SqlEscape(data.Contents) + "'"
                     + ", @user_id = " + string.Format("'{0}'", user.user_id)
                     + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name));
@@ -745,7 +745,7 @@ namespace AccompanyPC.Sql {
         public SqlResult MemoDelete(int id) {
             SqlResult result = new SqlResult(false, "처리중오류입니다.");
             try {
-                ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+                ACCoUser user = SessionManager.GetSession("userSession");
                 string sql = "ACCo_Memo_Delete " + string.Format("{0}", id)
                     + ", @user_id = " + string.Format("'{0}'", user.user_id)
                     + ", @user_name = " + string.Format("'{0}'", SqlEscape(user.user_name));
@@ -761,7 +761,7 @@ namespace AccompanyPC.Sql {
 
         public List<MemoData> MemoList(string date) {
             List<MemoData> ret = new List<MemoData>();
-            ACCoUser user = AccompanyPC.Class.SessionManager.GetSession("userSession");
+            ACCoUser user = SessionManager.GetSession("userSession");
 
             string sql = string.Format("ACCo_Memo_Select '{0}', @user_id = '{1}', @user_name = '{2}'", SqlEscape(date), user.user_id, SqlEscape(user.user_name));
             using (var reader = iDB.GetQueryToDataReader(sql)) {
