@@ -54,14 +54,14 @@ namespace AccompanyPC.Models
         public string state_name { get; set; }
         public string guest_name { get; set; }
         public string guest_tel { get; set; }
-        public string GuestTel { get { return Commons.RepairingData(guest_tel); } }
+        public string GuestTel { get { return guest_tel.GetPhoneAsString(); } }
         public string patient_name { get; set; }
         public string patient_gender { get; set; }
         public int patient_age { get; set; }
         public int patient_birthyear { get; set; }
         public string patient_relationship { get; set; }
         public string patient_tel { get; set; }
-        public string PatientTel { get { return Commons.RepairingData(patient_tel); } }
+        public string PatientTel { get { return patient_tel.GetPhoneAsString(); } }
         public string patient_weight { get; set; }
         public string patient_fall_3month { get; set; }
         public string patient_past_history { get; set; }
