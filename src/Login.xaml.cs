@@ -58,7 +58,7 @@ namespace AccompanyPC {
                                     // 結束目前應用程式
                                     Application.Current.Shutdown();
                                 } else {
-                                    MessageBoxResult r = MessageBox.Show("撈取最新版本資料發生問題，請連絡管理員");
+                                    MessageBox.Show("撈取最新版本資料發生問題，請連絡管理員");
                                 }
                             }
                         }.Show();

@@ -84,7 +84,7 @@ public sealed class SQLHelper
    
         SQLADAP = new SqlDataAdapter(SQLCMD);    // SqlDataAdapter생성 
         DATASET = new DataSet();
-        int INT_RTN = this.SQLADAP.Fill(DATASET);      // 데이터셋에 덧붙임.
+        this.SQLADAP.Fill(DATASET);      // 데이터셋에 덧붙임.
         
         return DATASET;
     }
@@ -124,7 +124,7 @@ public sealed class SQLHelper
         SQLADAP = new SqlDataAdapter(SQLCMD);
 
         DATASET = new DataSet();
-        int INT_RTN = this.SQLADAP.Fill(DATASET);
+        this.SQLADAP.Fill(DATASET);
 
         return DATASET .Tables[0];
     }
@@ -140,7 +140,7 @@ public sealed class SQLHelper
         SQLADAP = new SqlDataAdapter(SQLCMD);
 
         DATASET = new DataSet();
-        int INT_RTN = this.SQLADAP.Fill(DATASET);
+        this.SQLADAP.Fill(DATASET);
 		DataRow r;
 		if (DATASET.Tables[0].Rows.Count > 0)
 			r = DATASET.Tables[0].Rows[0];
@@ -181,7 +181,7 @@ public sealed class SQLHelper
         {
             SQLCMD = new SqlCommand(strSQL, this.SQLCONN);
 
-            int r = this.SQLCMD.ExecuteNonQuery();
+            this.SQLCMD.ExecuteNonQuery();
             return 0;
         }
         catch (System.Exception err)

@@ -18,7 +18,7 @@ namespace AccompanyPC.Class
 
         public static void RemoveSession(string sessionId)
         {
-            bool exist = Sessions.Remove(sessionId);
+            Sessions.Remove(sessionId);
         }
 
         public static ACCoUser GetSession(string sessionId)

@@ -98,8 +98,6 @@ namespace AccompanyPC.Sql
             ResultMsg result = new ResultMsg(false, "등록 실패");
             try
             {
-                ACCoUser userInfo = SessionManager.GetSession("userSession");
-
                 string procedure = "web_manager_join";
                 // The arguments are positional, so their order must match the procedure's
                 // parameter list. Text values are escaped and wrapped as N'...' so non-ASCII text

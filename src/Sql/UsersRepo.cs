@@ -170,7 +170,6 @@ namespace AccompanyPC.Sql
 
             try
             {
-                var userSession = SessionManager.GetSession("userSession");
                 string sql = "exec AC_AppCoLoginDup_Check '" + EscapeSql(login_id) + "'";
                 DataTable dts = iDB.GetQueryToTable(sql);
 
@@ -209,8 +208,6 @@ namespace AccompanyPC.Sql
 
             try
             {
-                var userSession = SessionManager.GetSession("userSession");
-                // 세션 정보
 
                 string sql = "exec AC_AppCo_InsertUpdate " + user_id.ToString() + ", '" + EscapeSql(login_id) + "', '" + EscapeSql(login_pw) + "' ," + state.ToString()
                                                           + ", '" + EscapeSql(user_name) + "', '" + EscapeSql(user_address) + "', '" + EscapeSql(user_address_detail) + "'"
@@ -310,8 +307,6 @@ namespace AccompanyPC.Sql
 
             try
             {
-                var userSession = SessionManager.GetSession("userSession");
-
                 // user_id is an int, so it is written as a bare number with no quoting.
                 string sql = string.Format("exec AC_CoUser_Delete {0}", user_id);
                 DataTable dts = iDB.GetQueryToTable(sql);
