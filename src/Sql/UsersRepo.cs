@@ -1,7 +1,6 @@
 using AccompanyPC.Class;
 using AccompanyPC.Common;
 using AccompanyPC.Models;
-using AccompanyPC.Sql;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -171,7 +170,6 @@ namespace AccompanyPC.Sql
 
             try
             {
-                var userSession = SessionManager.GetSession("userSession");
                 string sql = "exec AC_AppCoLoginDup_Check '" + EscapeSql(login_id) + "'";
                 DataTable dts = iDB.GetQueryToTable(sql);
 
@@ -210,8 +208,6 @@ namespace AccompanyPC.Sql
 
             try
             {
-                var userSession = SessionManager.GetSession("userSession");
-                // 세션 정보
 
                 string sql = "exec AC_AppCo_InsertUpdate " + user_id.ToString() + ", '" + EscapeSql(login_id) + "', '" + EscapeSql(login_pw) + "' ," + state.ToString()
                                                           + ", '" + EscapeSql(user_name) + "', '" + EscapeSql(user_address) + "', '" + EscapeSql(user_address_detail) + "'"
@@ -244,13 +240,13 @@ namespace AccompanyPC.Sql
 
             // The four ids go in as bare integers. find_type and find are escaped and quoted.
             string sql = "exec AC_COUserList {0}, {1}, {2}, {3}, '{4}', '{5}'";
-            string result = string.Format(sql, center_id.ToString(), jisa_id.ToString(), member_id.ToString(), user_id.ToString(), EscapeSql(find_type), EscapeSql(find));
+            string query = string.Format(sql, center_id.ToString(), jisa_id.ToString(), member_id.ToString(), user_id.ToString(), EscapeSql(find_type), EscapeSql(find));
 
             // no starts at 1 and follows the order the procedure returns rows.
             int i = 0;
             // There is no catch in this method, so a connection or read error reaches the caller
             // instead of giving an empty list.
-            using (SqlDataReader dataReader = iDB.GetQueryToDataReader(result))
+            using (SqlDataReader dataReader = iDB.GetQueryToDataReader(query))
             {
                 while (dataReader.Read())
                 {
@@ -311,8 +307,6 @@ namespace AccompanyPC.Sql
 
             try
             {
-                var userSession = SessionManager.GetSession("userSession");
-
                 // user_id is an int, so it is written as a bare number with no quoting.
                 string sql = string.Format("exec AC_CoUser_Delete {0}", user_id);
                 DataTable dts = iDB.GetQueryToTable(sql);
