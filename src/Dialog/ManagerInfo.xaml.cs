@@ -51,7 +51,7 @@ namespace AccompanyPC.Dialog
             double windowHeight = this.Height;
 
             // ApplyScale 호출
-            double scale = WindowScaleHelper.ApplyScale(this, ScTransform, windowWidth, windowHeight);
+            WindowScaleHelper.ApplyScale(this, ScTransform, windowWidth, windowHeight);
         }
 
         private void OnResult(bool? result)

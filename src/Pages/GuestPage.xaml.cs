@@ -344,7 +344,7 @@ namespace AccompanyPC.Pages
                     string tel = SelectedGuest.Tel.Replace("-", "").Replace("(", "").Replace(")", "").Replace(" ", "");
                     if (string.IsNullOrEmpty(tel) || tel.Length < 8) return;
                     MSP_Tcp msp_tcp = new MSP_Tcp();
-                    bool callResult = msp_tcp.Call("CALL", tel);
+                    msp_tcp.Call("CALL", tel);
                     break;
                 case 3:
                     new CompanionInputDialog(Window.GetWindow(this), SelectedGuest.GuestId, SelectedGuest.Tel)

@@ -601,7 +601,7 @@ namespace AccompanyPC.Pages
                         {
                             return;
                         }
-                        bool sendTcp = new MSP_Tcp().Call(MSP_CallTarget.MDP_PHONEBOOK, number);
+                        new MSP_Tcp().Call(MSP_CallTarget.MDP_PHONEBOOK, number);
                         break;
                     }
                 //예치금

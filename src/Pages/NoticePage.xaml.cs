@@ -252,7 +252,7 @@ namespace AccompanyPC.Pages
                 javascript = @"__getNoticeList(["
                 + javascript + @"], [" + paging + "]);";
                 // The script result is not awaited.
-                Task<string> result = this.WebView_notice.CoreWebView2.ExecuteScriptAsync(javascript);
+                _ = this.WebView_notice.CoreWebView2.ExecuteScriptAsync(javascript);
             }
         }
 

@@ -163,7 +163,7 @@ namespace AccompanyPC.UserControls
         private void CustomTextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             // 포커스 처리
-            bool fc = TbxInput.Focus();
+            TbxInput.Focus();
             
             // 입력 메서드 설정 (한글 등 IME 허용 여부)
             // InputMethodState.Off명시 하지 않으면 default가 활성화이므로 의도치 않은 문제(비밀번호 등) 발생할 수 있음

@@ -533,7 +533,7 @@ namespace AccompanyPC.Pages.ManagerCalculateTabs
                 }
                 else
                 {
-                    var result = MessageBox.Show("날짜를 입력해 주세요.");
+                    MessageBox.Show("날짜를 입력해 주세요.");
                 }
             }
         }
